@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class AvailableChartsResponse
+{
+    public AvailableChartDTO[] AvailableCharts;
+    public StatisticChartResponse DefaultChart;
+}

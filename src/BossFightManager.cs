@@ -1,0 +1,20 @@
+using UnityEngine;
+using System.Linq;
+
+public class BossFightManager : LevelComponent
+{
+    public BossController BossController;
+
+    protected override void OnPrepareLevel ()
+	{
+		Messenger.AddListener ("BF_BossFightBegin", BeginBossFight);
+        BossController = FindObjectsOfTypeIncludingInactive<BossController>().FirstOrDefault();
+    }
+
+	private void BeginBossFight ()
+	{
+		LevelSpeedManager.instance.SetLevelSpeed (1f);
+		GetComponent<LevelPrefabManager> ().enabled = false;
+		BossController.BeginBossFight ();
+	}
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class BossTrigger : MonoBehaviour
+{
+    private bool _triggered;
+
+    private void OnTriggerEnter2D(Collider2D other)
+    {
+        if (!_triggered)
+        {
+            switch (other.gameObject.tag)
+            {
+                case "Player":
+                    Messenger.Broadcast("BF_BossFightBegin");
+                    _triggered = true;
+                    break;
+                default:
+                    break;
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[System.Serializable]
+public struct BossTwoifficultyParameters2
+{
+    public float RocketShootDelay;
+
+    public int HiddenNumbers;
+
+    public float MinionSpawnDelay;
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+public class CyferBlatFormatArea : MonoBehaviour
+{
+    public override string ToString()
+    {
+        return "Format: " + PanelType + ", Hidden: " + HideNumbers;
+    }
+
+    public int HideNumbers;
+    public CyferBlat.PanelType PanelType;
+    public bool changeStateOnStart;
+
+    void OnTriggerEnter2D(Collider2D other)
+    {        
+        switch (other.gameObject.tag)
+        {
+            case "Player":
+                Messenger.Broadcast("PL_PlayerEnteredFormatArea", this);
+                break;
+
+            default:
+                break;
+        }
+    }
+}

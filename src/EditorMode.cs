@@ -1,0 +1,6 @@
+public enum EditorMode
+{
+    Insert,
+    Edit,
+    Remove
+}

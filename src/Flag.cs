@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// Common flags for whole project
+/// </summary>
+public enum Flag
+{
+    FirstLossInfoShown,
+    UserInfoSent,
+    CheckPlayedLiveFree,
+    Boss1ShipUnlocked,
+    UserProgressGet
+
+}

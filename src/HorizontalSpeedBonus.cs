@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class HorizontalSpeedBonus : MonoBehaviour {
+
+    public float ChangeSpeedBy;
+    public float AffectionTime;
+
+    void OnTriggerEnter2D(Collider2D other)
+    {
+        switch (other.gameObject.tag)
+        {
+            case "Player":
+                float speedMultipliedChange = ChangeSpeedBy * LevelSpeedManager.instance.SpeedMultiplier;
+                float time = AffectionTime / LevelSpeedManager.instance.SpeedMultiplier;
+                Messenger.Broadcast<float, float>("PL_PlayerAffectedByHorizontalSpeedBonus", speedMultipliedChange, time);
+                Destroy(gameObject);
+                break;
+        }
+    }
+}

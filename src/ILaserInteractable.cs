@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ILaserInteractable
+{
+    void Interact(WeaponBase laser);
+}

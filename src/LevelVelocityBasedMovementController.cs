@@ -1,0 +1,34 @@
+using UnityEngine;
+[RequireComponent(typeof(CameraTransformManager))]
+public class LevelVelocityBasedMovementController : LevelComponent {
+    public AnimationCurve VelocityBasedCameraPositionCurve;
+    public float maxZoomOut = 21.8f;
+
+    private float _startingZ;
+    private float _desiredZ;
+
+    private LevelSpeedManager _levelSpeedManager;
+    private CameraTransformManager _transformManager;
+
+    void Update() {
+        var position = 0f;
+        var value = Mathf.SmoothDamp(transform.localPosition.z, _desiredZ, ref position, 0.05f);
+        _transformManager.ChangePositionBy(new Vector3(0, 0, value - transform.localPosition.z));
+    }
+
+    private void ReactToLevelSpeedChange(float percentageSpeedChange) {
+        var velocitybasepositionValue =
+            Mathf.InverseLerp(_levelSpeedManager.StartingLevelSpeed, 25f, _levelSpeedManager.LevelSpeed);
+        _desiredZ = Mathf.Lerp(_startingZ, _startingZ - maxZoomOut,
+            VelocityBasedCameraPositionCurve.Evaluate(velocitybasepositionValue));
+    }
+
+    protected override void OnPrepareLevel() {
+        _startingZ = transform.localPosition.z;
+        _desiredZ = _startingZ;
+        _levelSpeedManager = FindObjectOfType<LevelSpeedManager>();
+        _transformManager = GetComponent<CameraTransformManager>();
+
+        Messenger.AddListener<float>("SM_LevelSpeedChanged", ReactToLevelSpeedChange);
+    }
+}

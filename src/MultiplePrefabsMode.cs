@@ -1,0 +1,5 @@
+public enum MultiplePrefabsMode
+{
+    InOrder,
+    Random
+}

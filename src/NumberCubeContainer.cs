@@ -1,0 +1,20 @@
+using System.Linq;
+using UnityEngine;
+
+public class NumberCubeContainer : MonoBehaviour 
+{
+	private void OnTriggerEnter2D (Collider2D other)
+	{
+		switch (other.gameObject.tag) 
+		{
+		case "Player":
+			Messenger.Broadcast ("PL_PlayerPassedTower");
+			bool isObstacle = transform.GetComponentsInChildren<Transform>().Count() > 1;
+			if (!isObstacle)
+			{
+				Destroy (gameObject);
+			}
+			break;
+		}
+	}	
+}

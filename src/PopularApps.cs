@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum PopularApps
+{
+    Facebook,
+    Twitter,
+    Instagram,
+    Youtube
+}

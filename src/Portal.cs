@@ -1,0 +1,42 @@
+using System;
+using UnityEngine;
+
+public class Portal : MonoBehaviour
+{
+    public Enums.PortalType Type;
+	public Enums.PortalPart Part;
+	public Portal[] Exits = new Portal[1];
+    
+	private void OnTriggerEnter2D(Collider2D other)
+	{
+		switch (other.gameObject.tag)
+		{
+			case "Player":	
+				if (Part == Enums.PortalPart.Entrance)
+				{
+					Portal exit = RandomizeExit();
+					if (Type == Enums.PortalType.Portal)
+					{
+						Messenger.Broadcast("PL_PlayerEnteredPortal", exit);
+					}
+					else
+					{
+						Messenger.Broadcast("PL_PlayerEnteredHyperspace", exit);
+					}
+				}
+				else
+				{
+					if (Type == Enums.PortalType.Hyperspace)
+					{
+						Messenger.Broadcast("PL_PlayerExitHyperspace");
+					}
+				}
+				break;
+		}
+    }
+
+	private Portal RandomizeExit()
+	{
+		return Exits.RandomElement();	
+	}
+}

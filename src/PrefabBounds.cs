@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public struct PrefabBounds
+{
+    public float LeftBound;
+    public float RightBound;
+}

@@ -1,0 +1,114 @@
+using System.Collections;
+using UnityEngine;
+
+public class Projectile : PooledObject
+{
+    public Weapon weaponSO;
+
+    protected ProjectileWeapon projWeapon;
+
+    private float projectilePower;
+
+    private Rigidbody2D rig2d;
+
+    private SpriteRenderer spriteRend;
+
+    protected bool isMoving;
+
+    protected bool isInPool;
+
+    private void Awake()
+    {
+        rig2d = GetComponent<Rigidbody2D>();
+        spriteRend = GetComponent<SpriteRenderer>();
+        if ((Object)spriteRend == null)
+        {
+            spriteRend = GetComponentInChildren<SpriteRenderer>();
+        }
+    }
+
+    public void StartProjectile(ProjectileWeapon projectileWeapon, float weaponPower, float lifeTime)
+    {
+        spriteRend.enabled = true;
+        projWeapon = projectileWeapon;
+        projectilePower = weaponPower;
+        rig2d.AddForce(Vector2.right * weaponPower);
+        isMoving = true;
+        isInPool = false;
+    }
+
+    public void OnTriggerEnter2D(Collider2D collision)
+    {
+        if (!(collision.gameObject.tag == "Coin") && !(collision.gameObject.tag == "TurretProjectile") && !(collision.gameObject.tag == "PowerUp") && !(collision.gameObject.tag == "VerticalSpeedBoost") && !(collision.gameObject.tag == "Untagged"))
+        {
+            GameObject gameObject = collision.gameObject;
+            Vector3 position = base.transform.position;
+            DestroyablePowerUp componentInParent = gameObject.GetComponentInParent<DestroyablePowerUp>();
+            if ((Object)componentInParent != null)
+            {
+                componentInParent.Interact(projWeapon);
+            }
+            BossOneController componentInParent2 = gameObject.GetComponentInParent<BossOneController>();
+            if ((Object)componentInParent2 != null)
+            {
+                componentInParent2.Interact(projWeapon);
+            }
+            BossTwoController2 componentInParent3 = gameObject.GetComponentInParent<BossTwoController2>();
+            if ((Object)componentInParent3 != null)
+            {
+                componentInParent3.Interact(projWeapon);
+            }
+            BossTwoMinion2 componentInParent4 = gameObject.GetComponentInParent<BossTwoMinion2>();
+            if ((Object)componentInParent4 != null)
+            {
+                componentInParent4.Interact(projWeapon);
+            }
+            projWeapon.OnHit(gameObject, position);
+            Messenger.Broadcast("LS_LaserHit");
+            DestroyMe();
+        }
+    }
+
+    public void AnimateYPos(int xOffset, float animTime)
+    {
+        StartCoroutine(AnimateYPosCoroutine(xOffset, animTime));
+    }
+
+    private IEnumerator AnimateYPosCoroutine(int yOffset, float animTime)
+    {
+        float timer = 0f;
+        float startY = base.transform.position.y;
+        float endY = startY + (float)yOffset;
+        float tmpY = 0f;
+        while (timer < animTime)
+        {
+            timer += Time.deltaTime;
+            tmpY = Mathf.Lerp(startY, endY, timer / animTime);
+            base.transform.position = new Vector3(base.transform.position.x, tmpY, base.transform.position.z);
+            yield return null;
+        }
+    }
+
+    private void OnBecameInvisible()
+    {
+        Debug.Log("Projectile - OnBecameInvisible");
+        rig2d.velocity = Vector2.zero;
+        spriteRend.enabled = false;
+        DestroyMe();
+    }
+
+    private void DestroyMe()
+    {
+        Debug.Log("Destroy Projectile " + Time.frameCount);
+        if (!isInPool)
+        {
+            ReturnToPool();
+            isInPool = true;
+        }
+    }
+
+    internal void InstatiateParticles(GameObject particlePrefab, Vector3 position)
+    {
+        UnityEngine.Object.Instantiate(particlePrefab, position, Quaternion.identity, LevelAssetsManager.instance.LevelPrefab.transform);
+    }
+}

@@ -1,0 +1,66 @@
+using System.Collections;
+using UnityEngine;
+
+public class ProjectileWeapon : WeaponBase
+{
+    public Weapon weaponSO;
+
+    private float timeToFire;
+
+    public override Enums.CanShoot OnShoot()
+    {
+        if (playerController.currentWeapon.fireRate == 0f)
+        {
+            Shoot();
+            return Enums.CanShoot.yes;
+        }
+        if (Time.time > timeToFire)
+        {
+            timeToFire = Time.time + 1f / playerController.currentWeapon.fireRate;
+            Shoot();
+            return Enums.CanShoot.yes;
+        }
+        return Enums.CanShoot.no;
+    }
+
+    protected virtual void Shoot()
+    {
+        FxSoundManager.instance.PlayFxOnce(playerController.currentWeapon.shotSound);
+        InstatiateParticles(playerController.currentWeapon.shotParticlePrefab, base.transform.position, base.transform);
+        PowerupControlls.instance.SetUsageByNumber(Enums.PowerUpType.antyTurretGun, playerController.currentAmmo - 1, playerController.numberOfAmmoInSpecialWeapon);
+        StartCoroutine(ShootingSeries());
+    }
+
+    private IEnumerator ShootingSeries()
+    {
+        if ((Object)weaponSO == null)
+        {
+            weaponSO = playerController.currentWeapon;
+        }
+        int projCount = weaponSO.numberOfShotsInSeries;
+        while (projCount > 0)
+        {
+            projCount--;
+            if ((Object)weaponSO.projectilePrefab != null)
+            {
+                Projectile pooledInstance = weaponSO.projectilePrefab.GetPooledInstance<Projectile>();
+                pooledInstance.transform.position = base.transform.position;
+                float num = weaponSO.seriesScale.Evaluate(((float)projCount + 1f) / (float)weaponSO.numberOfShotsInSeries);
+                pooledInstance.transform.localScale = new Vector3(num, num, 1f);
+                pooledInstance.GetComponent<Projectile>().StartProjectile(this, weaponSO.projectilePower, weaponSO.projectileLifeTime);
+            }
+            else if ((Object)weaponSO.projectileThreeLevelPrefab != null)
+            {
+                ProjectileThreeLevel pooledInstance2 = weaponSO.projectileThreeLevelPrefab.GetPooledInstance<ProjectileThreeLevel>();
+                pooledInstance2.transform.position = base.transform.position;
+                pooledInstance2.GetComponent<Projectile>().StartProjectile(this, weaponSO.projectilePower, weaponSO.projectileLifeTime);
+            }
+            else
+            {
+                Debug.LogError("Brak prefaba w Weapon");
+            }
+            InstatiateParticles(playerController.currentWeapon.reloadParticlePrefab, base.transform.position, base.transform);
+            yield return new WaitForSeconds(weaponSO.projectileFireRate);
+        }
+    }
+}

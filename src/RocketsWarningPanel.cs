@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public class RocketsWarningPanel : MonoBehaviour
+{
+	public static RocketsWarningPanel instance;
+
+	public SpriteRenderer[] WarningSprites;
+
+	private void Awake()
+	{
+		if ((bool)instance)
+		{
+			if (instance != this)
+			{
+				UnityEngine.Object.Destroy(base.gameObject);
+			}
+		}
+		else
+		{
+			instance = this;
+		}
+	}
+
+	private void Start()
+	{
+		WarningSprites = GetComponentsInChildren<SpriteRenderer>(true);
+	}
+
+	public void HideWarning(int position)
+	{
+		SpriteRenderer spriteRenderer = WarningSprites[position - 1];
+		spriteRenderer.gameObject.SetActive(false);
+	}
+
+	public void ShowWarning(int position)
+	{
+		SpriteRenderer spriteRenderer = WarningSprites[position - 1];
+		spriteRenderer.gameObject.SetActive(true);
+	}
+}

@@ -1,0 +1,5 @@
+public enum SimulationMode
+{
+    SinglePrefab,
+    MultiplePrefabs
+}

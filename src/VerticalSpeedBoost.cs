@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class VerticalSpeedBoost : LevelComponent
+{
+    public int ChangePostionBy;
+
+    protected override void OnPrepareLevel()
+    {
+        ParticleSystem componentInChildren = GetComponentInChildren<ParticleSystem>();
+        Material material;
+        if (ChangePostionBy > 0)
+        {
+            material = LevelAssetsManager.instance.MoveVertUpMaterials[ChangePostionBy - 1];
+        }
+        else
+        {
+            material = LevelAssetsManager.instance.MoveVertDownMaterials[-1 * ChangePostionBy - 1];
+        }
+        componentInChildren.GetComponent<ParticleSystemRenderer>().material = material;
+    }
+
+    private void OnTriggerEnter2D(Collider2D other)
+    {
+        string tag = other.gameObject.tag;
+        if (tag == "Player")
+        {
+            Messenger.Broadcast<int>("PL_PlayerAffectedByVerticalSpeedBoost", ChangePostionBy);
+        }
+    }
+}
