@@ -8,7 +8,7 @@ public class BossFightManager : LevelComponent
     protected override void OnPrepareLevel ()
 	{
 		Messenger.AddListener ("BF_BossFightBegin", BeginBossFight);
-        BossController = FindObjectsOfTypeIncludingInactive<BossController>().FirstOrDefault();
+        BossController = Extensions.FindObjectsOfTypeIncludingInactive<BossController>().FirstOrDefault();
     }
 
 	private void BeginBossFight ()

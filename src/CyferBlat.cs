@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Linq;
-using Enums;
+using static Enums;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -432,7 +432,7 @@ public class CyferBlat : LevelComponent {
         }
 
         _equationText.text = equationString;
-        return rndEquation == 0 ? EquationType.plus : EquationType.minus;         
+        return rndEquation == 0 ? EquationType.Addition : EquationType.Substraction;         
     }
 
     void ChangeFormatOnDisplay(CyferBlatFormatArea formatArea)

@@ -27,7 +27,8 @@ public static class Enums
         magnetGun,
         shield_x2,
         coinMagnet_x2,
-        slowMo_x2
+        slowMo_x2,
+        level
     }
 
     public enum Ships

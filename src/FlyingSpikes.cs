@@ -131,7 +131,7 @@ public class FlyingSpikes : LevelComponent, ITriggerable
 
     void EnableMovingSpikes()
     {
-        var movingSpikes = _spikesContainer.GetFirstChildren().Where(s => s.GetComponent<MovingSpikes>() != null).Select(s => s.GetComponent<MovingSpikes>());
+        var movingSpikes = _spikesContainer.GetFirstChildren(false).Where(s => s.GetComponent<MovingSpikes>() != null).Select(s => s.GetComponent<MovingSpikes>());
 
         foreach (var spikes in movingSpikes)
         {

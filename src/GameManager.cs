@@ -231,7 +231,7 @@ public class GameManager : MonoBehaviour
                 continue;
             }
 
-            if (allShipInfo[i].unlockMethod == Enums.UnlockMethod.StarCoin && allShipInfo[i].starPriceUnlock <= numberOfStars)
+            if (allShipInfo[i].unlockMethod == Enums.UnlockMethod.Stars && allShipInfo[i].starPriceUnlock <= numberOfStars)
             {
                 return true;
             }
@@ -279,12 +279,12 @@ public class GameManager : MonoBehaviour
 
         currentUserProgress.UpdateStars(currentStage, currentLevel, _numberOfStars + _bonusStar);
 
-        if (!(currentLevel == 6 && BuildManager.instance.configuration.buildType == Enums.BuildType.liveDemo))
+        if (!(currentLevel == 6 && BuildManager.instance.configuration.buildType == Enums.BuildType.Free))
         {
             TryUnlockNextLevel();
         }
 
-        if (BuildManager.instance.configuration.buildType != Enums.BuildType.liveDemo)
+        if (BuildManager.instance.configuration.buildType != Enums.BuildType.Free)
         {
             TryUnlockNextStage();
         }
@@ -420,14 +420,14 @@ public class GameManager : MonoBehaviour
     }
     private void CheckPlayedLiveFree()
     {
-        if (BuildManager.instance.configuration.buildType != Enums.BuildType.liveDemo && !Flags.Check(Flag.CheckPlayedLiveFree) && Application.internetReachability != NetworkReachability.NotReachable)
+        if (BuildManager.instance.configuration.buildType != Enums.BuildType.Free && !Flags.Check(Flag.CheckPlayedLiveFree) && Application.internetReachability != NetworkReachability.NotReachable)
         {
             StartCoroutine("CheckPlayedLiveFreeCoroutine");
         }
     }
     public void GetUserProgress()
     {
-        if (BuildManager.instance.configuration.buildType != Enums.BuildType.liveDemo && !Flags.Check(Flag.UserProgressGet))
+        if (BuildManager.instance.configuration.buildType != Enums.BuildType.Free && !Flags.Check(Flag.UserProgressGet))
         {
             StartCoroutine("GetUserProgressCoroutine");
         }

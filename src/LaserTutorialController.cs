@@ -50,7 +50,7 @@ public class LaserTutorialController : TutorialController
             WaitForLaserUsage();
 
             FindObjectOfType<VerticalMovementHandlerController>().SetFramePosition(
-                playerController.GetPlayerPosition(), animate: false);
+                playerController.GetPlayerPosition(), force: false);
         }
     }
 

@@ -5,6 +5,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 
+namespace Assets.Scripts.InterfaceScripts;
+
 public static class LocalizationExtensions
 {
     public static void Localize(this Text text, int localizationId)

@@ -153,7 +153,7 @@ public class MainMenuController : MonoBehaviour
         stagePanelAnchordPosY = stagesPanel[currentStage].anchoredPosition.y;
         midPanelPosition = stagesPanel[currentStage].anchoredPosition;
 
-        if (BuildManager.instance.configuration.buildType == BuildType.FREE)
+        if (BuildManager.instance.configuration.buildType == Enums.BuildType.Free)
         {
             ProfilesButton.gameObject.SetActive(false);
             EmptyButton.gameObject.SetActive(true);
@@ -729,7 +729,7 @@ public class MainMenuController : MonoBehaviour
 
     public void OpenInfo()
     {
-        if (BuildManager.instance.configuration.buildType == BuildType.FREE)
+        if (BuildManager.instance.configuration.buildType == Enums.BuildType.Free)
         {
             OpenFreePanel();
             return;
@@ -898,7 +898,7 @@ public class MainMenuController : MonoBehaviour
     /// </summary>
     void ChangeShipInfoGUI(ShipInfo shipInfo)
     {
-        if (shipInfo.unlockMethod == Enums.UnlockMethod.Coin)
+        if (shipInfo.unlockMethod == Enums.UnlockMethod.Stars)
         {
             priceStarImage.gameObject.SetActive(true);
             priceSpecialCoinImage.gameObject.SetActive(false);

@@ -9,7 +9,7 @@ public class ObjectDestruction : MonoBehaviour
 
 	void Start () 
 	{
-		if (Type == Enums.ObjectDestructionType.AfterTime) 
+		if (Type == Enums.ObjectDestructionType.Time) 
 		{
 			Destroy (gameObject, TimeToDie);
 		}

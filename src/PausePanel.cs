@@ -156,7 +156,7 @@ public class PausePanel : LevelComponent
 
     public void LoadNextLevel()
     {
-        if (BuildManager.instance.configuration.buildType != Enums.BuildType.FREE
+        if (BuildManager.instance.configuration.buildType != Enums.BuildType.Free
             || GameManager.instance.currentLevel != 5)
         {
             GameManager.instance.LoadNextLevel();
@@ -166,7 +166,7 @@ public class PausePanel : LevelComponent
 
     public void LoadMainMenuNewShip()
     {
-        if (BuildManager.instance.configuration.buildType != Enums.BuildType.FREE
+        if (BuildManager.instance.configuration.buildType != Enums.BuildType.Free
             || GameManager.instance.currentLevel != 6)
         {
             GameManager.instance.showShipSelection = true;

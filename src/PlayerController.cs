@@ -615,7 +615,7 @@ public class PlayerController : LevelComponent
     void ShootCurrentWeapon()
     {
         Enums.CanShoot result;
-        if (currentWeapon.weaponType == Enums.WeaponType.laser) {
+        if (currentWeapon.weaponType == Enums.WeaponType.Laser) {
             result = LaserWeaponPrefab.OnShoot ();
         } else {
             result = ProjectileWeaponPrefab.OnShoot();

@@ -12,7 +12,7 @@ public class Portal : MonoBehaviour
 		switch (other.gameObject.tag)
 		{
 			case "Player":	
-				if (Part == Enums.PortalPart.Entrance)
+				if (Part == Enums.PortalPart.Enter)
 				{
 					Portal exit = RandomizeExit();
 					if (Type == Enums.PortalType.Portal)

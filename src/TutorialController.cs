@@ -60,7 +60,7 @@ public abstract class TutorialController : MonoBehaviour, ITriggerable
 
     protected void ShowMoveTutorial(int destinatePosition)
     {
-        if (GameManager.instance.currentUserProgress.userSettings.movementType == Enums.MovementType.Slider)
+        if (GameManager.instance.currentUserProgress.userSettings.movementType == Enums.PlayerMovementType.standard)
         {
             FrameGhost.StartAnimation(
                 startPosition: Frame.anchoredPosition,
@@ -77,7 +77,7 @@ public abstract class TutorialController : MonoBehaviour, ITriggerable
 
     private void OnPlayerPositionSelected(int position)
     {
-        if (GameManager.instance.currentUserProgress.userSettings.movementType == Enums.MovementType.Slider)
+        if (GameManager.instance.currentUserProgress.userSettings.movementType == Enums.PlayerMovementType.standard)
         {
             FrameGhost.StopAnimation();
         }
