@@ -13,6 +13,10 @@ public class BuildConfiguration : Configuration
     public Enums.BuildType buildType;
     public Enums.StoreType storeType;
 
+    [Header("Server")]
+    [Tooltip("Address of the statistics server; when empty, KalkuliloServer picks its fixed address for the build")]
+    public string serverURL;
+
     public static BuildConfiguration instance
     {
         get { return Configuration.Load<BuildConfiguration>(); }

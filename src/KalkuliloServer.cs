@@ -25,7 +25,11 @@ public class KalkuliloServer
 
     public static string GetServerURL()
     {
-        if (BuildManager.instance.configuration.marketDestynation == Enums.MarketDestynation.instytution)
+        if (!string.IsNullOrEmpty(BuildManager.instance.configuration.serverURL))
+        {
+            return BuildManager.instance.configuration.serverURL;
+        }
+        else if (BuildManager.instance.configuration.marketDestynation == Enums.MarketDestynation.instytution)
         {
             return ServerURL_INSTYTUTION;
         }

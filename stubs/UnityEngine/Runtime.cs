@@ -84,7 +84,8 @@ namespace UnityEngine
         public static void Log(object message) => Write(message?.ToString() ?? "Null");
         public static void LogWarning(object message) => Write("Warning: " + message);
         public static void LogError(object message) => Write("Error: " + message);
-        public static void LogException(Exception exception) => Write("Exception: " + exception);
+        public static void LogException(Exception exception) =>
+            Write(exception.GetType().Name + ": " + exception.Message + "\n" + string.Join("\n", (exception.StackTrace ?? "").Split('\n').Where(l => !l.Contains(" System.") && !l.Contains(" UnityEngine.Engine."))));
     }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
@@ -209,8 +210,12 @@ namespace UnityEngine
             {
                 var p = base.CreateProperty(m, ms);
                 p.Readable = p.Writable = true;
+                var t = p.PropertyType;
+                if (t == typeof(string) || t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
+                    p.ValueProvider = new EmptyForNull(p.ValueProvider, t);
                 return p;
             }
+
             protected override JsonObjectContract CreateObjectContract(Type t)
             {
                 var c = base.CreateObjectContract(t);
@@ -219,6 +224,16 @@ namespace UnityEngine
                 c.CreatorParameters.Clear();
                 return c;
             }
+        }
+        // Unity writes a null string, array or list as an empty one.
+        class EmptyForNull : IValueProvider
+        {
+            readonly IValueProvider inner;
+            readonly Type type;
+            public EmptyForNull(IValueProvider inner, Type type) { this.inner = inner; this.type = type; }
+            public void SetValue(object target, object value) => inner.SetValue(target, value);
+            public object GetValue(object target) => inner.GetValue(target)
+                ?? (type == typeof(string) ? "" : type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type));
         }
         static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = new Resolver(), ObjectCreationHandling = ObjectCreationHandling.Replace };
 

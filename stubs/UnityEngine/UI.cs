@@ -147,7 +147,18 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable { public string text = ""; }
 
-    [RequireComponent(typeof(RectTransform))] public class ScrollRect : UIBehaviour { }
+    [RequireComponent(typeof(RectTransform))]
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    {
+        [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
+        public RectTransform content;
+        public ScrollRectEvent onValueChanged = new ScrollRectEvent();
+        [NonSerialized] Vector2 last;
+        public void OnBeginDrag(PointerEventData e) => last = e.position;
+        // Scrolls vertically with the pointer; when the drag ends the content settles where it is, and says so once more.
+        public void OnDrag(PointerEventData e) { content.anchoredPosition += new Vector2(0, e.position.y - last.y); last = e.position; onValueChanged.Invoke(content.anchoredPosition); }
+        public void OnEndDrag(PointerEventData e) => onValueChanged.Invoke(content.anchoredPosition);
+    }
     [RequireComponent(typeof(Canvas))] public class CanvasScaler : UIBehaviour { public float matchWidthOrHeight; }
     [RequireComponent(typeof(RectTransform))] public class VerticalLayoutGroup : UIBehaviour { public RectOffset padding = new RectOffset(); public float spacing; }
     [RequireComponent(typeof(RectTransform))]

@@ -1,0 +1,10 @@
+// Registers a builder for every scene the game loads; the order gives the build indices.
+using UnityEngine;
+
+public static class Scenes
+{
+    public static void RegisterAll()
+    {
+        Engine.RegisterScene("MainMenu", MainMenuScene.Create);
+    }
+}
