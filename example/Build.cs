@@ -109,12 +109,18 @@ public static class Build
         return ctor != null && typeof(UnityEngine.Object).IsAssignableFrom(type) ? ctor.Invoke(null) : null;
     }
 
-    /// <summary>Finds an active object by path from a root ("Canvas/Menu/Play") or by a unique name anywhere; inactive ones last.</summary>
+    /// <summary>Finds an active object by its name, or by names along its path in order ("SettingsPanel/Close"), the object's own name last.</summary>
     public static GameObject Find(string path)
     {
-        var all = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).ToList();
-        var byPath = all.FirstOrDefault(g => PathOf(g) == path || PathOf(g).EndsWith("/" + path));
-        return byPath;
+        var wanted = path.Split('/');
+        return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g =>
+        {
+            var names = PathOf(g).Split('/');
+            if (names[names.Length - 1] != wanted[wanted.Length - 1]) return false;
+            int i = 0;
+            foreach (var n in names) if (i < wanted.Length && n == wanted[i]) i++;
+            return i == wanted.Length;
+        });
     }
 
     public static string PathOf(GameObject go)

@@ -130,9 +130,12 @@ public static class MainMenuScene
         menu.gameSpeedText = Label("SpeedValue", st);
         menu.gameDifficultySlider = Slider("Difficulty", st, 0, 2, true, menu, "DifficultySliderValueChanged");
         menu.gameDifficultyText = Localized(Label("DifficultyName", st), 3);
-        menu.swipeTgl = Toggle("SteeringSlider", st);
+        var steering = UiNode<ToggleGroup>("Steering", st);
+        menu.swipeTgl = Toggle("SteeringSlider", steering.transform);
+        menu.swipeTgl.group = steering;
         Engine.Wire(menu.swipeTgl.onValueChanged, menu, "SteeringChanged", 0);
-        menu.swipeAnddragTgl = Toggle("SteeringSwipe", st);
+        menu.swipeAnddragTgl = Toggle("SteeringSwipe", steering.transform);
+        menu.swipeAnddragTgl.group = steering;
         Engine.Wire(menu.swipeAnddragTgl.onValueChanged, menu, "SteeringChanged", 1);
         Button("Close", st, menu, "CloseSettings");
 
@@ -268,6 +271,7 @@ public static class MainMenuScene
         {
             var holder = Node<ShipHolder>(info2.shipEnum.ToString(), shipsGo.transform);
             holder.shipInfo = info2;
+            holder.isUnlocked = select.allShips.Count == 0;
             holder.spritesToColorize = new List<SpriteRenderer> { Node<SpriteRenderer>("Sprite", holder.transform) };
             select.allShips.Add(holder);
         }
@@ -275,31 +279,37 @@ public static class MainMenuScene
         Button("Back", sp, menu, "CloseSelectShip");
     }
 
-    /// <summary>One ShipInfo per ship: how each is unlocked, and its price.</summary>
+    /// <summary>One ShipInfo per ship, in the hangar's order: index 2 is the bonus ship for players of the free
+    /// version (hidden in the free build), 3 costs special coins, 6 is the first boss's ship.</summary>
     static List<ShipInfo> Ships()
     {
         var list = new List<ShipInfo>();
-        foreach (Enums.Ships ship in Enum.GetValues(typeof(Enums.Ships)))
+        var S = Enums.UnlockMethod.Stars;
+        var ships = new (Enums.Ships ship, Enums.UnlockMethod method, int price, int stage, int level, int unlockText)[]
+        {
+            (Enums.Ships.Nysa, S, 0, 0, 0, 0),
+            (Enums.Ships.Wannolot, Enums.UnlockMethod.LevelEnd, 0, 0, 5, 0),
+            (Enums.Ships.Hornet, Enums.UnlockMethod.OtherEvent, 0, 0, 0, 1),
+            (Enums.Ships.Ball, Enums.UnlockMethod.SpecialCoins, 13, 0, 0, 0),
+            (Enums.Ships.Bumblebee, S, 3, 0, 0, 0),
+            (Enums.Ships.Schnurrbart, S, 2, 0, 0, 0),
+            (Enums.Ships.Rust, Enums.UnlockMethod.OtherEvent, 0, 0, 0, 2),
+            (Enums.Ships.Porcee, Enums.UnlockMethod.SpecialCoins, 25, 0, 0, 0),
+            (Enums.Ships.Firefly, S, 6, 0, 0, 0),
+            (Enums.Ships.Roadhog, Enums.UnlockMethod.LevelEnd, 0, 1, 11, 3),
+        };
+        foreach (var s in ships)
         {
             var info = ScriptableObject.CreateInstance<ShipInfo>();
-            info.name = ship.ToString();
-            info.shipEnum = ship;
-            int i = (int)ship;
-            info.shipName = new LocalizedString(ShipNameId + i);
-            info.description = new LocalizedString(ShipDescriptionId + i);
-            info.unlockMethod = Enums.UnlockMethod.Stars;
-            switch (ship)
-            {
-                case Enums.Ships.Nysa: break;
-                case Enums.Ships.Wannolot: info.unlockMethod = Enums.UnlockMethod.LevelEnd; info.stageUnlock = 0; info.levelUnlock = 5; info.unlockDescription = new LocalizedString(ShipUnlockId); break;
-                case Enums.Ships.Bumblebee: info.unlockMethod = Enums.UnlockMethod.OtherEvent; info.unlockDescription = new LocalizedString(ShipUnlockId + 1); break;
-                case Enums.Ships.Ball: info.unlockMethod = Enums.UnlockMethod.SpecialCoins; info.specialCoinPriceUnlock = 13; break;
-                case Enums.Ships.Rust: info.unlockMethod = Enums.UnlockMethod.OtherEvent; info.unlockDescription = new LocalizedString(ShipUnlockId + 2); break;
-                case Enums.Ships.Porcee: info.unlockMethod = Enums.UnlockMethod.SpecialCoins; info.specialCoinPriceUnlock = 25; break;
-                case Enums.Ships.Roadhog: info.unlockMethod = Enums.UnlockMethod.LevelEnd; info.stageUnlock = 1; info.levelUnlock = 11; info.unlockDescription = new LocalizedString(ShipUnlockId + 3); break;
-                default: info.starPriceUnlock = 2 * i; break;
-            }
-            info.unlockDescription = info.unlockDescription ?? new LocalizedString(ShipUnlockId);
+            info.name = s.ship.ToString();
+            info.shipEnum = s.ship;
+            info.shipName = new LocalizedString(ShipNameId + (int)s.ship);
+            info.description = new LocalizedString(ShipDescriptionId + (int)s.ship);
+            info.unlockMethod = s.method;
+            info.starPriceUnlock = info.specialCoinPriceUnlock = s.price;
+            info.stageUnlock = s.stage;
+            info.levelUnlock = s.level;
+            info.unlockDescription = new LocalizedString(ShipUnlockId + s.unlockText);
             list.Add(info);
         }
         return list;

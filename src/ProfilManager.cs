@@ -271,7 +271,7 @@ public class ProfilManager : MonoBehaviour
 			SetDeleteButtons();
 			if (Flags.Check(Flag.CheckPlayedLiveFree))
 			{
-				GameManager.instance.UnlockShipByEvent((int)Enums.Ships.Bumblebee);
+				GameManager.instance.UnlockShipByEvent(2);
 				if (maxProfilId == 1)
 				{
 					GameManager.instance.GetUserProgress();

@@ -18,6 +18,33 @@ public class World : IDisposable
         Engine.Reset();
     }
 
+    /// <summary>Starts the game at a scene, as the start does, and lets it run a second and a half.</summary>
+    public World Start(string scene = "MainMenu")
+    {
+        Scenes.RegisterAll();
+        Engine.LoadScene(scene);
+        Engine.Run(1.5f);
+        return this;
+    }
+
+    /// <summary>Types commands at the start; each must be taken.</summary>
+    public World Do(params string[] commands)
+    {
+        foreach (var c in commands) Assert.Equal("ok", Program.Command(c));
+        return this;
+    }
+
+    /// <summary>Quits and starts again on the same data, as a player reopening the game.</summary>
+    public World Restart(string scene = "MainMenu")
+    {
+        Application.Quit();
+        Engine.Reset();
+        return Start(scene);
+    }
+
+    public static bool Shown(string path) => Build.Find(path) != null;
+    public static string TextOf(string path) => Build.Find(path).GetComponent<UnityEngine.UI.Text>().text;
+
     public void Dispose()
     {
         Engine.Reset();

@@ -120,9 +120,24 @@ namespace UnityEngine.UI
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
         [SerializeField] bool m_IsOn;
-        public bool isOn { get => m_IsOn; set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); } }
+        public ToggleGroup group;
+        public bool isOn
+        {
+            get => m_IsOn;
+            set
+            {
+                if (m_IsOn == value || (!value && group != null && group.isActiveAndEnabled)) return;
+                m_IsOn = value;
+                if (value && group != null && group.isActiveAndEnabled)
+                    foreach (var other in FindObjectsOfType<Toggle>().Where(t => t != this && t.group == group)) { other.m_IsOn = false; other.onValueChanged.Invoke(false); }
+                onValueChanged.Invoke(value);
+            }
+        }
         public void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) isOn = !isOn; }
     }
+
+    /// <summary>Keeps one of its toggles on: turning one on turns the others off first.</summary>
+    public class ToggleGroup : UIBehaviour { }
 
     public class Slider : Selectable
     {
