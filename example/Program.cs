@@ -10,6 +10,7 @@ public static class Program
 {
     public static void Main(string[] args)
     {
+        StartServer(BuildConfiguration.instance.serverURL);
         Scenes.RegisterAll();
         Engine.LoadScene(args.Length > 0 ? args[0] : "MainMenu");
         Engine.Run(1f);
@@ -21,6 +22,13 @@ public static class Program
             Console.WriteLine(Command(line));
         }
         if (!Engine.QuitRequested) Application.Quit();
+    }
+
+    /// <summary>Starts the server stand-in beside the game at the address the build configuration names, unless one answers there already.</summary>
+    static void StartServer(string url)
+    {
+        try { StatisticsServer.Create(url).StartAsync().Wait(); }
+        catch (Exception e) { Console.WriteLine("Server stand-in not started at " + url + ": " + e.GetBaseException().Message); }
     }
 
     /// <summary>Runs one typed command and the frames after it; returns what the player sees of it.</summary>

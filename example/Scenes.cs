@@ -6,5 +6,6 @@ public static class Scenes
     public static void RegisterAll()
     {
         Engine.RegisterScene("MainMenu", MainMenuScene.Create);
+        Engine.RegisterScene("StatisticsView", StatisticsScene.Create);
     }
 }

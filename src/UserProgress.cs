@@ -99,6 +99,8 @@ public class UserProgress
 
         unlockInShop = new List<Enums.PowerUpType>();
 
+        seenCharts = new List<string>();
+
         numberOfCoins = 0;
         selectedShipId = 0;
 

@@ -10,6 +10,24 @@ public class World : IDisposable
 {
     public readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
+    Microsoft.AspNetCore.Builder.WebApplication server;
+    string serverUrl;
+
+    /// <summary>Starts the server stand-in on a free loopback port and points the build configuration at it.</summary>
+    public World Server()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        server = StatisticsServer.Create("http://127.0.0.1:" + port);
+        server.StartAsync().Wait();
+        serverUrl = "http://127.0.0.1:" + port;
+        return this;
+    }
+
+    public void StopServer() => server.StopAsync().Wait();
+
     public World()
     {
         Engine.Echo = false;
@@ -22,6 +40,7 @@ public class World : IDisposable
     public World Start(string scene = "MainMenu")
     {
         Scenes.RegisterAll();
+        if (serverUrl != null) BuildConfiguration.instance.serverURL = serverUrl;
         Engine.LoadScene(scene);
         Engine.Run(1.5f);
         return this;
@@ -47,6 +66,7 @@ public class World : IDisposable
 
     public void Dispose()
     {
+        server?.DisposeAsync().AsTask().Wait();
         Engine.Reset();
         if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
     }

@@ -26,7 +26,7 @@ namespace UnityEngine
         /// <summary>Clicks a UI object as a pointer would: pointer down, up and click (a Button's onClick, a Toggle's flip), bubbling to parents; false if nothing took it.</summary>
         public static bool Click(GameObject go)
         {
-            if (!UiPointable(go)) return false;
+            if (!UiPointable(go) || go.GetComponent<Selectable>() is Selectable s && !s.IsInteractable()) return false;
             var e = new PointerEventData(null) { position = go.transform.position, eligibleForClick = true };
             bool down = ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.pointerDownHandler);
             bool up = ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.pointerUpHandler);

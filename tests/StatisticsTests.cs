@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class StatisticsTests
+{
+    static World Menu(World w) =>
+        w.Start().Do("wait 1", "set AddPanel/Name Ala", "click Girl", "click AddPanel/Ok", "wait 1", "click SettingsPanel/Close", "wait 1");
+
+    /// <summary>What a played level sends, through the game's own request.</summary>
+    static void SendLevel(int profileId, int levelId, int specialCoins)
+    {
+        var stats = new LevelStatisticsDTO { profileId = profileId, levelId = levelId, levelFinished = true, normalCoinsGot = 10, specialCoinsGot = specialCoins, additionOperationsCorrectSolved = 3 };
+        var request = KalkuliloServer.GetPostLevelDataRequest(new List<ObstacleMeasurmentData>(), stats);
+        request.SendWebRequest();
+        while (!request.isDone) System.Threading.Thread.Sleep(5);
+        Assert.False(request.isNetworkError || request.isHttpError);
+    }
+
+    static string[] Texts(string under) =>
+        Object.FindObjectsOfType<Text>().Where(t => Build.PathOf(t.gameObject).Contains(under)).Select(t => t.text).ToArray();
+
+    [Fact]
+    public void StatisticsViewUploadsProfilesShowsTheDefaultChartAndLoadsAnother()
+    {
+        using (var w = Menu(new World().Server()))
+        {
+            SendLevel(1, 2, 2);
+            Assert.True(ProfilManager.ProfilesDirty);
+            w.Do("click Info", "wait 1");
+            Assert.False(ProfilManager.ProfilesDirty);
+            Assert.Equal("General", World.TextOf("Statistics/Header"));
+            Assert.Contains("Collected coins", Texts("Chart(Clone)/Data"));
+            Assert.Contains("12", Texts("Chart(Clone)/Data"));
+            Assert.Contains("General", GameManager.instance.currentUserProgress.seenCharts);
+            Assert.True(World.Shown("ChartButtons/Addition/New"));
+            Assert.Equal("ChartButtons/Subtraction did not take it", Program.Command("click ChartButtons/Subtraction"));
+            w.Do("click ChartButtons/Addition", "wait 1");
+            Assert.Equal("Addition", World.TextOf("Statistics/Header"));
+            Assert.Contains("3", Texts("Chart(Clone)/Data"));
+            w.Do("click Statistics/Close", "wait 0.5");
+            Assert.Equal(1, UnityEngine.SceneManagement.SceneManager.sceneCount);
+            w.Do("key Escape", "wait 1");
+            Assert.True(Engine.QuitRequested);
+        }
+    }
+
+    [Fact]
+    public void StatisticsViewShowsNoDataErrorAndNoInternet()
+    {
+        using (var w = Menu(new World().Server()))
+        {
+            w.Do("click Info", "wait 1");
+            Assert.True(World.Shown("NoDataIcon(Clone)"));
+            w.Do("key Escape", "wait 0.5");
+            w.StopServer();
+            w.Do("click Info", "wait 1");
+            Assert.True(World.Shown("ErrorIcon(Clone)"));
+            w.Do("click Statistics/Close", "wait 0.5");
+            Engine.InternetReachable = false;
+            w.Do("click Info", "wait 1");
+            Assert.True(World.Shown("Statistics/NoInternet"));
+        }
+    }
+
+    [Fact]
+    public void ReachingTheMenuSendsUserInfoUnlocksTheBonusShipAndImportsFreeProgress()
+    {
+        using (var w = new World().Server().Start())
+        {
+            Assert.Equal(1, PlayerPrefs.GetInt("UserInfoSent"));
+            Assert.False(Flags.Check(Flag.CheckPlayedLiveFree));
+            SendLevel(1, 3, 2);
+            Application.Quit();
+            Engine.Reset();
+            Menu(w).Do("click Play", "wait 1");
+            Assert.True(Flags.Check(Flag.CheckPlayedLiveFree));
+            Assert.True(World.Shown("BonusShip"));
+            Assert.Equal(Enums.LevelState.stars_3, GameManager.instance.currentUserProgress.GetStars(0, 3));
+            Assert.Equal(Enums.LevelState.unlocked, GameManager.instance.currentUserProgress.GetStars(0, 4));
+            Assert.Equal(100, GameManager.instance.currentUserProgress.numberOfCoins);
+            w.Do("click BonusShip/Close", "wait 3");
+            Assert.Contains(Enums.Ships.Hornet, GameManager.instance.currentUserProgress.unlockShips);
+        }
+    }
+}
