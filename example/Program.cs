@@ -1,8 +1,10 @@
 // The host's part: registers the scene builders, loads the first scene, steps frames and reads typed
-// commands, one a line: click PATH, set PATH VALUE, drag PATH X Y, key KEYCODE, wait SECONDS, show, quit.
+// commands, one a line: click PATH, set PATH VALUE, drag PATH X Y, key KEYCODE, mouse X Y [down|up [BUTTON]],
+// scroll DELTA, inspect PATH MEMBER [VALUE], wait SECONDS, show, quit.
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -46,7 +48,7 @@ public static class Program
                 if (go == null) return "no object " + (parts.Length > 1 ? parts[1] : "");
                 bool took = verb == "click" ? Engine.Click(go)
                     : verb == "set" ? Engine.SetValue(go, string.Join(" ", parts.Skip(2)))
-                    : Engine.Drag(go, go.transform.position, go.transform.position + new Vector3(F(parts[2]), F(parts[3])));
+                    : Engine.Drag(go, go.transform.position, go.transform.position + new Vector3(F(parts[2]), F(parts[3])), 20);
                 result = took ? "ok" : parts[1] + " did not take it";
                 break;
             case "key":
@@ -54,6 +56,18 @@ public static class Program
                 Engine.PressKey(key);
                 result = "ok";
                 break;
+            case "mouse":
+                Engine.Mouse(new Vector3(F(parts[1]), F(parts[2])), parts.Length > 3 ? (parts.Length > 4 ? int.Parse(parts[4]) : 0) : -1, parts.Length < 4 || parts[3] != "up");
+                result = "ok";
+                break;
+            case "scroll":
+                Engine.SetAxis("Mouse ScrollWheel", F(parts[1]));
+                Engine.Step();
+                Engine.SetAxis("Mouse ScrollWheel", 0f);
+                result = "ok";
+                break;
+            case "inspect":
+                return parts.Length < 3 ? "inspect PATH MEMBER [VALUE]" : Inspect(parts[1], parts[2], parts.Length > 3 ? string.Join(" ", parts.Skip(3)) : null);
             case "wait":
                 Engine.Run(F(parts[1]));
                 return "ok";
@@ -63,13 +77,38 @@ public static class Program
                 Application.Quit();
                 return "bye";
             default:
-                return "commands: click PATH, set PATH VALUE, drag PATH X Y, key KEYCODE, wait SECONDS, show, quit";
+                return "commands: click PATH, set PATH VALUE, drag PATH X Y, key KEYCODE, mouse X Y [down|up [BUTTON]], scroll DELTA, inspect PATH MEMBER [VALUE], wait SECONDS, show, quit";
         }
         Engine.Run(0.1f);
         return result;
     }
 
     static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+    /// <summary>The editor's inspector: reads a public member of a component on the object, or sets it (a serialized field then gets OnValidate, as the inspector sends).</summary>
+    static string Inspect(string path, string member, string value)
+    {
+        var go = Build.Find(path);
+        if (go == null) return "no object " + path;
+        const BindingFlags pub = BindingFlags.Instance | BindingFlags.Public;
+        foreach (var c in go.GetComponents<Component>())
+        {
+            var f = c.GetType().GetField(member, pub);
+            var p = f == null ? c.GetType().GetProperty(member, pub) : null;
+            var type = f?.FieldType ?? p?.PropertyType;
+            if (type == null) continue;
+            if (value == null) return member + " = " + Text(f != null ? f.GetValue(c) : p.GetValue(c));
+            object v = type.IsEnum ? Enum.Parse(type, value, true) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+            if (f != null) { f.SetValue(c, v); c.GetType().GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(c, null); }
+            else p.SetValue(c, v);
+            Engine.Run(0.1f);
+            return "ok";
+        }
+        return path + " has no " + member;
+    }
+
+    static string Text(object v) => v is Vector2 a ? FormattableString.Invariant($"({a.x:0.##}, {a.y:0.##})")
+        : v is Vector3 b ? FormattableString.Invariant($"({b.x:0.##}, {b.y:0.##}, {b.z:0.##})") : Convert.ToString(v, CultureInfo.InvariantCulture);
 
     /// <summary>The active texts and controls, with their paths.</summary>
     public static string Show()

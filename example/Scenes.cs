@@ -7,5 +7,8 @@ public static class Scenes
     {
         Engine.RegisterScene("MainMenu", MainMenuScene.Create);
         Engine.RegisterScene("StatisticsView", StatisticsScene.Create);
+        LevelScene.Register();
+        Engine.RegisterScene("MainMenu_konferencja", ConferenceScene.Create);
+        ToolScenes.Register();
     }
 }

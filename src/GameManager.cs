@@ -322,7 +322,7 @@ public class GameManager : MonoBehaviour
     {
         if (currentLevel < numberOfLevels - 1)
         {
-            if (currentUserProgress.GetStars(currentStage, currentLevel + 1) != Enums.LevelState.locked && currentUserProgress.GetStars(currentStage, currentLevel + 1) == Enums.LevelState.locked)
+            if (currentUserProgress.GetStars(currentStage, currentLevel + 1) == Enums.LevelState.locked)
                 currentUserProgress.SetLevelState(currentStage, currentLevel + 1, Enums.LevelState.unlocked);
         }
     }

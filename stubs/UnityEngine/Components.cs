@@ -234,7 +234,12 @@ namespace UnityEngine
     {
         public float maxAngularVelocity = 7f;
         public Vector3 angularVelocity;
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { }
+        /// <summary>Changes the spin at once by the torque in the body's own axes over one physics step (unit inertia), capped at maxAngularVelocity.</summary>
+        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+        {
+            var w = angularVelocity + transform.rotation * torque * (mode == ForceMode.Force || mode == ForceMode.Acceleration ? Time.fixedDeltaTime : 1f);
+            angularVelocity = w.magnitude > maxAngularVelocity ? w.normalized * maxAngularVelocity : w;
+        }
     }
 
     public class Collider : Component

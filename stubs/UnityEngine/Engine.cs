@@ -66,6 +66,9 @@ namespace UnityEngine
         {
             if (SceneIndex(name) < 0) { SceneManager.LoadScene(name, mode); return; }
             PerformLoad(name, mode);
+            FlushDestroys();
+            // The player's window has the focus from the start.
+            foreach (var mb in behaviours.ToList().Where(m => !m._destroyed && m.gameObject.activeInHierarchy)) Call(mb, "OnApplicationFocus", new object[] { true });
         }
 
         /// <summary>Makes a prefab: an object that belongs to no scene and gets no life cycle. Children set under it are prefab parts too.</summary>
@@ -452,6 +455,7 @@ namespace UnityEngine
             if (l.frames > 0) { loads[0] = (l.name, l.mode, l.frames - 1, l.op); l.op._progress = 0.9f; return; }
             loads.RemoveAt(0);
             PerformLoad(l.name, l.mode);
+            FlushDestroys();
             l.op._done = true;
         }
 

@@ -33,16 +33,20 @@ namespace UnityEngine
             return ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.pointerClickHandler) || down || up;
         }
 
-        /// <summary>Drags on a UI object from one screen point to another: pointer down, begin drag, drag, pointer up, end drag; false if nothing took it.</summary>
-        public static bool Drag(GameObject go, Vector2 from, Vector2 to)
+        /// <summary>Drags on a UI object from one screen point to another over the given frames (a drag event each frame): pointer down, begin drag, drag, pointer up, end drag; false if nothing took it.</summary>
+        public static bool Drag(GameObject go, Vector2 from, Vector2 to, int frames = 1)
         {
             if (!UiPointable(go)) return false;
             var e = new PointerEventData(null) { position = from, eligibleForClick = true, pointerDrag = go };
             bool took = ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.pointerDownHandler);
             e.eligibleForClick = false;
             took |= ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.beginDragHandler);
-            e.position = to;
-            took |= ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.dragHandler);
+            for (int i = 1; i <= frames; i++)
+            {
+                e.position = Vector2.Lerp(from, to, i / (float)frames);
+                took |= ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.dragHandler);
+                if (i < frames) Step();
+            }
             took |= ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.pointerUpHandler);
             return ExecuteEvents.ExecuteHierarchy(go, e, ExecuteEvents.endDragHandler) | took;
         }
