@@ -26,6 +26,8 @@ public static partial class LevelScene
                 int stage = s, level = l;
                 Engine.RegisterScene("W0" + (s + 1) + "_Lvl" + (l + 1).ToString("00"), () => Create(stage, level));
             }
+        // The conference menu's test level: the third level of the first stage.
+        Engine.RegisterScene("Level03", () => Create(0, 2));
     }
 
     /// <summary>Everything a level holds, then its layout.</summary>
@@ -83,8 +85,7 @@ public static partial class LevelScene
         gm.numberOfStages = 3;
         gm.numberOfLevels = 13;
         gm.heightChanges = new[] { 1, 2, 3, 4 };
-        // The menu's ship list (MainMenuScene.Ships is private there; the menu reads it when the player goes back).
-        gm.allShipInfo = (List<ShipInfo>)typeof(MainMenuScene).GetMethod("Ships", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        gm.allShipInfo = MainMenuScene.Ships();
         gm.currentProfil = new Profil(1, "Player", 1, 1, 2015, Enums.Gender.unknown);
         gm.currentUserProgress = new UserProgress(3, 13);
         gm.SetCurrentLevel(stage, level);

@@ -281,7 +281,7 @@ public static class MainMenuScene
 
     /// <summary>One ShipInfo per ship, in the hangar's order: index 2 is the bonus ship for players of the free
     /// version (hidden in the free build), 3 costs special coins, 6 is the first boss's ship.</summary>
-    static List<ShipInfo> Ships()
+    public static List<ShipInfo> Ships()
     {
         var list = new List<ShipInfo>();
         var S = Enums.UnlockMethod.Stars;

@@ -19,9 +19,9 @@ public class ToolTests
             Assert.Equal((-1920f, 0f), (At("Image1").x, At("Image2").x));
             w.Do("click Prev", "wait 3", "click Prev", "wait 3");
             Assert.Equal((1920f, 0f), (At("Image1").x, At("Image3").x));
-            w.Do("click hard", "wait 0.1");
-            Assert.Equal((int)Enums.Difficulty.hard, PlayerPrefs.GetInt("Difficulty"));
-            Assert.True(SceneManager.GetActiveScene().name == "Level03" || Engine.Logs.Any(l => l.Contains("'Level03'")));
+            w.Do("click hard", "wait 0.5");
+            Assert.Equal("Level03", SceneManager.GetActiveScene().name);
+            Assert.Equal(LevelSpeedManager.instance.HardLevelSpeed, LevelSpeedManager.instance.StartingLevelSpeed);
         }
         using (var w = new World().Start("MainMenu_konferencja"))
         {
