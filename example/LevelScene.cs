@@ -28,13 +28,16 @@ public static partial class LevelScene
             }
         // The conference menu's test level: the third level of the first stage.
         Engine.RegisterScene("Level03", () => Create(0, 2));
+        LayerMatrix();
     }
 
     /// <summary>Everything a level holds, then its layout.</summary>
     public static void Create(int stage, int level)
     {
         var lv = Parts(stage, level, Enums.LevelType.Normal);
+        Items(lv, level);
         Layout(lv);
+        LevelStory.Add(lv, stage, level);
     }
 
     /// <summary>What the parts of a level scene refer to while they are built, for the layouts.</summary>
@@ -49,6 +52,7 @@ public static partial class LevelScene
         public FadeSprite blackout;
         public Sprite sprite;
         public AspectRatioManager aspect;
+        public GameObject manager;
     }
 
     /// <summary>The parts every level scene shares: managers, player, camera and cockpit, GUI and dashboard.</summary>
@@ -88,6 +92,7 @@ public static partial class LevelScene
         gm.allShipInfo = MainMenuScene.Ships();
         gm.currentProfil = new Profil(1, "Player", 1, 1, 2015, Enums.Gender.unknown);
         gm.currentUserProgress = new UserProgress(3, 13);
+        gm.currentUserProgress.unlockShips = new List<Enums.Ships>(); // as the menu's SelectShip makes it
         gm.SetCurrentLevel(stage, level);
         Node<MeasurmentManager>("MeasurmentManager");
         Node<MessengerHelper>("MessengerHelper");
@@ -104,7 +109,7 @@ public static partial class LevelScene
 
     static void Managers(Level lv, Enums.LevelType type)
     {
-        var go = Go("LevelManager");
+        var go = lv.manager = Go("LevelManager");
         go.AddComponent<LevelManager>().LevelType = type;
         go.AddComponent<LevelPrefabManager>();
         var speed = go.AddComponent<LevelSpeedManager>();
@@ -216,6 +221,7 @@ public static partial class LevelScene
             ship.Weapon = Laser(ship.transform, p);
             p.allShips.Add(ship);
         }
+        Weapons(p);
         Fill(p);
     }
 

@@ -157,7 +157,8 @@ public static class MainMenuScene
         Button("Close", menu.bonusShipPanel.transform, menu, "CloseBonusShipPanel");
 
         // The hangar's SelectShip wakes before ProfilManager, whose Awake selects the last profile.
-        Hangar(c, menu, gm.allShipInfo);
+        // Ship infos are assets: back from a level, the hangar shares the lasting GameManager's (a boss may have unlocked one).
+        Hangar(c, menu, GameManager.instance != null ? GameManager.instance.allShipInfo : gm.allShipInfo);
         Profiles(c, menu);
         Fill(menu);
     }

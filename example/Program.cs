@@ -1,6 +1,6 @@
 // The host's part: registers the scene builders, loads the first scene, steps frames and reads typed
-// commands, one a line: click PATH, set PATH VALUE, drag PATH X Y, key KEYCODE, mouse X Y [down|up [BUTTON]],
-// scroll DELTA, inspect PATH MEMBER [VALUE], wait SECONDS, show, quit.
+// commands, one a line: click PATH, set PATH VALUE, drag PATH X Y, press PATH, release PATH, key KEYCODE,
+// mouse X Y [down|up [BUTTON]], scroll DELTA, inspect PATH MEMBER [VALUE], wait SECONDS, show, quit.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -44,10 +44,13 @@ public static class Program
             case "click":
             case "set":
             case "drag":
+            case "press":
+            case "release":
                 var go = parts.Length > 1 ? Build.Find(parts[1]) : null;
                 if (go == null) return "no object " + (parts.Length > 1 ? parts[1] : "");
                 bool took = verb == "click" ? Engine.Click(go)
                     : verb == "set" ? Engine.SetValue(go, string.Join(" ", parts.Skip(2)))
+                    : verb != "drag" ? Press(go, verb == "press")
                     : Engine.Drag(go, go.transform.position, go.transform.position + new Vector3(F(parts[2]), F(parts[3])), 20);
                 result = took ? "ok" : parts[1] + " did not take it";
                 break;
@@ -77,10 +80,18 @@ public static class Program
                 Application.Quit();
                 return "bye";
             default:
-                return "commands: click PATH, set PATH VALUE, drag PATH X Y, key KEYCODE, mouse X Y [down|up [BUTTON]], scroll DELTA, inspect PATH MEMBER [VALUE], wait SECONDS, show, quit";
+                return "commands: click PATH, set PATH VALUE, drag PATH X Y, press PATH, release PATH, key KEYCODE, mouse X Y [down|up [BUTTON]], scroll DELTA, inspect PATH MEMBER [VALUE], wait SECONDS, show, quit";
         }
         Engine.Run(0.1f);
         return result;
+    }
+
+    /// <summary>A finger held down on an object, or lifted (pointer down or up on it); false if nothing took it.</summary>
+    static bool Press(GameObject go, bool down)
+    {
+        var e = new UnityEngine.EventSystems.PointerEventData(null) { position = go.transform.position };
+        return down ? UnityEngine.EventSystems.ExecuteEvents.Execute<UnityEngine.EventSystems.IPointerDownHandler>(go, e, (h, d) => h.OnPointerDown(e))
+            : UnityEngine.EventSystems.ExecuteEvents.Execute<UnityEngine.EventSystems.IPointerUpHandler>(go, e, (h, d) => h.OnPointerUp(e));
     }
 
     static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);

@@ -8,7 +8,9 @@ public static class Scenes
         Engine.RegisterScene("MainMenu", MainMenuScene.Create);
         Engine.RegisterScene("StatisticsView", StatisticsScene.Create);
         LevelScene.Register();
+        BossScene.Register();
         Engine.RegisterScene("MainMenu_konferencja", ConferenceScene.Create);
         ToolScenes.Register();
+        EndlessScene.Register();
     }
 }

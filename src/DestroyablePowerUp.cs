@@ -10,7 +10,7 @@ public class DestroyablePowerUp : BasePowerUp, ILaserInteractable
 
     protected override void OnPrepareLevel()
     {
-        destroyableSR = destroyableObject.GetComponentInChildren<SpriteRenderer>();
+        destroyableSR = destroyableObject.GetComponentInChildren<SpriteRenderer>(true);
         int _height = Mathf.RoundToInt(transform.position.y);
         _height = Mathf.Clamp(_height, 0, 8);
 

@@ -330,6 +330,8 @@ public class GameManager : MonoBehaviour
     private void TryUnlockNextStage()
     {
         int nextStage = currentStage + 1;
+        if (nextStage >= numberOfStages)
+            return;
         var currentStageFinishedState = currentUserProgress.GetStars(currentStage, 11);
         if (currentStageFinishedState == Enums.LevelState.stars_1 || currentStageFinishedState == Enums.LevelState.stars_2 || currentStageFinishedState == Enums.LevelState.stars_3 || currentStageFinishedState == Enums.LevelState.stars_4)
         {

@@ -74,7 +74,9 @@ public class LevelStatisticsManager : LevelComponent
         _levelFinished = true;
         if (GameManager.instance != null && GameManager.instance.currentProfil.profilId != 0)
         {
-            GameManager.instance.SetCoinsAfterLoseLevel(_normalCoinGot);
+            // Endless coins are credited once, below.
+            if (LevelManager.instance.LevelType != Enums.LevelType.Endless)
+                GameManager.instance.SetCoinsAfterLoseLevel(_normalCoinGot);
             GameManager.instance.SetTotalTimePlayed(_levelTotalTimePlayed);
         }
 

@@ -6,7 +6,7 @@ public class VerticalSpeedBoost : LevelComponent
 
     protected override void OnPrepareLevel()
     {
-        ParticleSystem componentInChildren = GetComponentInChildren<ParticleSystem>();
+        ParticleSystem componentInChildren = GetComponentInChildren<ParticleSystem>(true);
         Material material;
         if (ChangePostionBy > 0)
         {

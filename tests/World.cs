@@ -13,9 +13,10 @@ public class World : IDisposable
     Microsoft.AspNetCore.Builder.WebApplication server;
     string serverUrl;
 
-    /// <summary>Starts the server stand-in on a free loopback port and points the build configuration at it.</summary>
+    /// <summary>Starts the server stand-in (again: a new one) on a free loopback port and points the build configuration at it.</summary>
     public World Server()
     {
+        server?.DisposeAsync().AsTask().Wait();
         var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
         listener.Start();
         int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
@@ -23,6 +24,7 @@ public class World : IDisposable
         server = StatisticsServer.Create("http://127.0.0.1:" + port);
         server.StartAsync().Wait();
         serverUrl = "http://127.0.0.1:" + port;
+        BuildConfiguration.instance.serverURL = serverUrl;
         return this;
     }
 

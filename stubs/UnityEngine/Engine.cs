@@ -53,7 +53,7 @@ namespace UnityEngine
             if (ddol != null) foreach (var r in ddol.roots.ToList()) DestroyQuiet(r);
             Scenes.Clear(); behaviours.Clear(); coroutines.Clear(); timers.Clear(); pendingDestroy.Clear(); loads.Clear(); animEvents.Clear();
             SceneManager.ClearEvents();
-            Time.Reset(); Input.Clear(); Resources.Clear(); PlayerPrefs.Clear();
+            Time.Reset(); Input.Clear(); Resources.Clear(); PlayerPrefs.Clear(); Random.InitState(0);
             ddol = new SceneData { name = "DontDestroyOnLoad", buildIndex = -1, built = true, loaded = true };
             ActiveScene = new SceneData { name = "", buildIndex = -1, built = true, loaded = true };
             Scenes.Add(ActiveScene);

@@ -107,6 +107,14 @@ namespace UnityEngine
     {
         const int DefaultRaycastLayers = ~(1 << 2);
         static Dictionary<(int, int), (Collider2D a, Collider2D b)> contacts = new Dictionary<(int, int), (Collider2D, Collider2D)>();
+        static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
+
+        /// <summary>The project's layer collision matrix: colliders on the two layers neither touch nor trigger each other.</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            var key = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
+            if (ignore) ignoredLayers.Add(key); else ignoredLayers.Remove(key);
+        }
 
         static IEnumerable<Collider2D> Colliders(int layerMask) =>
             Engine.LiveComponents(typeof(Collider2D), false).Cast<Collider2D>()
@@ -150,6 +158,8 @@ namespace UnityEngine
                     var (a, b) = (all[i], all[j]);
                     if (!a.c.isTrigger && !b.c.isTrigger || a.c.gameObject == b.c.gameObject || a.body != null && a.body == b.body) continue;
                     if (a.box.min.y >= b.box.max.y || b.box.min.y >= a.box.max.y) continue;
+                    int la = a.c.gameObject.layer, lb = b.c.gameObject.layer;
+                    if (ignoredLayers.Contains((Math.Min(la, lb), Math.Max(la, lb)))) continue;
                     if (a.c._id > b.c._id) (a, b) = (b, a);
                     now[(a.c._id, b.c._id)] = (a.c, b.c);
                 }
