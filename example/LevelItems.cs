@@ -1,21 +1,19 @@
-// The level scenes' coins, power-ups, weapons, hazards and zones: the ships' weapons and the pools they draw on (every
-// level), the rocket power-up and its lane warnings, and by level number a section on top of the shared layout: from the
-// seventh level on, items (coin areas, power-up blocks, a sine and a math-task power-up), hazards (spikes, a turret, a
-// rocket) or zones (hyperspace, portal, speed, boost, slow motion, steering, cockpit format, delayed trigger, dolly zoom).
-// Levels 1 to 6 keep the shared layout alone (the first level's flow, the tutorials). Lanes 1..9 stand at y 0..8.
+// Coins, power-ups, weapons, hazards and zones of the level scenes: the ships' weapons and their pools (every level), the
+// rocket power-up with its lane warnings, and from the seventh level on, in turn, an item, hazard or zone section on top of
+// the shared layout (levels 1 to 6 keep it alone: the first level's flow, the tutorials). Lanes 1..9 stand at y 0..8.
 using System.Linq;
 using UnityEngine;
 using static Build;
 
 public static partial class LevelScene
 {
-    public enum Section { None, Items, Hazards, Zones }
+    enum Section { None, Items, Hazards, Zones }
 
     /// <summary>The section a level (index 0..12) holds: none before the seventh, then items, hazards and zones in turn.</summary>
-    public static Section SectionOf(int level) => level < 6 ? Section.None : (Section)(1 + (level - 6) % 3);
+    static Section SectionOf(int level) => level < 6 ? Section.None : (Section)(1 + (level - 6) % 3);
 
     /// <summary>The power-up types of the item levels, five a level (three blocks, a sine and a math task): each stage's three item levels show all of them.</summary>
-    public static readonly Enums.PowerUpType[] ItemTypes =
+    static readonly Enums.PowerUpType[] ItemTypes =
     {
         Enums.PowerUpType.antyTurretGun, Enums.PowerUpType.coinMagnet, Enums.PowerUpType.shield_x2, Enums.PowerUpType.slowMo, Enums.PowerUpType.life,
         Enums.PowerUpType.magnetGun, Enums.PowerUpType.coinMagnet_x2, Enums.PowerUpType.slowMo_x2, Enums.PowerUpType.speedDown, Enums.PowerUpType.speedUp,
@@ -26,9 +24,9 @@ public static partial class LevelScene
     static void LayerMatrix()
     {
         foreach (var l in new[] { 0, Layer.Obstacle, Layer.Trigger, Layer.TurretProjectile, Layer.Powerup, Layer.CoinMagnet })
-            Physics2D.IgnoreLayerCollision(Layer.TurretProjectile, l);
+            Engine.IgnoreLayerCollision(Layer.TurretProjectile, l);
         foreach (var l in new[] { Layer.Player, Layer.Trigger, Layer.CoinMagnet, Layer.PlayerProjectile })
-            Physics2D.IgnoreLayerCollision(Layer.PlayerProjectile, l);
+            Engine.IgnoreLayerCollision(Layer.PlayerProjectile, l);
     }
 
     /// <summary>The rocket power-up and the lane warnings it shows, then the level's section.</summary>
@@ -88,7 +86,7 @@ public static partial class LevelScene
         var spike = Go("Spike", Go("Container", porcupine.transform).transform);
         Collider(spike, 0, 0, 1, 1, "Adversity", Layer.Adversity);
         spike.AddComponent<SpriteRenderer>();
-        flying.item = spike;
+        flying.item = spike; // the area spawns nothing (its fifth tab) but wants an item
         Add(lv, flying.gameObject, 46, 62);
 
         var turret = Prefab<Turret>("Turret", 77, 3, "Obstacle", Layer.Obstacle);

@@ -297,7 +297,9 @@ public static partial class LevelScene
         var cb = canvas.AddComponent<CyferBlat>();
         cb.HighlightNumberFontColor = Color.yellow;
         cb.standardColor = Color.white;
-        cb.showEquationAnim = cb.hideEquationAnim = cb.animCurve = new AnimationCurve();
+        cb.showEquationAnim = AnimationCurve.Linear(0, 0, 1, 10);
+        cb.hideEquationAnim = AnimationCurve.Linear(0, 10, 1, 0);
+        cb.animCurve = AnimationCurve.Linear(0, 1, 1, 0);
         var numbers = Ui("NumberPanel", canvas.transform);
         var images = Ui("ImagePanel", canvas.transform);
         for (int i = 1; i <= 9; i++)

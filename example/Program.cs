@@ -21,7 +21,8 @@ public static class Program
         {
             if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#")) continue;
             Console.WriteLine("> " + line.Trim());
-            Console.WriteLine(Command(line));
+            try { Console.WriteLine(Command(line)); }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is InvalidCastException) { Console.WriteLine("not understood: " + e.Message); }
         }
         if (!Engine.QuitRequested) Application.Quit();
     }

@@ -127,8 +127,9 @@ public class ItemTests
             float x = sinus.transform.localPosition.x;
             Until(() => At > 74);
             Assert.True(Time.timeScale < 0.9f && World.Shown("Tap/Lane1") && !World.Shown("Swipe"));
-            Assert.Equal(x, sinus.transform.localPosition.x);
+            // The delayed trigger at 76 sets the power-up off a second later, 4.5 units on.
             Until(() => sinus.transform.localPosition.x < x);
+            Assert.True(At > 79);
             var far = UnityEngine.Object.FindObjectOfType<PlanManager>().plans.Last().planGO.transform;
             Until(() => far.localScale.x < 0.9f);
             Pass(w, 3);

@@ -309,7 +309,6 @@ namespace UnityEngine
             return new AnimationCurve(new Keyframe(t0, v0, 0f, s), new Keyframe(t1, v1, s, 0f));
         }
 
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
 
         // Clamped outside the keys; cubic Hermite between keys with their tangents (infinite tangent = step).
         public float Evaluate(float t)

@@ -107,14 +107,7 @@ namespace UnityEngine
     {
         const int DefaultRaycastLayers = ~(1 << 2);
         static Dictionary<(int, int), (Collider2D a, Collider2D b)> contacts = new Dictionary<(int, int), (Collider2D, Collider2D)>();
-        static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
-
-        /// <summary>The project's layer collision matrix: colliders on the two layers neither touch nor trigger each other.</summary>
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            var key = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
-            if (ignore) ignoredLayers.Add(key); else ignoredLayers.Remove(key);
-        }
+        internal static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
 
         static IEnumerable<Collider2D> Colliders(int layerMask) =>
             Engine.LiveComponents(typeof(Collider2D), false).Cast<Collider2D>()
@@ -185,5 +178,12 @@ namespace UnityEngine
                     foreach (var c in g._components.ToList())
                         if (c is MonoBehaviour mb && !mb._destroyed) Engine.Call(mb, message, new object[] { other });
         }
+    }
+
+    public static partial class Engine
+    {
+        /// <summary>The project's layer collision matrix: colliders on the two layers neither touch nor trigger each other.</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2) =>
+            Physics2D.ignoredLayers.Add((Math.Min(layer1, layer2), Math.Max(layer1, layer2)));
     }
 }
