@@ -94,7 +94,7 @@ public class iTween : MonoBehaviour
                 from = Arr(cur); to = Arr(Target(cur, "position")); break;
             case Kind.MoveBy: from = prev = new float[3]; to = Arr(Target(Vector3.zero, "amount")); break;
             case Kind.RotateTo:
-                cur = Local ? transform.localEulerAngles : transform.eulerAngles;
+                cur = Local ? transform.localRotation.eulerAngles : transform.eulerAngles;
                 from = Arr(cur); to = Arr(Target(cur, "rotation"));
                 for (int i = 0; i < 3; i++) to[i] = from[i] + (((to[i] - from[i]) % 360f + 540f) % 360f - 180f);
                 break;
@@ -123,7 +123,7 @@ public class iTween : MonoBehaviour
                 return f is Vector2 ? new Vector2(v[0], v[1]) : f is Vector3 ? Vec(v) : f is Color ? new Color(v[0], v[1], v[2], v[3]) : (object)v[0];
             case Kind.MoveTo: if (Local) transform.localPosition = Vec(v); else transform.position = Vec(v); break;
             case Kind.MoveBy: transform.Translate(Vec(v) - Vec(prev)); prev = v; break;
-            case Kind.RotateTo: if (Local) transform.localEulerAngles = Vec(v); else transform.eulerAngles = Vec(v); break;
+            case Kind.RotateTo: if (Local) transform.localRotation = Quaternion.Euler(Vec(v)); else transform.eulerAngles = Vec(v); break;
             default: transform.localScale = Vec(v); break;
         }
         return null;

@@ -82,7 +82,6 @@ namespace UnityEngine
         [NonSerialized] readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
         public void SetTrigger(string name) { _parameters[name] = true; Engine.TriggerSet(this, name); }
         public void SetBool(string name, bool value) => _parameters[name] = value;
-        public bool GetBool(string name) => _parameters.TryGetValue(name, out var v) && v is bool b && b;
     }
 
     public class Camera : Behaviour
@@ -93,7 +92,6 @@ namespace UnityEngine
         public float aspect => (float)Screen.width / Screen.height;
         public Vector3 ViewportToWorldPoint(Vector3 v) { var p = transform.position; return new Vector3(p.x + (v.x * 2f - 1f) * orthographicSize * aspect, p.y + (v.y * 2f - 1f) * orthographicSize, p.z + v.z); }
         public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(new Vector3(s.x / Screen.width, s.y / Screen.height, s.z));
-        public Vector3 WorldToScreenPoint(Vector3 w) { var p = transform.position; return new Vector3(((w.x - p.x) / (2f * orthographicSize * aspect) + 0.5f) * Screen.width, ((w.y - p.y) / (2f * orthographicSize) + 0.5f) * Screen.height, w.z - p.z); }
         public Ray ScreenPointToRay(Vector3 s) => new Ray(ScreenToWorldPoint(new Vector3(s.x, s.y, 0f)), transform.forward);
     }
 

@@ -352,8 +352,6 @@ namespace UnityEngine
             timers.Add((Time.time + delay, rate, mb, name, null));
         internal static void CancelInvoke(MonoBehaviour mb, string name) =>
             timers.RemoveAll(t => t.mb == (object)mb && (name == null || t.name == name));
-        internal static bool IsInvoking(MonoBehaviour mb, string name) =>
-            timers.Any(t => t.mb == (object)mb && (name == null || t.name == name));
 
         static void RunTimers()
         {

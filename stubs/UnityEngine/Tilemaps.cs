@@ -12,7 +12,6 @@ namespace UnityEngine.Tilemaps
         [NonSerialized] readonly Dictionary<Vector3Int, TileBase> tiles = new Dictionary<Vector3Int, TileBase>();
 
         public TileBase GetTile(Vector3Int position) => tiles.TryGetValue(position, out var tile) ? tile : null;
-        public void SetTile(Vector3Int position, TileBase tile) { if (tile == null) tiles.Remove(position); else tiles[position] = tile; }
 
         public BoundsInt cellBounds
         {
