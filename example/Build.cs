@@ -85,7 +85,7 @@ public static class Build
         for (var type = component.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
             foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized) continue;
+                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(NonSerializedAttribute))) continue;
                 var value = f.GetValue(component);
                 if (value is UnityEngine.Object o && o) continue;
                 if (value != null && !(value is UnityEngine.Object)) continue;

@@ -78,7 +78,7 @@ namespace UnityEngine
             var list = new List<FieldInfo>();
             for (var t = type; t != null && t != typeof(object); t = t.BaseType)
                 list.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(x => (x.IsPublic || x.IsDefined(typeof(SerializeField))) && !x.IsNotSerialized && !x.IsInitOnly && Serializable(x.FieldType)));
+                    .Where(x => (x.IsPublic || x.IsDefined(typeof(SerializeField))) && !x.IsDefined(typeof(NonSerializedAttribute)) && !x.IsInitOnly && Serializable(x.FieldType)));
             return fieldCache[type] = list.ToArray();
         }
 

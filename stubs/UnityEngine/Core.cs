@@ -51,7 +51,6 @@ namespace UnityEngine
         [NonSerialized] internal bool _activeSelf = true;
         [NonSerialized] internal SceneData _scene;
         [NonSerialized] internal bool _prefab;
-        [NonSerialized] internal bool _awoken;
         [NonSerialized] public string tag = "Untagged";
         [NonSerialized] public int layer;
 

@@ -203,7 +203,7 @@ namespace UnityEngine
                 var list = new List<MemberInfo>();
                 for (var x = t; x != null && x != typeof(object) && x != typeof(Object); x = x.BaseType)
                     list.InsertRange(0, x.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && !f.IsNotSerialized && !typeof(Object).IsAssignableFrom(f.FieldType)));
+                        .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && !typeof(Object).IsAssignableFrom(f.FieldType)));
                 return list;
             }
             protected override JsonProperty CreateProperty(MemberInfo m, MemberSerialization ms)
