@@ -76,6 +76,10 @@ public static class Build
         return cg;
     }
 
+    /// <summary>Sets a private serialized field, as the scene file does.</summary>
+    public static void Set(object target, string field, object value) =>
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+
     public static Sprite Sprite(int width = 100, int height = 100) =>
         UnityEngine.Sprite.Create(new Texture2D(width, height), new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f));
 

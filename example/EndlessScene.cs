@@ -97,7 +97,7 @@ public static class EndlessScene
         end.GameAreaBlackout = lv.blackout;
         end.EndlessBackgroundAnimator = UiNode<Animator>("RunOver", end.transform);
         var board = Ui("Board", end.EndlessBackgroundAnimator.transform);
-        LevelScene.Set(end, "_scoreBoardPanel", board.GetComponent<RectTransform>());
+        Set(end, "_scoreBoardPanel", board.GetComponent<RectTransform>());
         end.ActualDistanceText = Label("Distance", board.transform);
         end.BestDistanceText = Label("Best", board.transform);
         end.StarAnim = Label("NewRecord", board.transform, "New record!").gameObject;

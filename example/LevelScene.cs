@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -515,10 +514,6 @@ public static partial class LevelScene
         pitch.AddComponent<AudioSource>();
         pitch.AddComponent<PitchSoundManager>();
     }
-
-    /// <summary>Sets a private serialized field, as the scene file does.</summary>
-    public static void Set(object target, string field, object value) =>
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 
     /// <summary>A trigger box from (x, y) to (x + w, y + h) in the object's space.</summary>
     public static BoxCollider2D Collider(GameObject go, float x, float y, float w, float h, string tag, int layer)

@@ -77,8 +77,8 @@ public static class LevelStory
     static FadeImage Mask(string name, Transform parent, Color color, float maxAlpha = 180)
     {
         var mask = UiNode<FadeImage>(name, parent);
-        LevelScene.Set(mask, "_fadeTime", 0.5f);
-        LevelScene.Set(mask, "_maxAlpha", maxAlpha);
+        Set(mask, "_fadeTime", 0.5f);
+        Set(mask, "_maxAlpha", maxAlpha);
         color.a = 0;
         mask.GetComponent<Image>().color = color;
         return mask;
@@ -106,8 +106,8 @@ public static class LevelStory
         ghost.CursorImage.gameObject.SetActive(false);
         t.FrameGhost = ghost;
         var blackout = Node<FadeSprite>("TutorialBlackout");
-        LevelScene.Set(blackout, "_fadeTime", 0.5f);
-        LevelScene.Set(blackout, "_maxAlpha", 180f);
+        Set(blackout, "_fadeTime", 0.5f);
+        Set(blackout, "_maxAlpha", 180f);
         blackout.GetComponent<SpriteRenderer>().color = new Color(0, 0, 0, 0);
         foreach (var f in typeof(T).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly))
         {

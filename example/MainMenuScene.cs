@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -228,8 +227,8 @@ public static class MainMenuScene
         {
             var sr = UiNode<ScrollRect>(part, go.transform);
             var content = Ui("Content", sr.transform).GetComponent<RectTransform>();
-            typeof(DatePicker).GetField(part.ToLower() + "SR").SetValue(dp, sr);
-            typeof(DatePicker).GetField(part.ToLower() + "ContentPanel").SetValue(dp, content);
+            Set(dp, part.ToLower() + "SR", sr);
+            Set(dp, part.ToLower() + "ContentPanel", content);
             sr.content = content;
             Engine.Wire(sr.onValueChanged, dp, part + "ListChanged");
         }
@@ -333,7 +332,7 @@ public static class MainMenuScene
     public static LocalizedText Localized(Text text, int id)
     {
         var lt = text.gameObject.AddComponent<LocalizedText>();
-        typeof(LocalizedText).GetField("_localizationId", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(lt, id);
+        Set(lt, "_localizationId", id);
         return lt;
     }
 }
