@@ -77,7 +77,7 @@ public static partial class LevelScene
         return lv;
     }
 
-    /// <summary>The managers that persist from MainMenu (DontDestroyOnLoad); made here only when the level is started on its own.</summary>
+    /// <summary>The managers that persist from MainMenu (DontDestroyOnLoad); made here only when the scene comes up without the menu (Level03 from the conference menu, the makers' tools).</summary>
     static void Persistent(int stage, int level, BuildManager bm)
     {
         if (GameManager.instance != null) return;
@@ -95,6 +95,12 @@ public static partial class LevelScene
         gm.SetCurrentLevel(stage, level);
         Node<MeasurmentManager>("MeasurmentManager");
         Node<MessengerHelper>("MessengerHelper");
+        ShopUnlocker();
+    }
+
+    /// <summary>The shop's unlocker (it persists from MainMenu into the levels) with its data: four power-ups a stage, one a level, dearer each.</summary>
+    public static void ShopUnlocker()
+    {
         var unlocker = Node<PowerupShopUnlocker>("PowerupShopUnlocker");
         for (int i = 0; i < unlocker.powerUpUnlock.Count; i++)
         {
@@ -212,7 +218,7 @@ public static partial class LevelScene
         p.allSpecialWeapon = new List<Weapon> { Weapon(Enums.WeaponType.Projectile, 0.3f), Weapon(Enums.WeaponType.Projectile, 0.3f) };
         p.allShips = new List<PlayerShip>();
         var ships = Go("Ships", go.transform);
-        foreach (Enums.Ships s in Enum.GetValues(typeof(Enums.Ships)))
+        foreach (var s in MainMenuScene.Ships().Select(info => info.shipEnum)) // the hangar's order: selectedShipId indexes it
         {
             var ship = Node<PlayerShip>(s.ToString(), ships.transform);
             ship.shipEnum = s;

@@ -28,7 +28,7 @@ public static class MainMenuScene
         gm.allShipInfo = Ships();
         Go("MeasurmentManager").AddComponent<MeasurmentManager>();
         Node<MessengerHelper>("MessengerHelper");
-        Node<PowerupShopUnlocker>("PowerupShopUnlocker");
+        LevelScene.ShopUnlocker();
         var fx = Go("FxSoundManager");
         fx.AddComponent<AudioSource>();
         Fill(fx.AddComponent<FxSoundManager>());

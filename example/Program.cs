@@ -14,7 +14,7 @@ public static class Program
     {
         StartServer(BuildConfiguration.instance.serverURL);
         Scenes.RegisterAll();
-        Engine.LoadScene(args.Length > 0 ? args[0] : "MainMenu");
+        Scenes.Start(args.Length > 0 ? args[0] : "MainMenu");
         Engine.Run(1f);
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
@@ -27,10 +27,11 @@ public static class Program
         if (!Engine.QuitRequested) Application.Quit();
     }
 
-    /// <summary>Starts the server stand-in beside the game at the address the build configuration names, unless one answers there already.</summary>
+    /// <summary>Starts the server stand-in beside the game at the address the build configuration names (its host and port; the free
+    /// build's server is the path /free there), unless one answers there already.</summary>
     static void StartServer(string url)
     {
-        try { StatisticsServer.Create(url).StartAsync().Wait(); }
+        try { StatisticsServer.Create(new Uri(url).GetLeftPart(UriPartial.Authority)).StartAsync().Wait(); }
         catch (Exception e) { Console.WriteLine("Server stand-in not started at " + url + ": " + e.GetBaseException().Message); }
     }
 

@@ -402,7 +402,7 @@ public class GameManager : MonoBehaviour
         var request = KalkuliloServer.GetPostUserInfoRequest(GetUserInfo());
 
         yield return request.SendWebRequest();
-        if (!request.isHttpError)
+        if (!request.isNetworkError && !request.isHttpError)
         {
             _userInfoSent = true;
         }

@@ -576,8 +576,9 @@ public class MainMenuController : MonoBehaviour
         fxTgl.isOn = GameManager.instance.currentUserProgress.userSettings.fx;
         fpsTgl.isOn = GameManager.instance.currentUserProgress.userSettings.fps;
         mainMovementType = GameManager.instance.currentUserProgress.userSettings.movementType;
+        float storedGameSpeed = GameManager.instance.currentUserProgress.userSettings.gameSpeed;
         gameDifficultySlider.value = GameManager.instance.currentUserProgress.userSettings.gameDifficulty;
-        gameSpeedSlider.value = GameManager.instance.currentUserProgress.userSettings.gameSpeed.Remap(1, 10, gameSpeedSlider.minValue, gameSpeedSlider.maxValue);
+        gameSpeedSlider.value = storedGameSpeed.Remap(1, 10, gameSpeedSlider.minValue, gameSpeedSlider.maxValue);
 
         DifficultySliderValueChanged();
 

@@ -160,8 +160,8 @@ public class PausePanel : LevelComponent
             || GameManager.instance.currentLevel != 5)
         {
             GameManager.instance.LoadNextLevel();
+            FindObjectOfType<EventSystem>().gameObject.SetActive(false);
         }
-        FindObjectOfType<EventSystem>().gameObject.SetActive(false);
     }
 
     public void LoadMainMenuNewShip()
@@ -171,8 +171,8 @@ public class PausePanel : LevelComponent
         {
             GameManager.instance.showShipSelection = true;
             BackToMenu(false);
+            FindObjectOfType<EventSystem>().gameObject.SetActive(false);
         }
-        FindObjectOfType<EventSystem>().gameObject.SetActive(false);
 
     }
 }

@@ -406,10 +406,11 @@ public class ProfilManager : MonoBehaviour
 
 	public void DeleteProfil()
 	{
-		UserProgressFilesManager.DeleteProfilFile(selectedProfil.profil.name, selectedProfil.profil.profilId);
+		Profil deleted = selectedProfil.profil;
 		allProfiles.Remove(selectedProfil);
 		UnityEngine.Object.Destroy(selectedProfil.gameObject);
 		allProfiles[0].SelectProfil();
+		UserProgressFilesManager.DeleteProfilFile(deleted.name, deleted.profilId);
 		SaveAllProfiles();
 		HideDeletePanel();
 		ProfilListSetSize();

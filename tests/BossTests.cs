@@ -83,14 +83,11 @@ public class BossTests
     static void NoErrors() => Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("Error") || l.Contains("Exception"));
 
     [Fact]
-    public void BossOneFromTheMenuFiresFallsToShotsFromItsRowAndUnlocksItsShipOnce()
+    public void BossOneFiresFallsToShotsFromItsRowAndUnlocksItsShipOnce()
     {
-        using (var w = new World().Start())
+        // Started on its own first, then again from the menu.
+        using (var w = new World().Start("W01_Boss"))
         {
-            w.Do("wait 1", "set AddPanel/Name Ala", "click Girl", "click AddPanel/Ok", "wait 1", "click SettingsPanel/Close", "wait 1");
-            GameManager.instance.currentUserProgress.lvlStates[11] = Enums.LevelState.unlocked;
-            w.Do("click Play", "wait 1", "click Stage1/Boss", "wait 2");
-            Assert.Equal("W01_Boss", SceneManager.GetActiveScene().name);
             for (int run = 0; run < 2; run++)
             {
                 Begin(w);

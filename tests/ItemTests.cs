@@ -16,10 +16,12 @@ public class ItemTests
         Assert.True(done());
     }
 
-    /// <summary>Starts a level (after a change to the saved progress, when given), closes the shop and lets the countdown run.</summary>
-    static World Level(string scene, Action<UserProgress> progress = null)
+    /// <summary>Starts a level (with a seed, after a change to the saved progress, when given), closes the shop and lets the countdown run.</summary>
+    static World Level(string scene, Action<UserProgress> progress = null, int? seed = null)
     {
-        var w = new World().Start(scene);
+        var w = new World();
+        if (seed != null) w.Seed(seed.Value);
+        w.Start(scene);
         if (progress != null)
         {
             progress(GameManager.instance.currentUserProgress);
@@ -88,7 +90,7 @@ public class ItemTests
     [Fact]
     public void BumblebeeLaserBreaksCubesAndBlocksAndTheAntiTurretGunFiresAThreeWayShot()
     {
-        using (var w = Level("W01_Lvl07", p => p.selectedShipId = (int)Enums.Ships.Bumblebee))
+        using (var w = Level("W01_Lvl07", p => p.selectedShipId = MainMenuScene.Ships().FindIndex(s => s.shipEnum == Enums.Ships.Bumblebee)))
         {
             Assert.IsType<BumbleBeeRaycastLaser>(P.CurrentShip.Weapon);
             Pass(w, 0);
@@ -109,7 +111,8 @@ public class ItemTests
     [Fact]
     public void ZonesChangeSpeedLaneTimeSteeringCockpitAndDepthAndThePortalCarriesTheShip()
     {
-        using (var w = Level("W01_Lvl09"))
+        // The towers' lanes are random: one seed leaves time to reach each after the zones move the ship.
+        using (var w = Level("W01_Lvl09", seed: 10))
         {
             var speed = LevelSpeedManager.instance;
             Pass(w, 0);

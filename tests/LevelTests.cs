@@ -88,6 +88,15 @@ public class LevelTests
     }
 
     [Fact]
+    public void EachStartSetsTheTowersAtOtherHeights()
+    {
+        string Heights() => string.Join(",", UnityEngine.Object.FindObjectsOfType<NumberCube>().OrderBy(c => c.transform.position.x).Select(c => c.transform.position.y));
+        string first;
+        using (var w = new World().Start("W01_Lvl01")) first = Heights();
+        using (var w = new World().Start("W01_Lvl01")) Assert.NotEqual(first, Heights());
+    }
+
+    [Fact]
     public void EachSteeringMovesTheShipToTheLaneAndTheFrameAndMagnifierFollow()
     {
         using (var w = new World().Start("W01_Lvl01"))
@@ -163,7 +172,7 @@ public class LevelTests
     [Fact]
     public void ShopSellsUnlockedPowerUpsForCoinsAndThenTheCountdownStarts()
     {
-        using (var w = new World().Start("W01_Lvl01"))
+        using (var w = FromMenu(new World()))
         {
             Assert.Equal("10", World.TextOf("Items/Item1/Price"));
             w.Do("click Items/Item1", "wait 1", "click Confirm/Buy", "wait 1");
@@ -211,7 +220,7 @@ public class LevelTests
     [Fact]
     public void NextLevelLoadsAfterAFinishButTheFreeBuildStopsAtItsLastLevel()
     {
-        using (var w = FromMenu(new World()))
+        using (var w = new World().Start("W01_Lvl01"))
         {
             Begin(w);
             Towers(w, 4);
@@ -233,6 +242,8 @@ public class LevelTests
             w.Do("click Board/Next", "wait 2");
             Assert.Equal("W01_Lvl06", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Equal(Enums.LevelState.unavaible, GameManager.instance.currentUserProgress.GetStars(0, 6));
+            w.Do("click Board/Menu", "wait 2");
+            Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             NoErrors();
         }
     }

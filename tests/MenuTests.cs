@@ -73,6 +73,7 @@ public class MenuTests
             Assert.Equal("Ala", GameManager.instance.currentProfil.name);
             Assert.False(ProfilManager.instance.DeleteProfileBtn.interactable);
             Assert.DoesNotContain("Olek", File.ReadAllText(Path.Combine(w.DataPath, "profiles.txt")));
+            Assert.False(File.Exists(Path.Combine(w.DataPath, "Olek_2.txt")));
         }
     }
 
@@ -82,13 +83,16 @@ public class MenuTests
         using (var w = new World().Start())
         {
             WithProfile(w);
-            w.Do("click Settings", "wait 1", "click SettingsPanel/Music", "set SettingsPanel/Difficulty 2", "click SettingsPanel/SteeringSlider", "click SettingsPanel/Close", "wait 1");
-            Assert.Contains("\"music\":false", File.ReadAllText(Path.Combine(w.DataPath, "Ala_1.txt")));
+            w.Do("click Settings", "wait 1", "click SettingsPanel/SteeringSlider", "click SettingsPanel/Music", "click SettingsPanel/Fps",
+                "set SettingsPanel/Speed 0.5", "set SettingsPanel/Difficulty 2", "click SettingsPanel/Close", "wait 1");
+            const string saved = "\"music\":false,\"fx\":true,\"fps\":true,\"gameSpeed\":5.5,\"gameDifficulty\":2,\"movementType\":0";
+            Assert.Contains(saved, File.ReadAllText(Path.Combine(w.DataPath, "Ala_1.txt")));
             w.Restart();
-            var settings = GameManager.instance.currentUserProgress.userSettings;
-            Assert.Equal((false, 2, Enums.PlayerMovementType.standard), (settings.music, settings.gameDifficulty, settings.movementType));
             w.Do("click Settings", "wait 1");
             Assert.Equal("Expert", World.TextOf("SettingsPanel/DifficultyName"));
+            Assert.Equal(0.5f, Build.Find("SettingsPanel/Speed").GetComponent<UnityEngine.UI.Slider>().value);
+            w.Do("click SettingsPanel/Close", "wait 1");
+            Assert.Contains(saved, File.ReadAllText(Path.Combine(w.DataPath, "Ala_1.txt")));
         }
     }
 
@@ -127,21 +131,23 @@ public class MenuTests
     }
 
     [Fact]
-    public void HangarUnlocksAShipByStarsAndSelectsIt()
+    public void HangarUnlocksShipsByStarsAndTheSelectedOneIsFlown()
     {
         using (var w = new World().Start())
         {
             WithProfile(w);
-            Progress(w, Enums.LevelState.stars_4, Enums.LevelState.stars_4);
+            Progress(w, Enums.LevelState.stars_4, Enums.LevelState.stars_4, Enums.LevelState.stars_4);
             w.Do("click Hangar", "wait 2");
             Assert.Equal("Schnurrbart", World.TextOf("ShipPanel/Info/ShipName"));
             w.Do("click ShipPanel/Select", "wait 1");
-            Assert.Equal((int)Enums.Ships.Schnurrbart, GameManager.instance.currentUserProgress.selectedShipId);
             Assert.Contains(Enums.Ships.Schnurrbart, GameManager.instance.currentUserProgress.unlockShips);
-            w.Do("click Hangar", "wait 2", "click NextShip", "wait 1");
+            w.Do("click Hangar", "wait 2", "click NextShip", "wait 1", "click NextShip", "wait 1");
             Assert.Equal("Defeat the first boss", World.TextOf("ShipPanel/Info/Price/HowToUnlock"));
-            w.Do("click ShipPanel/Select");
+            w.Do("click ShipPanel/Select", "click PrevShip", "wait 1", "click PrevShip", "wait 1");
             Assert.Contains("SelectShip: locked", Engine.Logs);
+            Assert.Equal("Bumblebee", World.TextOf("ShipPanel/Info/ShipName"));
+            w.Do("click ShipPanel/Select", "wait 1", "click Play", "wait 1", "click Stage1/Level1", "wait 2");
+            Assert.Equal(Enums.Ships.Bumblebee, PlayerController.instance.CurrentShip.shipEnum);
         }
     }
 

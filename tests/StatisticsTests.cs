@@ -66,15 +66,24 @@ public class StatisticsTests
     }
 
     [Fact]
-    public void ReachingTheMenuSendsUserInfoUnlocksTheBonusShipAndImportsFreeProgress()
+    public void ReachingTheMenuSendsUserInfoAndOnlyTheFreeBuildsPlayUnlocksTheBonusShipAndImportsItsProgress()
     {
-        using (var w = new World().Server().Start())
+        using (var w = Menu(new World().Server()))
         {
             Assert.Equal(1, PlayerPrefs.GetInt("UserInfoSent"));
-            Assert.False(Flags.Check(Flag.CheckPlayedLiveFree));
+            SendLevel(1, 3, 2);
+            w.Restart().Do("click Play", "wait 1");
+            Assert.False(Flags.Check(Flag.CheckPlayedLiveFree) || World.Shown("BonusShip"));
+            // The free build, then the Premium build installed anew on the same device.
+            Application.Quit();
+            Engine.Reset();
+            System.IO.Directory.Delete(w.DataPath, true);
+            BuildConfiguration.instance.buildType = Enums.BuildType.Free;
+            w.Start();
             SendLevel(1, 3, 2);
             Application.Quit();
             Engine.Reset();
+            System.IO.Directory.Delete(w.DataPath, true);
             Menu(w).Do("click Play", "wait 1");
             Assert.True(Flags.Check(Flag.CheckPlayedLiveFree));
             Assert.True(World.Shown("BonusShip"));
@@ -83,6 +92,35 @@ public class StatisticsTests
             Assert.Equal(100, GameManager.instance.currentUserProgress.numberOfCoins);
             w.Do("click BonusShip/Close", "wait 3");
             Assert.Contains(Enums.Ships.Hornet, GameManager.instance.currentUserProgress.unlockShips);
+        }
+    }
+
+    [Fact]
+    public void UserInfoIsSentOnceTheServerAnswers()
+    {
+        using (var w = new World().Server())
+        {
+            w.StopServer();
+            w.Start();
+            Assert.Equal(0, PlayerPrefs.GetInt("UserInfoSent"));
+            w.Server().Restart();
+            Assert.Equal(1, PlayerPrefs.GetInt("UserInfoSent"));
+        }
+    }
+
+    [Fact]
+    public void TheStartRunsAsOnADeviceWithoutInternet()
+    {
+        using (var w = new World())
+        {
+            var start = new System.Diagnostics.ProcessStartInfo("dotnet", typeof(Program).Assembly.Location) { RedirectStandardInput = true, RedirectStandardOutput = true };
+            start.Environment["UNITY_PERSISTENT_DATA_PATH"] = w.DataPath;
+            start.Environment["UNITY_INTERNET_REACHABILITY"] = "NotReachable";
+            using (var game = System.Diagnostics.Process.Start(start))
+            {
+                game.StandardInput.WriteLine("click Info\nwait 1\nshow\nquit");
+                Assert.Contains("Statistics/NoInternet = \"No internet connection\"", game.StandardOutput.ReadToEnd());
+            }
         }
     }
 }

@@ -43,8 +43,7 @@ public class StoryTests
             NoErrors();
         }
         // The level's hazards aim at random: one seed flies it the same way in any test order.
-        UnityEngine.Random.InitState(10);
-        using (var w = new World().Start("W01_Lvl11"))
+        using (var w = new World().Seed(10).Start("W01_Lvl11"))
         {
             Begin(w);
             for (int i = 0; i < 4; i++)

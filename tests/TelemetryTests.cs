@@ -16,14 +16,15 @@ public class TelemetryTests
         Assert.True(done());
     }
 
-    /// <summary>Flies the next towers as a player reading the cockpit: to the answer's lane (or lane 1), fire, on past the tower.</summary>
+    /// <summary>Flies the next towers as a player reading the cockpit: to the answer's lane (or a wrong one), fire, on past the tower.</summary>
     static void Towers(World w, int count, bool right)
     {
         for (int i = 0; i < count; i++)
         {
             Until(() => Equation.Contains(" "));
             var p = Equation.Split(' ');
-            int lane = !right ? 1 : p[1] == "+" ? int.Parse(p[0]) + int.Parse(p[2]) : int.Parse(p[0]) - int.Parse(p[2]);
+            int answer = p[1] == "+" ? int.Parse(p[0]) + int.Parse(p[2]) : int.Parse(p[0]) - int.Parse(p[2]);
+            int lane = right ? answer : answer == 1 ? 2 : 1;
             w.Do("drag Swipe " + (lane - 5) * 100 + " 0", "wait 1", "click Fire");
             Until(() => Equation == "");
         }

@@ -38,12 +38,20 @@ public class World : IDisposable
         Engine.Reset();
     }
 
+    /// <summary>Seeds Random (each start seeds it anew) for a test that needs a repeatable run.</summary>
+    public World Seed(int seed)
+    {
+        UnityEngine.Random.InitState(seed);
+        return this;
+    }
+
     /// <summary>Starts the game at a scene, as the start does, and lets it run a second and a half.</summary>
     public World Start(string scene = "MainMenu")
     {
         Scenes.RegisterAll();
-        if (serverUrl != null) BuildConfiguration.instance.serverURL = serverUrl;
-        Engine.LoadScene(scene);
+        // The free build's configuration names its own server: the stand-in's /free.
+        if (serverUrl != null) BuildConfiguration.instance.serverURL = serverUrl + (BuildConfiguration.instance.buildType == Enums.BuildType.Free ? "/free" : "");
+        Scenes.Start(scene);
         Engine.Run(1.5f);
         return this;
     }

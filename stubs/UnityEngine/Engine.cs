@@ -20,8 +20,8 @@ namespace UnityEngine
         public static bool QuitRequested;
         /// <summary>Where Application.persistentDataPath points.</summary>
         public static string DataPath = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") ?? System.IO.Path.Combine(AppContext.BaseDirectory, "persistent");
-        /// <summary>Whether Application.internetReachability says the network is reachable.</summary>
-        public static bool InternetReachable = true;
+        /// <summary>Whether Application.internetReachability says the network is reachable (env UNITY_INTERNET_REACHABILITY=NotReachable: not).</summary>
+        public static bool InternetReachable = Environment.GetEnvironmentVariable("UNITY_INTERNET_REACHABILITY") != "NotReachable";
         /// <summary>Prints Debug.Log* lines to the console as they come.</summary>
         public static bool Echo = true;
 
@@ -53,7 +53,7 @@ namespace UnityEngine
             if (ddol != null) foreach (var r in ddol.roots.ToList()) DestroyQuiet(r);
             Scenes.Clear(); behaviours.Clear(); coroutines.Clear(); timers.Clear(); pendingDestroy.Clear(); loads.Clear(); animEvents.Clear();
             SceneManager.ClearEvents();
-            Time.Reset(); Input.Clear(); Resources.Clear(); PlayerPrefs.Clear(); Random.InitState(0);
+            Time.Reset(); Input.Clear(); Resources.Clear(); PlayerPrefs.Clear(); Random.InitState(Guid.NewGuid().GetHashCode()); // each start differs, as in Unity
             ddol = new SceneData { name = "DontDestroyOnLoad", buildIndex = -1, built = true, loaded = true };
             ActiveScene = new SceneData { name = "", buildIndex = -1, built = true, loaded = true };
             Scenes.Add(ActiveScene);
@@ -274,9 +274,9 @@ namespace UnityEngine
                 methodCache[(type, name)] = methods = list.ToArray();
             }
             int n = args?.Length ?? 0;
-            var method = methods.FirstOrDefault(m => m.GetParameters().Length == n) ?? methods.FirstOrDefault(m => m.GetParameters().Length == 1 && n == 0);
+            var method = methods.FirstOrDefault(m => m.GetParameters().Length == n) ?? methods.FirstOrDefault(m => m.GetParameters().Length == 1 - n && n <= 1);
             if (method == null) return null;
-            if (method.GetParameters().Length == 1 && n == 0) args = new object[] { null };
+            if (method.GetParameters().Length != n) args = n == 0 ? new object[] { null } : null;
             try { return method.Invoke(mb, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             catch (ArgumentException e) { Debug.LogException(e); }
