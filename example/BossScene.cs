@@ -142,7 +142,9 @@ public static class BossScene
 
         var minion = Engine.Prefab("Minion").AddComponent<BossTwoMinion2>();
         LevelScene.Collider(minion.gameObject, -0.5f, 0, 1, 1, "Adversity", Layer.BossEntity);
-        Animated("Body", minion.transform);
+        minion.gameObject.AddComponent<SpriteRenderer>();
+        // Once the minion has flown in, its animation's event starts its rockets.
+        Engine.OnTrigger(minion.gameObject.AddComponent<Animator>(), "Fly", 2f, "MinionCoroutine");
         minion.MaskObjects = new List<GameObject> { Go("Mask1", minion.transform), Go("Mask2", minion.transform) };
         minion.ConnectedShields = new List<BossTwoShield2>();
         minion.RocketPrefab = c.RocketPrefab;

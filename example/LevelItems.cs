@@ -20,13 +20,15 @@ public static partial class LevelScene
         Enums.PowerUpType.rocket, Enums.PowerUpType.antyProjectile, Enums.PowerUpType.shield,
     };
 
-    /// <summary>The project's layer collision matrix: enemy shots meet only the player and its shots; the player's shots pass the player, its magnet and the triggers.</summary>
+    /// <summary>The project's layer collision matrix: enemy shots meet only the player and its shots (rockets pass the boss's own ships);
+    /// the player's shots pass the player, its magnet and the triggers.</summary>
     static void LayerMatrix()
     {
         foreach (var l in new[] { 0, Layer.Obstacle, Layer.Trigger, Layer.TurretProjectile, Layer.Powerup, Layer.CoinMagnet })
             Engine.IgnoreLayerCollision(Layer.TurretProjectile, l);
         foreach (var l in new[] { Layer.Player, Layer.Trigger, Layer.CoinMagnet, Layer.PlayerProjectile })
             Engine.IgnoreLayerCollision(Layer.PlayerProjectile, l);
+        Engine.IgnoreLayerCollision(Layer.Adversity, Layer.BossEntity);
     }
 
     /// <summary>The rocket power-up and the lane warnings it shows, then the level's section.</summary>

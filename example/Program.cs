@@ -98,26 +98,46 @@ public static class Program
 
     static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
-    /// <summary>The editor's inspector: reads a public member of a component on the object, or sets it (a serialized field then gets OnValidate, as the inspector sends).</summary>
+    /// <summary>The editor's inspector: reads a public member of a component on the object (or of the configuration asset in
+    /// Resources of that name, when no object has it), sets it (a serialized field then gets OnValidate, as the inspector sends;
+    /// an object reference takes an object the scene holds, by name), or calls a public method that takes no parameters.</summary>
     static string Inspect(string path, string member, string value)
     {
         var go = Build.Find(path);
-        if (go == null) return "no object " + path;
+        var asset = go == null ? typeof(Configuration).Assembly.GetType(path) : null;
+        var targets = go != null ? go.GetComponents<Component>() : asset != null && typeof(Configuration).IsAssignableFrom(asset) ? new[] { Resources.Load(path, asset) } : null;
+        if (targets == null) return "no object " + path;
         const BindingFlags pub = BindingFlags.Instance | BindingFlags.Public;
-        foreach (var c in go.GetComponents<Component>())
+        foreach (var c in targets)
         {
             var f = c.GetType().GetField(member, pub);
             var p = f == null ? c.GetType().GetProperty(member, pub) : null;
             var type = f?.FieldType ?? p?.PropertyType;
-            if (type == null) continue;
+            if (type == null)
+            {
+                var method = value == null ? c.GetType().GetMethod(member, pub, null, Type.EmptyTypes, null) : null;
+                if (method == null) continue;
+                try { method.Invoke(c, null); }
+                catch (TargetInvocationException e) { return member + " failed: " + e.InnerException.Message; }
+                Engine.Run(0.1f);
+                return "ok";
+            }
             if (value == null) return member + " = " + Text(f != null ? f.GetValue(c) : p.GetValue(c));
-            object v = type.IsEnum ? Enum.Parse(type, value, true) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+            object v = typeof(UnityEngine.Object).IsAssignableFrom(type) ? Reference(value, type)
+                : type.IsEnum ? Enum.Parse(type, value, true) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
             if (f != null) { f.SetValue(c, v); c.GetType().GetMethod("OnValidate", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(c, null); }
             else p.SetValue(c, v);
             Engine.Run(0.1f);
             return "ok";
         }
         return path + " has no " + member;
+    }
+
+    /// <summary>The object of that name in the scene, or its component of the type.</summary>
+    static UnityEngine.Object Reference(string name, Type type)
+    {
+        var go = Build.Find(name) ?? throw new ArgumentException("no object " + name);
+        return type == typeof(GameObject) ? go : go.GetComponent(type) ?? throw new ArgumentException(name + " has no " + type.Name);
     }
 
     static string Text(object v) => v is Vector2 a ? FormattableString.Invariant($"({a.x:0.##}, {a.y:0.##})")

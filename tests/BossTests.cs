@@ -35,13 +35,14 @@ public class BossTests
         w.Do("click Tap/Lane" + lane);
     }
 
-    /// <summary>Whether a boss's shot in flight (boss one's laser shot, a rocket) will reach the ship's x in the lane.</summary>
+    /// <summary>Whether a boss's shot in flight (boss one's laser shot, a rocket) will reach the ship's x in the lane within 0.8 s.</summary>
     static bool Threat(int lane) => UnityEngine.Object.FindObjectsOfType<Rigidbody2D>().Any(b =>
     {
         var rocket = b.GetComponent<AdversityProjectile>();
-        Vector2 d = rocket != null ? (Vector2)rocket.movementVector : b.CompareTag("BossLaser") ? b.velocity : Vector2.zero;
+        Vector2 d = rocket != null ? (Vector2)rocket.movementVector * rocket.Velocity : b.CompareTag("BossLaser") ? b.velocity : Vector2.zero;
         Vector2 p = b.transform.position;
-        return d.x < 0 && p.x > LevelScene.PlayerX && Mathf.Abs(p.y + d.y / d.x * (LevelScene.PlayerX + 0.5f - p.x) - (lane - 0.5f)) < 0.7f;
+        return d.x < 0 && p.x > LevelScene.PlayerX && (p.x - LevelScene.PlayerX) / -d.x < 0.8f
+            && Mathf.Abs(p.y + d.y / d.x * (LevelScene.PlayerX + 0.5f - p.x) - (lane - 0.5f)) < 0.7f;
     });
 
     /// <summary>Plays on for the seconds, steering out of the lane of any boss shot coming at the ship.</summary>
@@ -127,7 +128,8 @@ public class BossTests
     [Fact]
     public void BossTwoFiresAtWarnedRowsCanWinBringsShieldedMinionsHidesDigitsAndFalls()
     {
-        using (var w = new World().Start("W02_Boss"))
+        // The boss and its minions aim at random: one seed fights it the same way in any test order.
+        using (var w = new World().Seed(1).Start("W02_Boss"))
         {
             Begin(w);
             // Flying into each warned lane: the rockets take the ship's lives and the fight is lost.
@@ -168,6 +170,42 @@ public class BossTests
             Assert.True(boss.LifePoints == 0 && shielded && downed && hidden);
             Story(w);
             Assert.True(GameManager.instance.currentUserProgress.GetStars(1, 11) >= Enums.LevelState.stars_3);
+            NoErrors();
+        }
+    }
+
+    [Fact]
+    public void BossTwosMinionsFireAlongTheirLanesUntilShotDown()
+    {
+        using (var w = new World().Seed(1).Start("W02_Boss"))
+        {
+            Begin(w);
+            BossTwoMinion2 minion = null;
+            for (float t = 0; minion == null && t < 60; t += 0.5f)
+            {
+                Shoot(w, Answer(Equation));
+                Play(w, 0.5f);
+                minion = UnityEngine.Object.FindObjectOfType<BossTwoMinion2>();
+            }
+            int lane = Mathf.RoundToInt(minion.MinionPosition) + 1, lives = Lives;
+            Tap(w, lane);
+            Until(() => minion.transform.position.x < 4.1f, 3);
+            // A rocket from the minion's muzzle flies left along its lane into the ship there.
+            var muzzle = minion.transform.position + new Vector3(0, 0.5f);
+            Func<AdversityProjectile> fresh = () => UnityEngine.Object.FindObjectsOfType<AdversityProjectile>()
+                .FirstOrDefault(r => r.movementVector == Vector3.left && Vector3.Distance(r.transform.position, muzzle) < 0.5f);
+            Until(() => fresh() != null, 4);
+            var rocket = fresh();
+            Until(() => !rocket.gameObject.activeSelf, 4);
+            Assert.Equal(lives - 1, Lives);
+            w.Do("wait 1", "click Fire");
+            Until(() => minion == null, 1);
+            w.Do("wait 1");
+            for (float t = 0; t < 5; t += Engine.FrameTime)
+            {
+                Engine.Step();
+                Assert.Null(fresh());
+            }
             NoErrors();
         }
     }

@@ -42,6 +42,8 @@ public class ToolTests
             Assert.Equal(-6f, prefabs.position.x);
             w.Do("scroll 1", "inspect PrefabEditor Mode Edit", "mouse 300 400 down", "mouse 800 600 down", "inspect PrefabEditor Mode Remove", "mouse 500 200 down");
             Assert.Equal(new Vector3(8, 6), prefabs.Cast<Transform>().Single().position);
+            w.Do("inspect PrefabEditor Mode Insert", "inspect PrefabEditor PrefabToInsert Block(Clone)", "mouse 310 390 down");
+            Assert.Equal(new[] { new Vector3(8, 6), new Vector3(3, 4) }, prefabs.Cast<Transform>().Select(t => t.position));
         }
     }
 
@@ -125,14 +127,12 @@ public class ToolTests
         {
             w.Do("wait 1", "set AddPanel/Name Ala", "click Girl", "drag DatePicker/Year 0 250", "click AddPanel/Ok", "wait 1");
             PlayerPrefs.SetInt("Difficulty", 2);
-            GameManager.instance.ClearAllPrefs();
+            w.Do("inspect GameManager ClearAllPrefs");
             Assert.Equal(1, PlayerPrefs.GetInt("Difficulty", 1));
             Assert.Equal("Ala", GameManager.instance.currentProfil.name);
-            Application.Quit();
-            Engine.Reset();
-            BuildConfiguration.instance.ClearAllGameFiles();
+            w.Do("inspect BuildConfiguration ClearAllGameFiles");
             Assert.Empty(Directory.GetFiles(w.DataPath));
-            w.Start();
+            w.Restart();
             Assert.Equal("", GameManager.instance.currentProfil.name);
             Assert.True(World.Shown("ProfilesPanel/AddPanel"));
         }
@@ -143,7 +143,7 @@ public class ToolTests
     {
         using (var w = new World().Start())
         {
-            GameManager.instance.GenerateBuildNumber();
+            w.Do("inspect GameManager GenerateBuildNumber");
             Assert.Matches("^[0-9]{8}$", GameManager.instance.BuildNumber);
             Assert.EndsWith("." + GameManager.instance.BuildNumber, GameManager.instance.ApplicationVersion);
             var csv = new DebugToCVS();

@@ -29,6 +29,7 @@ namespace UnityEngine
                 if (pair.Key is Component from && !(from is Transform)) CopyFields(from, pair.Value, map, 0);
             foreach (var pair in map.ToList())
                 if (pair.Key is Transform t && t.GetType() == typeof(RectTransform)) CopyFields(t, pair.Value, map, 0);
+                else if (pair.Key is Animator a) Engine.CopyAnimationEvents(a, (Animator)pair.Value);
 
             var tr = clone.transform;
             var srcTr = srcGo.transform;

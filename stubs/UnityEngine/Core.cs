@@ -111,7 +111,7 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value = null)
         {
             foreach (var c in _components.ToArray())
-                if (c is MonoBehaviour mb) Engine.Call(mb, methodName, value == null ? null : new[] { value });
+                if (c is MonoBehaviour mb && Engine.Call(mb, methodName, value == null ? null : new[] { value }) is IEnumerator routine) Engine.StartCoroutine(mb, routine, methodName);
         }
 
         public static GameObject Find(string name) => Engine.FindByName(name);

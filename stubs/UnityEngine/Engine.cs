@@ -137,6 +137,12 @@ namespace UnityEngine
                 timers.Add((Time.time + delay, -1, null, null, () => { if (animator) animator.gameObject.SendMessage(message); }));
         }
 
+        // A copy's animator plays the same animations, with their events.
+        internal static void CopyAnimationEvents(Animator from, Animator to)
+        {
+            foreach (var key in animEvents.Keys.Where(k => k.Item1 == from).ToList()) animEvents[(to, key.Item2)] = animEvents[key];
+        }
+
         internal static int SceneIndex(string name) => builders.FindIndex(b => b.name == name);
         internal static string SceneName(int index) => index >= 0 && index < builders.Count ? builders[index].name : "#" + index;
 
