@@ -35,13 +35,13 @@ public class BossTests
         w.Do("click Tap/Lane" + lane);
     }
 
-    /// <summary>Whether a boss's shot in flight (boss one's laser shot, a rocket) will reach the ship's x in the lane within 0.8 s.</summary>
+    /// <summary>Whether a boss's shot in flight (boss one's laser shot, a rocket within 0.8 s of it) will reach the ship's x in the lane.</summary>
     static bool Threat(int lane) => UnityEngine.Object.FindObjectsOfType<Rigidbody2D>().Any(b =>
     {
         var rocket = b.GetComponent<AdversityProjectile>();
         Vector2 d = rocket != null ? (Vector2)rocket.movementVector * rocket.Velocity : b.CompareTag("BossLaser") ? b.velocity : Vector2.zero;
         Vector2 p = b.transform.position;
-        return d.x < 0 && p.x > LevelScene.PlayerX && (p.x - LevelScene.PlayerX) / -d.x < 0.8f
+        return d.x < 0 && p.x > LevelScene.PlayerX && (rocket == null || (p.x - LevelScene.PlayerX) / -d.x < 0.8f)
             && Mathf.Abs(p.y + d.y / d.x * (LevelScene.PlayerX + 0.5f - p.x) - (lane - 0.5f)) < 0.7f;
     });
 
