@@ -90,10 +90,13 @@ public class LevelTests
     [Fact]
     public void EachStartSetsTheTowersAtOtherHeights()
     {
-        string Heights() => string.Join(",", UnityEngine.Object.FindObjectsOfType<NumberCube>().OrderBy(c => c.transform.position.x).Select(c => c.transform.position.y));
-        string first;
-        using (var w = new World().Start("W01_Lvl01")) first = Heights();
-        using (var w = new World().Start("W01_Lvl01")) Assert.NotEqual(first, Heights());
+        string Heights()
+        {
+            using (var w = new World().Start("W01_Lvl01"))
+                return string.Join(",", UnityEngine.Object.FindObjectsOfType<NumberCube>().OrderBy(c => c.transform.position.x).Select(c => c.transform.position.y));
+        }
+        // A few starts, as two may meet by chance.
+        Assert.True(Enumerable.Range(0, 5).Select(i => Heights()).Distinct().Count() > 1);
     }
 
     [Fact]
