@@ -47,13 +47,16 @@ public class LevelTests
         }
     }
 
-    /// <summary>Answers the next towers: to the answer's lane (or off it by miss), fire, and on past the tower.</summary>
-    static void Towers(World w, int count, int miss = 0)
+    /// <summary>
+    /// Answers the next towers: to the answer's lane (or, to miss, the top lane, off the power-up at lane 3
+    /// that may give a life back), fire, and on past the tower.
+    /// </summary>
+    static void Towers(World w, int count, bool miss = false)
     {
         for (int i = 0; i < count; i++)
         {
-            int lane = Answer() + miss;
-            Steer(w, lane > 9 ? lane - 2 * miss : lane);
+            int lane = Answer();
+            Steer(w, !miss ? lane : lane == 9 ? 8 : 9);
             w.Do("wait 1", "click Fire");
             Until(() => Equation == "");
         }
@@ -140,7 +143,7 @@ public class LevelTests
             w.Do("wait 1", "click Fire");
             Assert.Contains(UnityEngine.Object.FindObjectsOfType<Coin>(), c => c.name == "DropCoin(Clone)");
             Until(() => Equation == "");
-            Towers(w, 1, miss: 1);
+            Towers(w, 1, miss: true);
             var measured = LevelMeasurmentManager.instance.measurmentDataToSave;
             Assert.Equal((1, true, false), (solved, measured[0].correctAnswer, measured[1].correctAnswer));
             Assert.Equal(2, PlayerController.instance.GetNumberOfLifes());
@@ -158,14 +161,14 @@ public class LevelTests
             Until(() => PlayerController.instance.GetNumberOfLifes() == 2);
             w.Do("wait 0.3");
             Assert.True(Time.timeScale < 1 && PlayerController.instance.IsInvunerable);
-            Towers(w, 2, miss: 2);
+            Towers(w, 2, miss: true);
             Assert.Equal(0, PlayerController.instance.GetNumberOfLifes());
             Assert.Equal(3, GameObject.Find("Lifes").GetComponentsInChildren<UnityEngine.UI.Image>().Count(i => i.sprite == GameObject.Find("Lifes").GetComponent<LifesPanel>().LifeDisabled));
             w.Do("wait 2");
             Assert.True(World.Shown("GameOverPanel/FirstLoss") && !World.Shown("GameOverPanel/Lost"));
             w.Do("click GameOverPanel/Restart", "wait 1");
             Begin(w);
-            Towers(w, 3, miss: 1);
+            Towers(w, 3, miss: true);
             w.Do("wait 2");
             Assert.True(World.Shown("GameOverPanel/Lost") && !World.Shown("GameOverPanel/FirstLoss"));
             NoErrors();

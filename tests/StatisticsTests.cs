@@ -33,7 +33,7 @@ public class StatisticsTests
             Assert.False(ProfilManager.ProfilesDirty);
             Assert.Equal("General", World.TextOf("Statistics/Header"));
             Assert.Contains("Collected coins", Texts("Chart(Clone)/Data"));
-            Assert.Contains("12", Texts("Chart(Clone)/Data"));
+            Assert.Contains("10", Texts("Chart(Clone)/Data")); // the 10 coins hold the 2 special ones
             Assert.Contains("General", GameManager.instance.currentUserProgress.seenCharts);
             Assert.True(World.Shown("ChartButtons/Addition/New"));
             Assert.Equal("ChartButtons/Subtraction did not take it", Program.Command("click ChartButtons/Subtraction"));

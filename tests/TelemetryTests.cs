@@ -74,7 +74,7 @@ public class TelemetryTests
             Assert.Equal(2, stats.Length);
             Assert.Contains(",False,3,", stats[1]);
             Assert.Equal(5, File.ReadAllLines(Path.Combine(w.DataPath, "Kalkulilo" + day)).Length);
-            int coins = stats[1].Split(',').Skip(5).Take(2).Sum(int.Parse);
+            int coins = int.Parse(stats[1].Split(',')[6]); // normalCoinsGot, special coins counted in
             w.Server().Do("click GameOverPanel/Menu", "wait 2");
             Level(w);
             Towers(w, 3, false);
@@ -82,7 +82,7 @@ public class TelemetryTests
             Assert.Empty(Files(w));
             var second = LevelStatisticsManager.instance.GetLevelStatistics();
             w.Do("click GameOverPanel/Menu", "wait 2", "key Escape", "wait 1", "click Info", "wait 1");
-            Assert.Equal((coins + second.normalCoinsGot + second.specialCoinsGot).ToString(), Texts("Data(Clone)/Value")[0]);
+            Assert.Equal((coins + second.normalCoinsGot).ToString(), Texts("Data(Clone)/Value")[0]);
             NoErrors();
         }
     }

@@ -85,7 +85,7 @@ namespace ServerStandIn
                     var time = TimeSpan.FromSeconds(d.Measurments.Select(m => m.timePlayed).DefaultIfEmpty(0).Max());
                     return new Dictionary<string, string>
                     {
-                        { "Collected coins", levels.Sum(l => l.normalCoinsGot + l.specialCoinsGot).ToString(Inv) },
+                        { "Collected coins", levels.Sum(l => l.normalCoinsGot).ToString(Inv) }, // the game counts special coins in normalCoinsGot too
                         { "Time on game", (int)time.TotalHours + time.ToString(@"\:mm\:ss", Inv) },
                         { "Levels with stars", levels.Where(l => l.levelFinished).Select(l => (l.worldId, l.levelId)).Distinct().Count().ToString(Inv) },
                         { "Math operation solved", (additions + subtractions).ToString(Inv) }
