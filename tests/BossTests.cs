@@ -55,10 +55,10 @@ public class BossTests
         }
     }
 
-    /// <summary>Flies to the lane, unless a shot is coming there, and fires from it.</summary>
+    /// <summary>Flies to the lane, unless a shot is coming there or at a lane on the way, and fires from it.</summary>
     static void Shoot(World w, int lane)
     {
-        if (lane < 1 || Threat(lane)) return;
+        if (lane < 1 || Enumerable.Range(Math.Min(Lane, lane), Math.Abs(Lane - lane) + 1).Any(Threat)) return;
         Tap(w, lane);
         for (float t = 0; t < 2 && Mathf.Abs(PlayerController.instance.transform.position.y - (lane - 1)) > 0.05f; t += Engine.FrameTime) Play(w, Engine.FrameTime);
         if (Lane == lane) w.Do("click Fire");
