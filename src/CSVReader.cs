@@ -2,7 +2,7 @@
  * Splits CSV text into rows of string fields in one pass, character by character. Double quotes
  * switch a quoted mode in which commas and newlines stay part of the field, a doubled quote inside
  * that mode gives one literal quote, and carriage returns are always dropped. Fields collect in a
- * StringBuilder and rows are closed on newline.
+ * StringBuilder and rows are closed on newline or at the end of the text.
  */
 using System;
 using System.Collections.Generic;
@@ -91,6 +91,11 @@ public class CSVReader
 					sb.Append(c);
 					break;
 			}
+		}
+		if (sb.Length > 0 || row.Count > 0)
+		{
+			row.Add(sb.ToString());
+			value.Add(row.ToList<string>());
 		}
 		return value;
 	}

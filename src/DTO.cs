@@ -108,7 +108,7 @@ public class LevelStatisticsDTO
         stringBuilder.Append(delimiter);
         stringBuilder.Append(lifesLostOnObstacles);
         stringBuilder.Append(delimiter);
-        stringBuilder.Append(averageFrameRate);
+        stringBuilder.Append(averageFrameRate.ToString(System.Globalization.CultureInfo.InvariantCulture));
         stringBuilder.Append(delimiter);
         stringBuilder.Append(controlType);
         stringBuilder.Append(delimiter);

@@ -147,10 +147,10 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            if (numberOfStages > currentStage)
+            if (numberOfStages - 1 > currentStage)
             {
                 if (currentUserProgress.GetStars(currentStage + 1, 0) != Enums.LevelState.locked)
-                    LoadLevel(currentStage + 1, 1);
+                    LoadLevel(currentStage + 1, 0);
             }
         }
     }

@@ -512,6 +512,7 @@ public class MainMenuController : MonoBehaviour
     {
         stagesSwipeBlocked = true;
 
+        CancelInvoke("DeactivateSettingsPanel");
         settingsPanel.gameObject.SetActive(true);
         settingsPanel.SetTrigger("show");
 
@@ -744,6 +745,7 @@ public class MainMenuController : MonoBehaviour
     {
         if (scene.name == "StatisticsView")
         {
+            SceneManager.sceneUnloaded -= SceneManager_sceneUnloaded;
             OnCloseInfo();
         }
     }

@@ -122,9 +122,12 @@ public class ProfilManager : MonoBehaviour
 	{
 		if (BuildManager.instance.configuration.buildType == Enums.BuildType.Free && currentProfil == null)
 		{
+			maxProfilId = Mathf.Max(maxProfilId, 1);
+			PlayerPrefs.SetInt("maxProfilId", maxProfilId);
 			CreateGUIProfil(new Profil(1, "free", DateTime.Now.Day, DateTime.Now.Month, DateTime.Now.Year, Enums.Gender.male));
 			SaveAllProfiles();
-			SelectProfile(allProfiles[allProfiles.Count - 1]);
+			currentProfil = allProfiles[allProfiles.Count - 1];
+			SelectProfile(currentProfil);
 			ProfilesDirty = true;
 		}
 		if (BuildManager.instance.configuration.buildType == Enums.BuildType.Free)

@@ -241,7 +241,7 @@ public class SelectShip : MonoBehaviour
 		currentShip--;
 		if (currentShip < 0)
 		{
-			currentShip = shipCount - 1;
+			currentShip += shipCount;
 		}
 		ChangePosition(allShips[currentShip].gameObject, leftPos.position, centerPos.position, animTime);
 		allShips[currentShip].SetInfo();
@@ -267,7 +267,7 @@ public class SelectShip : MonoBehaviour
 		currentShip++;
 		if (currentShip >= shipCount)
 		{
-			currentShip = 0;
+			currentShip -= shipCount;
 		}
 		ChangePosition(allShips[currentShip].gameObject, rightPos.position, centerPos.position, animTime);
 		allShips[currentShip].SetInfo();

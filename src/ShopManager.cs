@@ -157,6 +157,7 @@ public class ShopManager : LevelComponent
         }
         else
         {
+            StopCoroutine("AnimateCoinsText");
             StartCoroutine("AnimateCoinsText");
         }
     }
@@ -201,7 +202,8 @@ public class ShopManager : LevelComponent
         confCoinsText.text = GameManager.instance.currentUserProgress.numberOfCoins.ToString();
         selectedPrice = System.Int32.Parse(price);
 
-        StopCoroutine("AnimateCoinsText");
+        StopAllCoroutines();
+        CancelInvoke("DisableConfirmationWindow");
 
         // 2) - wywolaj korutyne z efektem pojawiania (cg.alfa)
         AnimatePanel(confirmationPanel, true, showTime);
@@ -213,6 +215,7 @@ public class ShopManager : LevelComponent
     //ukryj panel szczegołów
     public void CloseConfirmationWindow(bool showShop)
     {
+        StopCoroutine("AnimateCoinsText");
         // 1) - wywolaj korutyne z efektem znikania (cg.alfa)
         AnimatePanel(confirmationPanel, false, hideTime);
         AnimatePanel(backgroundImage, false, showTime);

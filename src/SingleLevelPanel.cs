@@ -34,7 +34,7 @@ public class SingleLevelPanel : MonoBehaviour {
 
 			if (isLevelLocked) {
 				if (stage > 0) {
-					if (!GameManager.instance.currentUserProgress.IsLevelUnlocked (1, 0)) {
+					if (!GameManager.instance.currentUserProgress.IsLevelUnlocked (stage, 0)) {
 						MainMenuController.instance.OpenStageLockInfo (stage);
 					}
 				}

@@ -228,6 +228,8 @@ public class StoryBoard : MonoBehaviour {
 
 	private IEnumerator VolumeDownAndOff(float time)
 	{
+		if (musicAS == null)
+			yield break;
 		float timer = 0f;
 		while (time > timer) {
 			timer += Time.deltaTime;

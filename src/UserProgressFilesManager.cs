@@ -39,8 +39,8 @@ public static class UserProgressFilesManager
 
         // JsonUtility fills public and SerializeField fields from the text; fields absent from the
         // text keep their defaults.
-        up = JsonUtility.FromJson<UserProgress>(temp);
         sr.Close();
+        up = JsonUtility.FromJson<UserProgress>(temp);
 
         return up;
     }

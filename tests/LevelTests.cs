@@ -234,6 +234,16 @@ public class LevelTests
             w.Do("click Board/Next", "wait 2");
             Assert.Equal("W01_Lvl02", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         }
+        // After a stage's last level the next stage's first level comes.
+        using (var w = new World().Start("W01_Lvl13"))
+        {
+            GameManager.instance.currentUserProgress.lvlStates[13] = Enums.LevelState.unlocked;
+            Begin(w);
+            Towers(w, 4);
+            Until(() => World.Shown("Board/Next"), 30);
+            w.Do("click Board/Next", "wait 2");
+            Assert.Equal("W02_Lvl01", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
         using (var w = new World())
         {
             BuildConfiguration.instance.buildType = Enums.BuildType.Free;

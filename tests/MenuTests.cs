@@ -22,6 +22,8 @@ public class MenuTests
         {
             Assert.NotNull(GameManager.instance);
             Assert.True(World.Shown("ProfilesPanel/AddPanel"));
+            // A localization file's last row counts without a newline after it.
+            Assert.Equal("Play", CSVReader.LoadFromString("Id,Text\n1,Play")[1][1]);
         }
     }
 

@@ -59,6 +59,11 @@ public class StatisticsTests
             w.Do("click Info", "wait 1");
             Assert.True(World.Shown("ErrorIcon(Clone)"));
             w.Do("click Statistics/Close", "wait 0.5");
+            ProfilManager.ProfilesDirty = true;
+            w.Do("click Info", "wait 1");
+            Assert.True(World.Shown("ErrorIcon(Clone)"));
+            Assert.False(World.Shown("Statistics/Loading"));
+            w.Do("click Statistics/Close", "wait 0.5");
             Engine.InternetReachable = false;
             w.Do("click Info", "wait 1");
             Assert.True(World.Shown("Statistics/NoInternet"));

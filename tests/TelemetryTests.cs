@@ -62,18 +62,24 @@ public class TelemetryTests
     [Fact]
     public void WithTheServerStoppedALostLevelIsSavedAsCsvAndTheNextLevelSendsAndDeletesIt()
     {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
         using (var w = Menu(new World().Server()))
         {
+            // A device whose numbers take a decimal comma still writes one column a value.
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("pl-PL");
             w.StopServer();
             Level(w);
             Towers(w, 3, false);
             w.Do("wait 2");
+            System.Globalization.CultureInfo.CurrentCulture = culture;
             string day = "_" + DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + ".csv";
             Assert.Equal(new[] { "Kalkulilo" + day, "KalkuliloStats" + day }.OrderBy(f => f), Files(w).OrderBy(f => f));
             var stats = File.ReadAllLines(Path.Combine(w.DataPath, "KalkuliloStats" + day));
             Assert.Equal(2, stats.Length);
             Assert.Contains(",False,3,", stats[1]);
-            Assert.Equal(5, File.ReadAllLines(Path.Combine(w.DataPath, "Kalkulilo" + day)).Length);
+            var rows = File.ReadAllLines(Path.Combine(w.DataPath, "Kalkulilo" + day));
+            Assert.Equal(5, rows.Length);
+            Assert.All(rows.Skip(1), r => Assert.Equal(21, r.Split(',').Length));
             int coins = int.Parse(stats[1].Split(',')[6]); // normalCoinsGot, special coins counted in
             w.Server().Do("click GameOverPanel/Menu", "wait 2");
             Level(w);

@@ -113,6 +113,7 @@ namespace Assets.Scripts.R01_data.R01_statisticsView
                 }
                 else
                 {
+                    ButtonsPanelLoadingInfo.SetActive(false);
                     newChartView.ChartState = Enums.ChartState.ErrorLoading;
                     yield break;
                 }
