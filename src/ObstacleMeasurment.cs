@@ -25,6 +25,13 @@ public class ObstacleMeasurment : MonoBehaviour
         Messenger.AddListener("PL_SliderOnDrag", OnSliderDrag);
         OnComponentEnable();
     }
+
+    void OnDestroy()
+    {
+        Messenger.RemoveListener<int>("PL_PlayerPositionSelected", MoveToPositionByHandle);
+        Messenger.RemoveListener("PL_SliderOnBeginDrag", OnSliderBeginDrag);
+        Messenger.RemoveListener("PL_SliderOnDrag", OnSliderDrag);
+    }
     /// <summary>
     /// While this obstacle is current, tags it with the power-up in effect. A level speed above or
     /// below the starting speed takes precedence over a changed time scale. The type is only
