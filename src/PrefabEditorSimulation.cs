@@ -112,6 +112,7 @@ public class PrefabEditorSimulation : MonoBehaviour
 
 	public void StartSimulation()
 	{
+		CancelInvoke ("StopSimulationAfterPlayerMovementEnd");
 		_simulationRunning = true;
 
 		if (SimulationMode == global::SimulationMode.SinglePrefab) 
@@ -146,7 +147,6 @@ public class PrefabEditorSimulation : MonoBehaviour
 		_levelManager.Finish ();
 
 		//mega potworny hack
-		if(!Repeating)
 		Invoke ("StopSimulationAfterPlayerMovementEnd",2f);
 	}
 

@@ -65,6 +65,20 @@ public class ToolTests
     }
 
     [Fact]
+    public void PrefabEditorSimulationStoppedOnSBringsTheEditorBackOnce()
+    {
+        using (var w = new World().Start("PrefabEditor"))
+        {
+            w.Do("mouse 310 390 down", "key S", "wait 1", "key S", "wait 1", "key S", "wait 2");
+            Assert.NotNull(Build.Find("SimulationContainer/Prefabs(Clone)"));
+            Assert.Null(Build.Find("PrefabEditor"));
+            w.Do("inspect Simulation Repeating true", "key S", "wait 3");
+            Assert.NotNull(Build.Find("PrefabEditor/Prefabs/Block(Clone)"));
+            Assert.Null(Build.Find("SimulationContainer"));
+        }
+    }
+
+    [Fact]
     public void PngMakerWritesTheFramesOnS()
     {
         using (var w = new World().Start("PNGMaker"))
