@@ -423,7 +423,7 @@ public class PrefabEditor : MonoBehaviour
 				TileBase tile = tilemap.GetTile (new Vector3Int (x, y, 0));
 				if (tile != null) 
 				{
-					rightBound = x;
+					rightBound = x + 1;
 					break;
 				}
 			}

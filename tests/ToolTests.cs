@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.Tilemaps;
 using Xunit;
 
 public class ToolTests
@@ -44,6 +46,20 @@ public class ToolTests
             Assert.Equal(new Vector3(8, 6), prefabs.Cast<Transform>().Single().position);
             w.Do("inspect PrefabEditor Mode Insert", "inspect PrefabEditor PrefabToInsert Block(Clone)", "mouse 310 390 down");
             Assert.Equal(new[] { new Vector3(8, 6), new Vector3(3, 4) }, prefabs.Cast<Transform>().Select(t => t.position));
+        }
+    }
+
+    [Fact]
+    public void PrefabEditorBoundsOfATilemapEndAtItsLastTilesRightEdge()
+    {
+        using (var w = new World().Start("PrefabEditor"))
+        {
+            var prefabs = Build.Find("PrefabEditor/Prefabs");
+            var tile = ScriptableObject.CreateInstance<TileBase>();
+            Build.Set(Build.Node<Tilemap>("Tiles", prefabs.transform), "tiles", new Dictionary<Vector3Int, TileBase> { [new Vector3Int(2, 0, 0)] = tile, [new Vector3Int(4, 1, 0)] = tile });
+            var bounds = prefabs.AddComponent<PrefabBoundaries>();
+            w.Do("inspect Prefabs CalculateBounds");
+            Assert.Equal((2f, 5f), (bounds.LeftBound, bounds.RightBound));
         }
     }
 
