@@ -25,7 +25,7 @@ public class GridHelper
 
 	public float NearestMultipleOf(float multipleOfNumber, float value, float offset = 0f)
 	{
-		float lowerBoundary = Mathf.Floor(value / multipleOfNumber);
+		float lowerBoundary = Mathf.Floor((value - offset) / multipleOfNumber);
 		float higherBoundary = lowerBoundary + 1;
 
 		lowerBoundary *= multipleOfNumber;

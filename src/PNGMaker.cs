@@ -84,6 +84,7 @@ public class PNGMaker : MonoBehaviour
         // Reset 
         Camera.main.targetTexture = prevCameraTexture;
         RenderTexture.active = prevRenderTexture;
+        Destroy(renderTexture);
     }
 
     IEnumerator MakeGif()
@@ -109,6 +110,7 @@ public class PNGMaker : MonoBehaviour
             // between captures, so numbering continues.
             string filename2 = Path.Combine(basePath, ScreenshotPrefix) + "_" + _index + ".png";
             File.WriteAllBytes(filename2, bytes);
+            Destroy(texture);
             _index++;
         }
         Debug.Log("Gif Captured!");

@@ -178,7 +178,7 @@ public class PrefabEditor : MonoBehaviour
 				}
 			}
 
-			Collider childColider = transform.GetComponent<Collider> ();
+			Collider2D childColider = transform.GetComponent<Collider2D> ();
 
 			if (childColider != null) 
 			{
@@ -206,7 +206,8 @@ public class PrefabEditor : MonoBehaviour
 	void PlacePrefab()
 	{
 		_instanitiatedPrefabToInsert.transform.SetParent (PrefabsContainer);
-		_instanitiatedPrefabToInsert.AddComponent<EditorPrefabFlag> ();
+		if (_instanitiatedPrefabToInsert.GetComponent<EditorPrefabFlag> () == null)
+			_instanitiatedPrefabToInsert.AddComponent<EditorPrefabFlag> ();
 		_instanitiatedPrefabToInsert = null;
 	}
 
