@@ -46,20 +46,12 @@ public class ToolTests
             Assert.Equal(new Vector3(8, 6), prefabs.Cast<Transform>().Single().position);
             w.Do("inspect PrefabEditor Mode Insert", "inspect PrefabEditor PrefabToInsert Block(Clone)", "mouse 310 390 down");
             Assert.Equal(new[] { new Vector3(8, 6), new Vector3(3, 4) }, prefabs.Cast<Transform>().Select(t => t.position));
-        }
-    }
-
-    [Fact]
-    public void PrefabEditorBoundsOfATilemapEndAtItsLastTilesRightEdge()
-    {
-        using (var w = new World().Start("PrefabEditor"))
-        {
-            var prefabs = Build.Find("PrefabEditor/Prefabs");
+            // A tilemap's right bound is the right edge of its last tile.
             var tile = ScriptableObject.CreateInstance<TileBase>();
-            Build.Set(Build.Node<Tilemap>("Tiles", prefabs.transform), "tiles", new Dictionary<Vector3Int, TileBase> { [new Vector3Int(2, 0, 0)] = tile, [new Vector3Int(4, 1, 0)] = tile });
-            var bounds = prefabs.AddComponent<PrefabBoundaries>();
+            Build.Set(Build.Node<Tilemap>("Tiles", prefabs), "tiles", new Dictionary<Vector3Int, TileBase> { [new Vector3Int(2, 0, 0)] = tile, [new Vector3Int(9, 1, 0)] = tile });
+            var bounds = prefabs.gameObject.AddComponent<PrefabBoundaries>();
             w.Do("inspect Prefabs CalculateBounds");
-            Assert.Equal((2f, 5f), (bounds.LeftBound, bounds.RightBound));
+            Assert.Equal((2f, 10f), (bounds.LeftBound, bounds.RightBound));
         }
     }
 
@@ -76,21 +68,14 @@ public class ToolTests
             w.Do("wait 20");
             Assert.True(run == null);
             Assert.NotNull(Build.Find("PrefabEditor/Prefabs/Block(Clone)"));
-            Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("Error") || l.Contains("Exception"));
-        }
-    }
-
-    [Fact]
-    public void PrefabEditorSimulationStoppedOnSBringsTheEditorBackOnce()
-    {
-        using (var w = new World().Start("PrefabEditor"))
-        {
-            w.Do("mouse 310 390 down", "key S", "wait 1", "key S", "wait 1", "key S", "wait 2");
+            // Stopped on S and started again at once, the new run stays; stopped while repeating, the editor comes back.
+            w.Do("key S", "wait 1", "key S", "wait 1", "key S", "wait 2");
             Assert.NotNull(Build.Find("SimulationContainer/Prefabs(Clone)"));
             Assert.Null(Build.Find("PrefabEditor"));
             w.Do("inspect Simulation Repeating true", "key S", "wait 3");
             Assert.NotNull(Build.Find("PrefabEditor/Prefabs/Block(Clone)"));
             Assert.Null(Build.Find("SimulationContainer"));
+            Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("Error") || l.Contains("Exception"));
         }
     }
 
