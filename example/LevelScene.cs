@@ -487,6 +487,7 @@ public static partial class LevelScene
         var track = Ui("Track", dc.standardFramePanel.transform).GetComponent<RectTransform>();
         track.sizeDelta = new Vector2(900, 100);
         dc.inputSlider = UiNode<InputSlider>("Handle", track);
+        UiNode<Image>("Graphic", dc.inputSlider.transform);
         dc.inputSlider.parentRT = track;
 
         var tap = UiNode<InputTapPanel>("Tap", d);

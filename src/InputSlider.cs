@@ -51,7 +51,7 @@ public class InputSlider : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
     void Awake()
     {
         sliderRT = GetComponent<RectTransform>();
-        sliderHandleGraphicRT = transform.GetComponentInChildren<RectTransform>();
+        sliderHandleGraphicRT = transform.GetChild(0).GetComponent<RectTransform>();
     }
 
     public void ScaleXSliderRT(float scaleX)
@@ -113,7 +113,8 @@ public class InputSlider : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
     {
         if (DashboardController.instance.canMove)
         {
-            sliderRT.position = eventData.position;
+            sliderRT.position = new Vector2(eventData.position.x, sliderRT.position.y);
+            sliderRT.anchoredPosition = new Vector2(Mathf.Clamp(sliderRT.anchoredPosition.x, minX, maxX), startPos.y);
 
             SetVisualSliderFrame();
             PitchSoundManager.instance.ChangePitch(GetSliderPercentage());

@@ -129,6 +129,23 @@ public class LevelTests
     }
 
     [Fact]
+    public void SliderSizesItsTouchAreaAndGraphicAndStaysOnTheTrackWhenDraggedPastItsEnd()
+    {
+        using (var w = new World().Start("W01_Lvl01"))
+        {
+            GameManager.instance.currentUserProgress.userSettings.movementType = Enums.PlayerMovementType.discrete;
+            Begin(w);
+            var handle = DashboardController.instance.inputSlider.GetComponent<RectTransform>();
+            Assert.Equal(new Vector2(300, 300), handle.sizeDelta);
+            Assert.Equal(new Vector2(100, 100), handle.GetChild(0).GetComponent<RectTransform>().sizeDelta);
+            w.Do("drag Handle 2000 300");
+            Assert.Equal(1f, DashboardController.instance.GetSliderPercentage(), 3);
+            Assert.True(PlayerController.instance.transform.position.y <= 8f);
+            NoErrors();
+        }
+    }
+
+    [Fact]
     public void EquationsHideDigitsTheAnswerLaneSolvesThemAndALaserHitDropsCoins()
     {
         using (var w = new World().Start("W01_Lvl03"))
