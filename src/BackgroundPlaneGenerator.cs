@@ -108,10 +108,18 @@ public class BackgroundPlaneGenerator : LevelComponent
     private void GenerateNewElementIfNeeded()
     {
         // The threshold starts at 0 and drops one width per new piece. At a speed of 4 and a width
-        // of 8, that is one piece every 2 s. At most one piece is added per frame.
+        // of 8, that is one piece every 2 s. At most one piece is added per frame. From the second
+        // new piece on, the first piece has moved a whole width left of where the set began, so it
+        // is off screen and is destroyed.
         if (transform.localPosition.x <= _postionToGenerateNewElement)
         {
             GenerateNewElement();
+            if (_postionToGenerateNewElement < 0f)
+            {
+                var passedElement = _firstGeneratedElement;
+                _firstGeneratedElement = passedElement.NextElement;
+                Destroy(passedElement.gameObject);
+            }
             _postionToGenerateNewElement -= SingleElementWidth;
         }
     }

@@ -94,7 +94,7 @@ public class LetterBoxManager : MonoBehaviour
         {
 
         }
-        else if(Extensions.NearlyEqual(aspectRatio, 1.6f, 0.05f)) //16:10
+        else if(Extensions.NearlyEqual(aspectRatio, 1.6f, 0.01f)) //16:10
         {
             height = aspectLetterboxes_16_10[0];
             width = aspectLetterboxes_16_10[1];

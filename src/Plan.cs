@@ -31,6 +31,7 @@ public class Plan : LevelComponent {
 
     protected override void OnPrepareLevel() {
         _planGraphicsContainer = transform.GetChild(0).gameObject;
+        _actualStage = 0;
 
         // Every prefab of every stage is placed using this one width, taken from the first sprite
         // of the first stage.
