@@ -113,6 +113,8 @@ public class AboveNumberPanel : MonoBehaviour
         {
             _numbers[p - 1].localScale = Vector3.zero;
         }
+
+        _positionInPreviousFrame = 0;
     }
 
     float GetScaleBasedOnDistance(float distance)

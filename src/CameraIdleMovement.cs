@@ -75,6 +75,11 @@ public class CameraIdleMovement : LevelComponent
 
     private void StartRotationAfterOffset(float time)
     {
+        Invoke("StartIdleRotation", time);
+    }
+
+    private void StartIdleRotation()
+    {
         StartCoroutine("IdleRotation");
     }
 

@@ -48,6 +48,10 @@ public class CameraShake : MonoBehaviour
         if (_remainingShakeDuration > 0f)
         {
             _remainingShakeDuration -= Time.deltaTime;
+            if (_remainingShakeDuration <= 0f)
+            {
+                Invoke("ResetPosition", 0f);
+            }
         }
 
         if (_remainingShakeDuration <= 0f)

@@ -69,7 +69,7 @@ public class CameraShootRecoil : MonoBehaviour
             if (shakeTimeLerp <= 0.25)
             {
                 // 0 t0 0.25
-                _desiredZRotation = Mathf.Lerp(0f, zRotation, shakeTimeLerp * 2f);
+                _desiredZRotation = Mathf.Lerp(0f, zRotation, shakeTimeLerp * 4f);
             }
             else
             {

@@ -155,6 +155,7 @@ public class CyferBlat : LevelComponent {
     public void SetWarningImageOnPanel(Sprite sprite)
     {
         ResetPanel();
+        StopCoroutine("WarningImageBlink");
         StartCoroutine("WarningImageBlink", sprite);
     }
 
@@ -281,7 +282,7 @@ public class CyferBlat : LevelComponent {
         int numberToShow;
         if (LevelManager.instance.LevelType == LevelType.Endless)
         {
-            numberToShow = UnityEngine.Random.Range(1, 9);
+            numberToShow = UnityEngine.Random.Range(1, 10);
         }
         else if (ObstaclesManager.instance.CubesPositions.Count > _towersPassed)
         {
@@ -289,7 +290,7 @@ public class CyferBlat : LevelComponent {
         }
         else
         {
-            numberToShow = UnityEngine.Random.Range(1, 9);
+            numberToShow = UnityEngine.Random.Range(1, 10);
         }
 
 

@@ -135,9 +135,13 @@ public class DashboardController : LevelComponent
 
     public void PlayerPositionChangedByOtherSource(int playerPosition)
     {
+        bool couldMove = canMoveExternal;
         DisableHandle();
         SetSliderFromOtherSource(playerPosition);
-        EnableHandle();
+        if (couldMove)
+        {
+            EnableHandle();
+        }
     }
 
     private void SetButtonsCallbacks()

@@ -102,14 +102,14 @@ public class FxSoundManager : MonoBehaviour
     {
         float basicMusicPitch = 1f;
         SetPitch(basicMusicPitch * specialPercentage[height]);
-        PlayCoinOnce(coinPickUp);
+        PlayCoinOnce(specialCoinPickUp);
     }
 
     public void PlayCoinOnce(AudioClip ac)
     {
         if (GameManager.instance.fx && ac != null)
         {
-            coinsAudioSource.PlayOneShot(coinPickUp);
+            coinsAudioSource.PlayOneShot(ac);
         }
     }
 
@@ -147,10 +147,9 @@ public class FxSoundManager : MonoBehaviour
                 PlayFxOnce(playerHitAdversity);
                 break;
             default:
+                PlayFxOnce(playerHitObstacle);
                 break;
         }
-        
-        PlayFxOnce(playerHitObstacle);
     }
 
     public void StarFind()

@@ -9,10 +9,10 @@ public class LevelVelocityBasedMovementController : LevelComponent {
 
     private LevelSpeedManager _levelSpeedManager;
     private CameraTransformManager _transformManager;
+    private float _zVelocity;
 
     void Update() {
-        var position = 0f;
-        var value = Mathf.SmoothDamp(transform.localPosition.z, _desiredZ, ref position, 0.05f);
+        var value = Mathf.SmoothDamp(transform.localPosition.z, _desiredZ, ref _zVelocity, 0.05f);
         _transformManager.ChangePositionBy(new Vector3(0, 0, value - transform.localPosition.z));
     }
 

@@ -180,7 +180,7 @@ public class PlanManager : LevelComponent {
 				// If the summed change would fall below minimumScale, the scale snaps to
 				// minimumScale instead.
 				if((plans[i].planGO.transform.localScale.x + forCurrentFrame) < minimumScale) {
-					plans[i].planGO.transform.localScale = new Vector3(minimumScale, minimumScale, 0);
+					plans[i].planGO.transform.localScale = new Vector3(minimumScale, minimumScale, 1);
 				} else {
 					plans[i].planGO.transform.localScale += new Vector3(forCurrentFrame, forCurrentFrame, 0);
 				}
