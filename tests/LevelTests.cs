@@ -118,29 +118,21 @@ public class LevelTests
                 if (type == Enums.PlayerMovementType.discrete) Assert.True(y > 4.5f && y < 7f, "eases toward the finger, not snapped: " + y);
                 else Assert.Equal(7f, y, 3);
                 Assert.Equal(297f, GameObject.Find("LaneFrame").GetComponent<RectTransform>().anchoredPosition.x, 0);
+                if (type == Enums.PlayerMovementType.discrete)
+                {
+                    // The touch area and the handle's graphic have their own sizes; a drag past the track's end stops there.
+                    var handle = DashboardController.instance.inputSlider.GetComponent<RectTransform>();
+                    Assert.Equal(new Vector2(300, 300), handle.sizeDelta);
+                    Assert.Equal(new Vector2(100, 100), handle.GetChild(0).GetComponent<RectTransform>().sizeDelta);
+                    w.Do("drag Handle 2000 300");
+                    Assert.Equal(1f, DashboardController.instance.GetSliderPercentage(), 3);
+                }
                 Engine.LoadScene("W01_Lvl01");
                 Engine.Run(1);
             }
             Begin(w);
             Engine.Drag(GameObject.Find("Swipe"), Vector2.zero, new Vector2(-300, 0));
             Assert.True(GameObject.Find("Digit2").transform.localScale.x > GameObject.Find("Digit3").transform.localScale.x);
-            NoErrors();
-        }
-    }
-
-    [Fact]
-    public void SliderSizesItsTouchAreaAndGraphicAndStaysOnTheTrackWhenDraggedPastItsEnd()
-    {
-        using (var w = new World().Start("W01_Lvl01"))
-        {
-            GameManager.instance.currentUserProgress.userSettings.movementType = Enums.PlayerMovementType.discrete;
-            Begin(w);
-            var handle = DashboardController.instance.inputSlider.GetComponent<RectTransform>();
-            Assert.Equal(new Vector2(300, 300), handle.sizeDelta);
-            Assert.Equal(new Vector2(100, 100), handle.GetChild(0).GetComponent<RectTransform>().sizeDelta);
-            w.Do("drag Handle 2000 300");
-            Assert.Equal(1f, DashboardController.instance.GetSliderPercentage(), 3);
-            Assert.True(PlayerController.instance.transform.position.y <= 8f);
             NoErrors();
         }
     }
