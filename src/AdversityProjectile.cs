@@ -78,10 +78,11 @@ public class AdversityProjectile : PooledObject
 
     /// <summary>
     /// The particle is parented to the collider that was hit, or to the level prefab when no
-    /// transform is given.
+    /// transform is given. A removal still pending from a bounce is cancelled.
     /// </summary>
     void DestroyProjectile(Transform parent)
     {
+        CancelInvoke("DestroyProjectile");
         if (PlayerHitParticle != null)
         {
             if (parent == null)

@@ -92,6 +92,7 @@ public class BasicRaycastLaser : RaycastLaser
             everyTwoFrames = !everyTwoFrames;
             return;
         }
+        everyTwoFrames = true;
         GameObject[] lightElemntsToDisable = LightElemntsToDisable;
         foreach (GameObject gameObject in lightElemntsToDisable)
         {

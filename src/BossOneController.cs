@@ -208,7 +208,7 @@ public class BossOneController : BossController, ILaserInteractable
     }
     /// <summary>
     /// The first hit only activates the fight and removes the activation trigger. Hits during the
-    /// one-second invulnerability are ignored.
+    /// one-second invulnerability, or once the boss is defeated, are ignored.
     /// </summary>
     public void Interact(WeaponBase laser)
     {
@@ -223,7 +223,7 @@ public class BossOneController : BossController, ILaserInteractable
         }
 
         //Boss got hit
-        if (_isInvunerable)
+        if (_isInvunerable || LifePoints <= 0)
             return;
         GetComponentInChildren<Animator>().SetTrigger("BossLostLife");
         LifePoints--;

@@ -216,7 +216,7 @@ public class BossTwoController2 : BossController, ILaserInteractable
 
     public void Interact(WeaponBase laser)
     {
-        if (!_hitOnceInSecond.Check())
+        if (LifePoints <= 0 || !_hitOnceInSecond.Check())
         {
             return;
         }

@@ -82,6 +82,7 @@ public class BumbleBeeRaycastLaser : RaycastLaser
             everyTwoFrames = !everyTwoFrames;
             return;
         }
+        everyTwoFrames = true;
         GameObject[] lightElemntsToDisable = LightElemntsToDisable;
         foreach (GameObject gameObject in lightElemntsToDisable)
         {

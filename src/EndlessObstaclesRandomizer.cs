@@ -70,7 +70,7 @@ public class EndlessObstaclesRandomizer
         }
 
         float random = Random.Range(0f, wheelSize);
-        int obstacleLevel = _noOfLevels;
+        int obstacleLevel = _noOfLevels - 1;
         for (int i = 0; i < _noOfLevels; i++)
         {
             if (random < equation5ObstacleRange[i])

@@ -56,9 +56,9 @@ public class ItemRandomizer : LevelComponent
     {
         points = new List<Vector3Int>();
         points.Add(new Vector3Int(1, 1, 0));
-        points.Add(new Vector3Int((int)transform.position.x + 1, (int)transform.position.y + 3, 0));
-        points.Add(new Vector3Int((int)transform.position.x + 3, (int)transform.position.y + 3, 0));
-        points.Add(new Vector3Int((int)transform.position.x + 3, (int)transform.position.y + 1, 0));
+        points.Add(new Vector3Int(1, 3, 0));
+        points.Add(new Vector3Int(3, 3, 0));
+        points.Add(new Vector3Int(3, 1, 0));
     }
 	
 	protected override void OnComponentEnable()
@@ -132,8 +132,8 @@ public class ItemRandomizer : LevelComponent
         int x = 0;
         float levelBlockOffset = transform.position.x;
         while (x < horizontalSize){
-            int xShift = Random.Range(initXMin, initXMax);
-            int numOfCoins = Random.Range(numOfCoinMin, numOfCoinMax);
+            int xShift = Random.Range(initXMin, initXMax + 1);
+            int numOfCoins = Random.Range(numOfCoinMin, numOfCoinMax + 1);
 			int y = Random.Range(vertMin, vertMax);
             for (int i=0;i< numOfCoins;i++){
                 if (x + xShift + i <= horizontalSize)

@@ -141,7 +141,7 @@ public class LevelManager : MonoBehaviour
     {
         Messenger.Broadcast("LM_StartCountdown");
 
-        var countdown = GameObject.Find("CountDown_anim").GetComponent<TriggerableAnimation>();
+        var countdown = GameObject.Find("CountDown_anim")?.GetComponent<TriggerableAnimation>();
 
         if (countdown == null)
         {

@@ -13,12 +13,12 @@ public class MovingSpikes : MonoBehaviour, ITriggerable, IGroupable
 	// Use this for initialization
 	void Start ()
 	{
+		CalculcateNewTime ();
+
 		if (!triggered) 
 		{
 			StartMoving ();
 		}
-
-		CalculcateNewTime ();
 	}
 
 	void MoveTrigger()

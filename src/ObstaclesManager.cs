@@ -95,8 +95,8 @@ public class ObstaclesManager : LevelComponent
         var groupedCubesWithToManyAmountInTheSameXPosition = numberCubes.GroupBy(cube => cube.transform.position.x).Where(grouping => grouping.Count() > 1).ToList();
         foreach (var group in groupedCubesWithToManyAmountInTheSameXPosition)
         {
-            var randomIndex = UnityEngine.Random.Range(0, group.Count() - 1);
-            numberCubes.Remove(group.ElementAt(randomIndex));
+            var randomIndex = UnityEngine.Random.Range(0, group.Count());
+            numberCubes.RemoveAll(cube => group.Contains(cube) && cube != group.ElementAt(randomIndex));
         }
 
         CubesPositions = numberCubes.Select(gO => (int)gO.transform.position.y + 1).ToList();

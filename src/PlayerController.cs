@@ -271,7 +271,7 @@ public class PlayerController : LevelComponent
 		ParticlePoolObject particleObj = particle.GetPooledInstance<ParticlePoolObject>();
 		if (particleObj != null) 
 		{
-			particleObj.SetParameters (pos, transform);
+			particleObj.SetParameters (pos, parent);
 		} 
 		else 
 		{

@@ -3,7 +3,7 @@
  * repeat of the previous pick. Awake registers the first instance as the static singleton and
  * builds availablePowerups once from powerUpAvailability; all three pickers read that list. The
  * pickers share _lastPowerUp, so calls to any of them change what the next call can return. The
- * random type is not recorded as the last pick, so it may come up twice in a row.
+ * random type is not recorded as the last pick of a draw, so it may come up twice in a row.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -96,15 +96,15 @@ public class PowerUpsManager : LevelComponent
         if (availablePowerups.Count == 2)
         {
             // With two entries the pick alternates, e.g. [shield, slowMo] with last shield gives
-            // slowMo; this branch leaves _lastPowerUp unchanged.
+            // slowMo, which becomes the last pick.
             if (availablePowerups[0] == _lastPowerUp)
             {
-                return availablePowerups[1];
+                return _lastPowerUp = availablePowerups[1];
             }
             else
             {
 
-                return availablePowerups[0];
+                return _lastPowerUp = availablePowerups[0];
             }
         }
 
@@ -141,11 +141,11 @@ public class PowerUpsManager : LevelComponent
             {
                 if (availablePowerups[0] == _lastPowerUp)
                 {
-                    return availablePowerups[1];
+                    return _lastPowerUp = availablePowerups[1];
                 }
                 else if (availablePowerups[1] == _lastPowerUp)
                 {
-                    return availablePowerups[0];
+                    return _lastPowerUp = availablePowerups[0];
                 }
             }
             else 
@@ -170,14 +170,19 @@ public class PowerUpsManager : LevelComponent
         }
 
         Enums.PowerUpType power;
+        int allowedCount = availablePowerups.Count(type => !excludedTypes.Contains(type));
+
+        if (allowedCount == 0)
+        {
+            return Enums.PowerUpType.none;
+        }
 
         do
         {
             Debug.Log("While...");
-            // Rejects both the last pick and any excluded type, so at least one available type
-            // must satisfy both.
+            // Rejects any excluded type, and the last pick while another type is allowed.
             power = availablePowerups[Random.Range(0, availablePowerups.Count)];
-        } while (power == _lastPowerUp || excludedTypes.Contains(power));
+        } while ((power == _lastPowerUp && allowedCount > 1) || excludedTypes.Contains(power));
 
         if (power != Enums.PowerUpType.random)
         {

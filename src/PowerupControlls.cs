@@ -191,6 +191,7 @@ public class PowerupControlls : LevelComponent
             case Enums.PowerUpType.slowMo:
             case Enums.PowerUpType.shield:
             case Enums.PowerUpType.antyProjectile:
+            case Enums.PowerUpType.shield_x2:
             case Enums.PowerUpType.coinMagnet_x2:
             case Enums.PowerUpType.slowMo_x2:
                 SetUsageFillAmount(percentageOfUsage);

@@ -37,5 +37,6 @@ public class ProjectileThreeLevel : Projectile
         timer = 0f;
         isMoving = false;
         ReturnToPool();
+        isInPool = true;
     }
 }

@@ -23,6 +23,8 @@ public class Turret : LevelComponent
     /// </summary>
     private float _reversedFireRate { get { return 1f / fireRate; } }
 
+    private bool _speedMultiplied;
+
 
 
     /// <summary>
@@ -40,12 +42,18 @@ public class Turret : LevelComponent
 
     /// <summary>
     /// Example: fireRate 1 and multiplier 2 give an interval of 0.5 s. The first shot comes after
-    /// shootDelay seconds, which lets turrets be offset from each other.
+    /// shootDelay seconds, which lets turrets be offset from each other. Enabling again keeps the
+    /// scaled speed and rate and restarts the timer.
     /// </summary>
     protected override void OnComponentEnable()
     {
-        projectileVelocity = projectileVelocity * LevelSpeedManager.instance.SpeedMultiplier;
-        fireRate = fireRate * LevelSpeedManager.instance.SpeedMultiplier;
+        if (!_speedMultiplied)
+        {
+            projectileVelocity = projectileVelocity * LevelSpeedManager.instance.SpeedMultiplier;
+            fireRate = fireRate * LevelSpeedManager.instance.SpeedMultiplier;
+            _speedMultiplied = true;
+        }
+        CancelInvoke("Shoot");
         InvokeRepeating("Shoot", shootDelay, _reversedFireRate);
     }
 

@@ -43,6 +43,11 @@ public class TutorialFocusObject : MonoBehaviour
 
     public void RemoveFocus()
     {
+        if (!_hasFocus)
+        {
+            return;
+        }
+
         for (int i = 0; i < _renderers.Length; i++)
         {
             if (_renderers[i] != null)

@@ -88,6 +88,23 @@ public class ItemTests
     }
 
     [Fact]
+    public void TwoAvailablePowerUpTypesComeInTurnAndExcludingBothGivesNone()
+    {
+        using (new World().Start())
+        {
+            var go = new GameObject("PowerUpsManager");
+            go.SetActive(false);
+            var manager = go.AddComponent<PowerUpsManager>();
+            manager.powerUpAvailability = new[] { Enums.PowerUpType.shield, Enums.PowerUpType.slowMo }.Select(t => new PowerUpAvailable { powerupType = t }).ToList();
+            go.SetActive(true);
+            Assert.Equal(new[] { Enums.PowerUpType.shield, Enums.PowerUpType.slowMo, Enums.PowerUpType.shield },
+                Enumerable.Range(0, 3).Select(i => manager.GetRandomPowerUpType()).ToArray());
+            var pick = System.Threading.Tasks.Task.Run(() => manager.GetRandomPowerUpTypeExcept(Enums.PowerUpType.shield, Enums.PowerUpType.slowMo));
+            Assert.True(pick.Wait(2000) && pick.Result == Enums.PowerUpType.none);
+        }
+    }
+
+    [Fact]
     public void BumblebeeLaserBreaksCubesAndBlocksAndTheAntiTurretGunFiresAThreeWayShot()
     {
         using (var w = Level("W01_Lvl07", p => p.selectedShipId = MainMenuScene.Ships().FindIndex(s => s.shipEnum == Enums.Ships.Bumblebee)))

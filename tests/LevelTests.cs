@@ -91,6 +91,18 @@ public class LevelTests
     }
 
     [Fact]
+    public void ALevelWithNoCountdownStartsOnceTheShopCloses()
+    {
+        using (var w = new World().Start("W01_Lvl01"))
+        {
+            UnityEngine.Object.Destroy(GameObject.Find("CountDown_anim"));
+            Begin(w);
+            Assert.True(LevelManager.instance.IsLevelRunning);
+            NoErrors();
+        }
+    }
+
+    [Fact]
     public void EachStartSetsTheTowersAtOtherHeights()
     {
         string Heights()
