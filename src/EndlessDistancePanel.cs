@@ -15,7 +15,7 @@ public class EndlessDistancePanel : LevelComponent
     protected override void OnPrepareLevel()
     {
         _distanceText = GetComponentInChildren<Text>(true);
-        _distanceText.font = LocalizationManager.instance.GetText(58).Font;
+        _distanceText.font = LocalizationManager.instance.GetText(LocalizationMap.Endless_Distance).Font;
 
         if (LevelManager.instance.LevelType == Enums.LevelType.Endless)
         {
@@ -37,6 +37,6 @@ public class EndlessDistancePanel : LevelComponent
 
     private string GetText(float distance)
     {
-        return LocalizedString.Get(58) + " " + distance.ToString("0") + " m";
+        return LocalizedString.Get(LocalizationMap.Endless_Distance) + " " + distance.ToString("0") + " m";
     }
 }

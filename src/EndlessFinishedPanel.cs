@@ -49,8 +49,8 @@ public class EndlessFinishedPanel : LevelComponent
         int distance = EndlessManager.instance.GetDistance();
         int bestDistance = (int)GameManager.instance.GetEndlessDistanceRecord();
 
-        ActualDistanceText.text = LocalizedString.Get(58) + " " + distance.ToString("0") + "m";
-        BestDistanceText.text = LocalizedString.Get(59) + " " + bestDistance.ToString("0") + "m";
+        ActualDistanceText.text = LocalizedString.Get(LocalizationMap.Endless_Distance) + " " + distance.ToString("0") + "m";
+        BestDistanceText.text = LocalizedString.Get(LocalizationMap.Endless_Best) + " " + bestDistance.ToString("0") + "m";
 
         yield return new WaitForSeconds(0.7f);
 

@@ -104,7 +104,7 @@ public class HUD_Panel : LevelComponent
         float halfAnimTime = animTime / 2.0f;
 
         var level = GameManager.instance.currentStage + 1 + "-" + (GameManager.instance.currentLevel + 1);
-        var text = LocalizedString.Get(55) + " " + level;
+        var text = LocalizedString.Get(LocalizationMap.Level_Level) + " " + level;
         lvlText.text = text;
 
         Color transparent = new Color(1, 1, 1, 0);
