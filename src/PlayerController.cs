@@ -836,7 +836,7 @@ public class PlayerController : LevelComponent
 
     private bool PointInObstacle(Vector3 point)
     {
-        Collider2D[] collisions = Physics2D.OverlapPointAll(point, 1 << 10);
+        Collider2D[] collisions = Physics2D.OverlapPointAll(point, 1 << Layer.Obstacle);
         return collisions.Any();
     }
 
