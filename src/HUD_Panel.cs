@@ -130,7 +130,7 @@ public class HUD_Panel : LevelComponent
 
     void PrepareProgressBar()
     {
-        if (LevelManager.instance.LevelType != default(Enums.LevelType))
+        if (LevelManager.instance.LevelType != Enums.LevelType.Normal)
         {
             progressSlider.parent.gameObject.SetActive(false);
             return;
