@@ -98,7 +98,7 @@ public class EndlessObstaclesRandomizer
 
         if (_obstaclesGenerated > (_lvlObstaclesParameter * _noOfLevels) * 1.2f)
         {
-            _obstaclesGenerated = Mathf.FloorToInt((float)_obstaclesGenerated * 0.7f);
+            _obstaclesGenerated = Mathf.FloorToInt(_obstaclesGenerated * 0.7f);
         }
 
         return result;

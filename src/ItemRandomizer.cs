@@ -156,7 +156,7 @@ public class ItemRandomizer : LevelComponent
 
     private void GetCoinFromPool(Vector3 pos)
     {
-        Coin g = coinItem.GetPooledInstance<Coin>() as Coin;
+        Coin g = coinItem.GetPooledInstance<Coin>();
         if (g != null)
         {
             g.SetParameters(pos, transform, true);
