@@ -65,20 +65,19 @@ public class HUD_Panel : LevelComponent
             return;
         }
 
-        var pointImageGameObject = pointImage;
         int PointsPrefabCount = FindObjectOfType<LevelPrefabManager>().GetPointsPrefabsCount();
 
         if (PointsPrefabCount == 0)
         {
-            Destroy(pointImageGameObject);
+            Destroy(pointImage);
             return;
         }
 
-        _pointImages.Add(pointImageGameObject.GetComponent<Image>());
+        _pointImages.Add(pointImage.GetComponent<Image>());
 
         for (int i = 1; i < PointsPrefabCount; i++)
         {
-            GameObject obj = Instantiate(pointImageGameObject, pointPanel.transform);
+            GameObject obj = Instantiate(pointImage, pointPanel.transform);
             _pointImages.Add(obj.GetComponent<Image>());
         }
     }

@@ -63,7 +63,7 @@ public class ShopManager : LevelComponent
         {
             if (PowerupShopUnlocker.instance != null)
             {
-                PowerUpType unlockedType = PowerupShopUnlocker.instance.TryUnlockNewItem();
+                PowerupShopUnlocker.instance.TryUnlockNewItem();
             }
 
             Invoke("StartCountdown", 0.2f);
