@@ -6,7 +6,7 @@ public class VerticalSpeedBoost : LevelComponent
 
     protected override void OnPrepareLevel()
     {
-        ParticleSystem componentInChildren = GetComponentInChildren<ParticleSystem>(true);
+        ParticleSystem particles = GetComponentInChildren<ParticleSystem>(true);
         Material material;
         if (ChangePostionBy > 0)
         {
@@ -16,7 +16,7 @@ public class VerticalSpeedBoost : LevelComponent
         {
             material = LevelAssetsManager.instance.MoveVertDownMaterials[-1 * ChangePostionBy - 1];
         }
-        componentInChildren.GetComponent<ParticleSystemRenderer>().material = material;
+        particles.GetComponent<ParticleSystemRenderer>().material = material;
     }
 
     private void OnTriggerEnter2D(Collider2D other)
