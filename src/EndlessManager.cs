@@ -170,10 +170,10 @@ public class EndlessManager : LevelComponent {
 
     private void DisableTutorialTriggers(GameObject obstacle)
     {
-        var slowMotionTriggers = obstacle.GetComponentsInChildren<TutorialTrigger>();
-        for (int i = 0; i < slowMotionTriggers.Count(); i++)
+        var tutorialTriggers = obstacle.GetComponentsInChildren<TutorialTrigger>();
+        for (int i = 0; i < tutorialTriggers.Count(); i++)
         {
-            Destroy(slowMotionTriggers[i]);
+            Destroy(tutorialTriggers[i]);
         }
     }
 
@@ -223,12 +223,12 @@ public class EndlessManager : LevelComponent {
 		};
 	}
 
-    private PrefabBounds TranslatePrefabBoundsToEndless(PrefabBoundaries widthTester)
+    private PrefabBounds TranslatePrefabBoundsToEndless(PrefabBoundaries prefabBoundaries)
     {
         return new PrefabBounds
         {
-            LeftBound = widthTester.LeftBoundRelative,
-            RightBound = widthTester.RightBoundRelative
+            LeftBound = prefabBoundaries.LeftBoundRelative,
+            RightBound = prefabBoundaries.RightBoundRelative
         };
     }
 }
