@@ -45,8 +45,8 @@ public class EndlessObstaclesRandomizer
                 equation1Desirability[i] = i * _lvlObstaclesParameter;
             }
             //equation 2
-            float ob = Mathf.Abs(_obstaclesGenerated - equation1Desirability[i]);
-            equation2Desirability[i] = ob == 0 ? 0.1f : ob;
+            float distance = Mathf.Abs(_obstaclesGenerated - equation1Desirability[i]);
+            equation2Desirability[i] = distance == 0 ? 0.1f : distance;
             //equation 3
             equation3Desirability[i] = 1 / equation2Desirability[i];
         }
