@@ -156,10 +156,10 @@ public class ItemRandomizer : LevelComponent
 
     private void GetCoinFromPool(Vector3 pos)
     {
-        Coin g = coinItem.GetPooledInstance<Coin>();
-        if (g != null)
+        Coin coin = coinItem.GetPooledInstance<Coin>();
+        if (coin != null)
         {
-            g.SetParameters(pos, transform, true);
+            coin.SetParameters(pos, transform, true);
            
         }else
         {
@@ -199,8 +199,8 @@ public class ItemRandomizer : LevelComponent
 			y--;
 		}
 
-		GameObject go = Instantiate(item, new Vector3(x, y, 0), Quaternion.identity, transform);
-		go.GetComponent<SinusPowerUp> ().SetValues (powerUpType, sinMoveSpeed, sinAmplitude, sinFrequency);
+		GameObject powerUp = Instantiate(item, new Vector3(x, y, 0), Quaternion.identity, transform);
+		powerUp.GetComponent<SinusPowerUp> ().SetValues (powerUpType, sinMoveSpeed, sinAmplitude, sinFrequency);
 
 	}
 
