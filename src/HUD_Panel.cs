@@ -77,8 +77,8 @@ public class HUD_Panel : LevelComponent
 
         for (int i = 1; i < PointsPrefabCount; i++)
         {
-            GameObject obj = Instantiate(pointImage, pointPanel.transform);
-            _pointImages.Add(obj.GetComponent<Image>());
+            GameObject pointImageCopy = Instantiate(pointImage, pointPanel.transform);
+            _pointImages.Add(pointImageCopy.GetComponent<Image>());
         }
     }
 

@@ -42,8 +42,8 @@ public class LifesPanel : MonoBehaviour
 
         for (int i = 1; i < playerLife; i++)
         {
-            GameObject obj = Instantiate(lifeImageGameObject, transform);
-            _lifeImages.Add(obj.GetComponent<Image>());
+            GameObject lifeImage = Instantiate(lifeImageGameObject, transform);
+            _lifeImages.Add(lifeImage.GetComponent<Image>());
         }
 
         Messenger.AddListener("PL_PlayerHitTower", OnLifeLost);
