@@ -99,7 +99,7 @@ public class ObstaclesManager : LevelComponent
             numberCubes.RemoveAll(cube => group.Contains(cube) && cube != group.ElementAt(randomIndex));
         }
 
-        CubesPositions = numberCubes.Select(gO => (int)gO.transform.position.y + 1).ToList();
+        CubesPositions = numberCubes.Select(cube => (int)cube.transform.position.y + 1).ToList();
     }
 }
 
