@@ -44,10 +44,10 @@ public class PausePanel : LevelComponent
         }
     }
 
-    private void LockPauseForTime(float v)
+    private void LockPauseForTime(float time)
     {
         _canPause = false;
-        Invoke("AllowPouse", v);
+        Invoke("AllowPouse", time);
     }
 
     private void AllowPouse()
