@@ -9,7 +9,7 @@ public class NumberCube : LevelComponent, ITriggerable
 	[Header("World 02")]
 	public Sprite warningSprite;
 	private static CyferBlat _cyferblat;
-	private ObstacleMeasurment om;
+	private ObstacleMeasurment obstacleMeasurment;
 	private bool measurmentEnded = false;
 	private bool onCorrectPosition = false;
 	private bool playerMoved = false;
@@ -51,7 +51,7 @@ public class NumberCube : LevelComponent, ITriggerable
 
 		rightCameraBound = Camera.main.orthographicSize * -2f;
 
-		om = transform.parent.GetComponentInParent<ObstacleMeasurment>();
+		obstacleMeasurment = transform.parent.GetComponentInParent<ObstacleMeasurment>();
 		cubeId = transform.position.x;
 	}
 
@@ -111,18 +111,18 @@ public class NumberCube : LevelComponent, ITriggerable
 	{
 		if (measurmentEnded) return;
 
-		if (om == null)
+		if (obstacleMeasurment == null)
 		{
-			om = transform.parent.GetComponentInParent<ObstacleMeasurment>();
+			obstacleMeasurment = transform.parent.GetComponentInParent<ObstacleMeasurment>();
 		}
 
-		if (om != null)
+		if (obstacleMeasurment != null)
 		{
-			om.StopObstacleStats(answer);
+			obstacleMeasurment.StopObstacleStats(answer);
 		}
 		HideEquation();
 
-		om = null;
+		obstacleMeasurment = null;
 		measurmentEnded = true;
 	}
 
