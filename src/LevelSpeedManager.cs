@@ -166,8 +166,8 @@ public class LevelSpeedManager : MonoBehaviour
 
     public void PortalSpeedUp(Portal exitPortal)
     {
-        PlayerController pc = FindObjectOfType<PlayerController>();
-        float xPosDifference = exitPortal.transform.position.x - pc.transform.position.x;
+        PlayerController player = FindObjectOfType<PlayerController>();
+        float xPosDifference = exitPortal.transform.position.x - player.transform.position.x;
 
         LevelSpeed = PortalEnterSpeed;
 
