@@ -169,10 +169,10 @@ public class Coin : PooledObject
 
         switch (other.gameObject.tag)
         {
-            case "Player":
+            case Tag.Player:
                 GetCoin();
                 break;
-            case "GetCoinObject":
+            case Tag.GetCoinObject:
                 _goToPlayer = true;
                 break;
             default:
@@ -184,7 +184,7 @@ public class Coin : PooledObject
     {
         switch (other.gameObject.tag)
         {
-            case "CoinMagnet":
+            case Tag.CoinMagnet:
                 if (!_goToPlayer) transform.position = Vector2.MoveTowards(transform.position, other.transform.position, 0.7f);
                 break;
             default:
@@ -196,7 +196,7 @@ public class Coin : PooledObject
     {
         switch (collision.gameObject.tag)
         {
-            case "CoinMagnet":
+            case Tag.CoinMagnet:
                 transform.position = new Vector3(Mathf.Round(transform.position.x), Mathf.Round(transform.position.y), 0);
                 SetCoinSprite(true);
                 break;

@@ -47,7 +47,7 @@ public class DestroyablePowerUp : BasePowerUp, ILaserInteractable
         {
             switch (other.gameObject.tag)
             {
-                case "Player":
+                case Tag.Player:
                     //2. odpal animacje , dzwieki , itp
 
                     if (collectParticleSystem != null)

@@ -27,7 +27,7 @@ public class EndlessDistancePanel : LevelComponent
             gameObject.SetActive(false);
         }
 
-        _levelPrefab = GameObject.FindGameObjectWithTag("LevelBasePrefab").transform;
+        _levelPrefab = GameObject.FindGameObjectWithTag(Tag.LevelBasePrefab).transform;
     }
 
     private void Update()

@@ -66,7 +66,7 @@ public class EndlessManager : LevelComponent {
 	void Start () 
 	{
         
-        _instanitiatedLevelPrefab = GameObject.FindGameObjectWithTag("LevelBasePrefab");
+        _instanitiatedLevelPrefab = GameObject.FindGameObjectWithTag(Tag.LevelBasePrefab);
         _prefabsParentObject = _instanitiatedLevelPrefab.transform.GetChild (0);
 
         var _levelObstacles = GetComponentInChildren<LevelDeserializer>().EndlessObstacles;

@@ -9,7 +9,7 @@ public class HorizontalSpeedBonus : MonoBehaviour {
     {
         switch (other.gameObject.tag)
         {
-            case "Player":
+            case Tag.Player:
                 float speedMultipliedChange = ChangeSpeedBy * LevelSpeedManager.instance.SpeedMultiplier;
                 float time = AffectionTime / LevelSpeedManager.instance.SpeedMultiplier;
                 Messenger.Broadcast<float, float>("PL_PlayerAffectedByHorizontalSpeedBonus", speedMultipliedChange, time);

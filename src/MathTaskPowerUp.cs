@@ -81,7 +81,7 @@ public class MathTaskPowerUp : BasePowerUp, ITriggerable
     {
         switch (other.gameObject.tag)
         {
-            case "Player":
+            case Tag.Player:
                 if (collectParticleSystem != null)
                     collectParticleSystem.Play();
 

@@ -67,7 +67,7 @@ public class NumberCube : LevelComponent, ITriggerable
 
 	void OnTriggerEnter2D(Collider2D other)
 	{
-		if (other.CompareTag("Player"))
+		if (other.CompareTag(Tag.Player))
 		{
 			StopObstacle(true);
 		}

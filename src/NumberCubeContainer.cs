@@ -7,7 +7,7 @@ public class NumberCubeContainer : MonoBehaviour
 	{
 		switch (other.gameObject.tag) 
 		{
-		case "Player":
+		case Tag.Player:
 			Messenger.Broadcast ("PL_PlayerPassedTower");
 			bool isObstacle = transform.GetComponentsInChildren<Transform>().Count() > 1;
 			if (!isObstacle)

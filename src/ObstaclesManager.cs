@@ -26,7 +26,7 @@ public class ObstaclesManager : LevelComponent
 
     protected override void OnPrepareLevel()
     {
-        var basePrefab = GameObject.FindGameObjectWithTag("LevelBasePrefab");
+        var basePrefab = GameObject.FindGameObjectWithTag(Tag.LevelBasePrefab);
         _allObstacles = basePrefab.GetComponentsInChildren<RandomHeightObstacle>(true).ToList();
         _measurmentObstacles = _allObstacles.Where(obs => obs.isMeasurmentObstacle == true).ToList();
 

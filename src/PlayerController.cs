@@ -141,18 +141,18 @@ public class PlayerController : LevelComponent
 
     private void OnTriggerEnter2D(Collider2D other)
     {
-        if (other.gameObject.tag == "TowerRock" || other.gameObject.tag == "NumberCube" || other.gameObject.tag == "TurretProjectile" || other.gameObject.tag == "BossLaser" || other.gameObject.tag == "Obstacle" || other.gameObject.tag == "Adversity") 
+        if (other.gameObject.tag == Tag.TowerRock || other.gameObject.tag == Tag.NumberCube || other.gameObject.tag == Tag.TurretProjectile || other.gameObject.tag == Tag.BossLaser || other.gameObject.tag == Tag.Obstacle || other.gameObject.tag == Tag.Adversity) 
         {
             PlayerHitObstacleInfo(other);
             PlayerHitObstacle (other.gameObject.tag);
         }
         else 
         {  
-            if (other.gameObject.tag == "TowerPassedTrigger")
+            if (other.gameObject.tag == Tag.TowerPassedTrigger)
             {
                 Messenger.Broadcast("PL_PlayerPassedTower");
             }
-            else if (other.gameObject.tag == "LevelEndPrefab")
+            else if (other.gameObject.tag == Tag.LevelEndPrefab)
             {
                 LevelEnd endComponent = other.gameObject.GetComponent<LevelEnd>();
                 if (endComponent == null || endComponent.delayTime == 0)
@@ -182,7 +182,7 @@ public class PlayerController : LevelComponent
 
 	private void PlayerHitObstacle(string tag)
 	{
-        if (tag == "TurretProjectile" && AntiProjectile.activeInHierarchy) 
+        if (tag == Tag.TurretProjectile && AntiProjectile.activeInHierarchy) 
         {
             return;
         }

@@ -11,7 +11,7 @@ public class Portal : MonoBehaviour
 	{
 		switch (other.gameObject.tag)
 		{
-			case "Player":	
+			case Tag.Player:	
 				if (Part == Enums.PortalPart.Enter)
 				{
 					Portal exit = RandomizeExit();

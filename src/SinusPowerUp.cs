@@ -39,7 +39,7 @@ public class SinusPowerUp : BasePowerUp, ITriggerable
     {
         switch (other.gameObject.tag)
         {
-            case "Player":
+            case Tag.Player:
                 if (collectParticleSystem != null)
                     collectParticleSystem.Play();
 

@@ -11,7 +11,7 @@ public class SlowMotionTrigger : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D other)
     {
-        if (other.CompareTag("Player"))
+        if (other.CompareTag(Tag.Player))
         {
             FindObjectOfType<LevelTimeManager>().SlowMotionInTime(SlowMotionTime, 0.5f);
         }

@@ -22,7 +22,7 @@ public class VerticalSpeedBoost : LevelComponent
     private void OnTriggerEnter2D(Collider2D other)
     {
         string tag = other.gameObject.tag;
-        if (tag == "Player")
+        if (tag == Tag.Player)
         {
             Messenger.Broadcast<int>("PL_PlayerAffectedByVerticalSpeedBoost", ChangePostionBy);
         }
