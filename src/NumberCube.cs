@@ -4,7 +4,7 @@ public class NumberCube : LevelComponent, ITriggerable
 {
 	public SpriteRenderer NumberCubeSprite;
 	public float WarningAnimationTime = 2;
-	private float rightCameraBound;
+	private float leftCameraBound;
 
 	[Header("World 02")]
 	public Sprite warningSprite;
@@ -49,7 +49,7 @@ public class NumberCube : LevelComponent, ITriggerable
 			Debug.LogError("NumberCube: brak SpriteRenderer");
 		}
 
-		rightCameraBound = Camera.main.orthographicSize * -2f;
+		leftCameraBound = Camera.main.orthographicSize * -2f;
 
 		obstacleMeasurment = transform.parent.GetComponentInParent<ObstacleMeasurment>();
 		cubeId = transform.position.x;
@@ -59,7 +59,7 @@ public class NumberCube : LevelComponent, ITriggerable
 
 	void Update()
 	{
-		if (transform.position.x < rightCameraBound)
+		if (transform.position.x < leftCameraBound)
 		{
 			StopObstacle(false);
 		}
