@@ -81,7 +81,7 @@ public class LevelAssetsManager : MonoBehaviour
             return;
         }
 
-        LevelPrefab = GameObject.FindGameObjectWithTag("LevelBasePrefab");
+        LevelPrefab = GameObject.FindGameObjectWithTag(Tag.LevelBasePrefab);
         playerController = FindObjectOfType<PlayerController>();
     }
 
@@ -111,6 +111,6 @@ public class LevelAssetsManager : MonoBehaviour
         area.PanelType = CyferBlat.PanelType.Numeric;
         area.changeStateOnStart = true;
 
-        Messenger.Broadcast<CyferBlatFormatArea>("PL_PlayerEnteredFormatArea", area);
+        Messenger.Broadcast<CyferBlatFormatArea>(Message.PlayerEneteredFormatArea, area);
     }
 }

@@ -50,7 +50,7 @@ public class Trigger : MonoBehaviour
         }
         switch (other.gameObject.tag)
         {
-            case "Player":
+            case Tag.Player:
                 Invoke("DoTrigger", myDelay);
                 break;
         }
