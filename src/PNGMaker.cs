@@ -98,7 +98,7 @@ public class PNGMaker : MonoBehaviour
             time += _deltaTime;
             _deltaTime = 0f;
             StartCoroutine(TakeSingleScreenshot());
-            yield return new WaitForSeconds(1f / (float)FrameRate);
+            yield return new WaitForSeconds(1f / FrameRate);
 
             Debug.Log(time);
         }

@@ -239,7 +239,7 @@ public class PrefabEditor : MonoBehaviour
 				Destroy (_instanitiatedPrefabToInsert.gameObject);
 			}
 
-			_instanitiatedPrefabToInsert = Instantiate (_validatedPrefabToInsert) as GameObject;
+			_instanitiatedPrefabToInsert = Instantiate (_validatedPrefabToInsert);
 			_instanitiatedPrefabToInsert.transform.SetParent (transform);
 		}
 	}

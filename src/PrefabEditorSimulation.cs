@@ -159,7 +159,7 @@ public class PrefabEditorSimulation : MonoBehaviour
 
 	void StartSinglePrefabSimulation ()
 	{
-		_simulatedPrefab = Instantiate (_prefabEditor.PrefabsContainer.gameObject) as GameObject;
+		_simulatedPrefab = Instantiate (_prefabEditor.PrefabsContainer.gameObject);
 		_simulatedPrefab.transform.SetParent (_simulationContainer.transform);
 		_simulatedPrefab.transform.position = Vector3.zero;
 		_simulatedPrefab.transform.position = new Vector3 (SimulationSpawnPointX, _simulatedPrefab.transform.position.y, _simulatedPrefab.transform.position.z);
