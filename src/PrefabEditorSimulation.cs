@@ -52,11 +52,11 @@ public class PrefabEditorSimulation : MonoBehaviour
 
 		if (_simulationRunning) 
 		{
-			if (SimulationMode == global::SimulationMode.SinglePrefab) 
+			if (SimulationMode == SimulationMode.SinglePrefab) 
 			{
 				UpdateSinglePrefabSimulation ();
 			} 
-			else if (SimulationMode == global::SimulationMode.MultiplePrefabs) 
+			else if (SimulationMode == SimulationMode.MultiplePrefabs) 
 			{
 				UpdateMultiplePrefabSimulation ();
 			}
@@ -115,11 +115,11 @@ public class PrefabEditorSimulation : MonoBehaviour
 		CancelInvoke ("StopSimulationAfterPlayerMovementEnd");
 		_simulationRunning = true;
 
-		if (SimulationMode == global::SimulationMode.SinglePrefab) 
+		if (SimulationMode == SimulationMode.SinglePrefab) 
 		{
 			StartSinglePrefabSimulation ();
 		} 
-		else if (SimulationMode == global::SimulationMode.MultiplePrefabs) 
+		else if (SimulationMode == SimulationMode.MultiplePrefabs) 
 		{
 			StartMultiplePrefabsSimulation ();
 		}
@@ -133,11 +133,11 @@ public class PrefabEditorSimulation : MonoBehaviour
 
 	void StopSimulation()
 	{
-		if (SimulationMode == global::SimulationMode.SinglePrefab) 
+		if (SimulationMode == SimulationMode.SinglePrefab) 
 		{
 			StopSinglePrefabSimulation ();
 		} 
-		else if (SimulationMode == global::SimulationMode.MultiplePrefabs) 
+		else if (SimulationMode == SimulationMode.MultiplePrefabs) 
 		{
 			StopMultiplePrefabsSimulation ();
 		}
