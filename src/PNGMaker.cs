@@ -108,8 +108,8 @@ public class PNGMaker : MonoBehaviour
             var bytes = ImageConversion.EncodeToPNG(texture);
             // With the defaults the first file is PNGsForGIF/Capture__0.png; _index is kept
             // between captures, so numbering continues.
-            string filename2 = Path.Combine(basePath, ScreenshotPrefix) + "_" + _index + ".png";
-            File.WriteAllBytes(filename2, bytes);
+            string filename = Path.Combine(basePath, ScreenshotPrefix) + "_" + _index + ".png";
+            File.WriteAllBytes(filename, bytes);
             Destroy(texture);
             _index++;
         }
