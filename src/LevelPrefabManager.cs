@@ -140,8 +140,8 @@ public class LevelPrefabManager : LevelComponent
 
         foreach (var levelPrefab in _serializedLevelContainer.LevelPrefabs)
         {
-            var instance = Instantiate(levelPrefab, _prefabsParentObject);
-            instance.gameObject.SetActive(false);
+            var prefabInstance = Instantiate(levelPrefab, _prefabsParentObject);
+            prefabInstance.gameObject.SetActive(false);
         }
     }
 
