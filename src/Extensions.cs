@@ -107,16 +107,16 @@ public static class Extensions
         float distance = float.PositiveInfinity;
         var refPos = referencePoint.position;
 
-        foreach (var obj in ncs)
+        foreach (var numberCube in ncs)
         {
 
             // Ignore number cubes that are behind this one
-            if (obj.transform.position.x < refPos.x)
+            if (numberCube.transform.position.x < refPos.x)
             {
                 continue;
             }
 
-            Vector3 diff = obj.transform.position - refPos;
+            Vector3 diff = numberCube.transform.position - refPos;
             // Squared distance keeps the same ordering as true distance without a square root;
             // when no cube lies at or ahead of the reference x, the method returns null.
             float curDistance = diff.sqrMagnitude;
@@ -124,7 +124,7 @@ public static class Extensions
             if (curDistance < distance)
             {
                 distance = curDistance;
-                closestNc = obj;
+                closestNc = numberCube;
             }
 
         }
