@@ -13,9 +13,9 @@ public class ObjectPool : MonoBehaviour
     public static ObjectPool GetPool(PooledObject prefab)
     {
         // The pool object survives scene loads, so instances parented to it do too.
-        GameObject obj = new GameObject(prefab.name + " Pool");
-        DontDestroyOnLoad(obj);
-        ObjectPool pool = obj.AddComponent<ObjectPool>();
+        GameObject poolObject = new GameObject(prefab.name + " Pool");
+        DontDestroyOnLoad(poolObject);
+        ObjectPool pool = poolObject.AddComponent<ObjectPool>();
         pool.prefab = prefab;
 
         return pool;
