@@ -75,10 +75,8 @@ public class AboveNumberPanel : MonoBehaviour
         }
     }
 
-    public void SetAboveNumberPanel(int pos)
+    public void SetAboveNumberPanel(int position)
     {
-        int position = pos;
-
         for (int p = 1; p <= 9; p++)
         {
             float howCloseToPosition = Mathf.Abs(position - p);

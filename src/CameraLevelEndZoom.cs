@@ -84,7 +84,6 @@ public class CameraLevelEndZoom : LevelComponent
         htOrtocam.Add("onupdate", "OnZoomValue");
 
         Hashtable htPosition = new Hashtable();            
-        Vector3 v20=transform.TransformPoint(new Vector3(DestinatePosition1.x, DestinatePosition1.y, transform.position.z));
         htPosition.Add("position", new Vector3(DestinatePosition1.x, DestinatePosition1.y, transform.position.z));
         htPosition.Add("islocal", true);
         htPosition.Add("time", iTimeTween);

@@ -200,9 +200,7 @@ public class InputSlider : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
     public float GetSliderPercentage()
     {
         float suwakWidth = maxX - minX;
-        float proc = sliderRT.anchoredPosition.x / suwakWidth + 0.5f;
-
-        return proc;
+        return sliderRT.anchoredPosition.x / suwakWidth + 0.5f;
     }
 
     int FindNearestPositionX(RectTransform suwakRT)

@@ -84,8 +84,7 @@ public class VerticalMovementHandlerController : LevelComponent
         while (timer < animTime)
         {
             timer += Time.deltaTime;
-            Vector2 tmpPos = Vector2.Lerp(startPos, newPos, timer / animTime);
-            _frameTransform.anchoredPosition = tmpPos;
+            _frameTransform.anchoredPosition = Vector2.Lerp(startPos, newPos, timer / animTime);
             yield return null;
         }
         _frameTransform.anchoredPosition = newPos;
