@@ -35,8 +35,8 @@ public class CockpitShake : MonoBehaviour {
     private void Update() {
         _transformManager.ChangeRotationBy(new Vector3(_desiredHitShakeRotation,0,0));
         
-        var position = 0f;
-        var value = Mathf.SmoothDamp(transform.localPosition.y, _desiredHitShakePosition, ref position, 0.05f);
+        var velocity = 0f;
+        var value = Mathf.SmoothDamp(transform.localPosition.y, _desiredHitShakePosition, ref velocity, 0.05f);
         _transformManager.ChangePositionBy(new Vector3(0, value - transform.localPosition.y, 0));
     }
 

@@ -14,10 +14,10 @@ public class CocpitRotation : LevelComponent {
     private CameraTransformManager _transformManager;
 
     private void Update() {
-        var position = 0f;
+        var velocity = 0f;
         var value = transform.localRotation.eulerAngles.x;
         value = value > 180f ? value - 360f : value;
-        value = Mathf.SmoothDamp(value, _desiredRotation, ref position,_dampingRate);
+        value = Mathf.SmoothDamp(value, _desiredRotation, ref velocity,_dampingRate);
         var change = value - transform.localRotation.eulerAngles.x;
         if (change != 0) {
             _transformManager.ChangeRotationBy(new Vector3(change, 0, 0));
