@@ -19,7 +19,7 @@ public class CameraLevelEndZoom : LevelComponent
     private float _startCameraSize;
 
     private bool _levelEnded;
-    private bool _levelEnded2;
+    private bool _cameraZoomRequested;
 
     Vector2 _w01_destinatePosition = new Vector2(1.25f, 5.75f);
     Vector2 _w02_destinatePosition = new Vector2(-.21f, 7.19f);
@@ -110,6 +110,6 @@ public class CameraLevelEndZoom : LevelComponent
 
     public void ZoomCamera()
     {
-        _levelEnded2 = true;
+        _cameraZoomRequested = true;
     }
 }

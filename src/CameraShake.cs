@@ -127,7 +127,7 @@ public class CameraShake : MonoBehaviour
     private void ResetPosition()
     {
         var diff = _startPosition - transform.localPosition;
-        var diffNormalized = diff - diff.z * Vector3.forward;
-        _transformManager.ChangePositionBy(diffNormalized);
+        var diffWithoutZ = diff - diff.z * Vector3.forward;
+        _transformManager.ChangePositionBy(diffWithoutZ);
     }
 }

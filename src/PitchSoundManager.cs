@@ -6,7 +6,7 @@ public class PitchSoundManager : LevelComponent {
     private AudioSource _audioSource;
     private AudioClip _myClip;
     private int _lengthSamples;
-    private int _position2;
+    private int _samplePosition;
     private int _sampleRate;
     private int _freq = 44100;
     public float _length = 10f;
@@ -54,15 +54,15 @@ public class PitchSoundManager : LevelComponent {
     {
         for (int i = 0; i < data.Length; i++)
         {
-            float t = Mathf.PI * 2 * _frequency * _position2 / _sampleRate;
+            float t = Mathf.PI * 2 * _frequency * _samplePosition / _sampleRate;
             data[i] = Mathf.Sin(t);
-            _position2 = _position2 + 1;
+            _samplePosition = _samplePosition + 1;
         }
     }
 
     private void OnAudioSetPosition(int newPosition)
     {
-        _position2 = newPosition;
+        _samplePosition = newPosition;
     }
     
 }
