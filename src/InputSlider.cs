@@ -134,17 +134,17 @@ public class InputSlider : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 
         if (SnapToNumber)
         {
-            int num = FindNearestPositionX(sliderRT);
+            int nearestIndex = FindNearestPositionX(sliderRT);
             currentDiscretePosition = GetSliderPercentage();
 
-            sliderRT.anchoredPosition = new Vector2(snapPositions[num], startPos.y);
-            currentStandardPosition = num + 1;
+            sliderRT.anchoredPosition = new Vector2(snapPositions[nearestIndex], startPos.y);
+            currentStandardPosition = nearestIndex + 1;
             SetPosition(currentStandardPosition);
             DashboardController.instance.SetStandardPlayerPosition(currentStandardPosition);
 
             if (ScaleRaycastTarget)
             {
-                if(num == 0 || num == 8)
+                if(nearestIndex == 0 || nearestIndex == 8)
                 {
                     sliderRT.sizeDelta = new Vector2(parentRT.sizeDelta.y * 0.5555556f * touchSizeWidth, parentRT.sizeDelta.y * touchSizeHeight);
                 }
@@ -179,8 +179,8 @@ public class InputSlider : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 
     internal void SetPercentage(float percentage)
     {
-        float np = (percentage - 0.5f) * (maxX - minX);
-        sliderRT.anchoredPosition = new Vector2(np, startPos.y);
+        float newX = (percentage - 0.5f) * (maxX - minX);
+        sliderRT.anchoredPosition = new Vector2(newX, startPos.y);
 
         SetVisualSliderFrame();
     }

@@ -20,19 +20,19 @@ public class InputTapAndSwipePanel : MonoBehaviour, IPointerDownHandler, IDragHa
         if (DashboardController.instance.canMove)
         {
             SetRect(inputRT, 0, 0, 0, 0);
-            int num = 1;
+            int position = 1;
 
             Vector2 localMousePosition;
             RectTransformUtility.ScreenPointToLocalPointInRectangle(inputRT, eventData.position, null, out localMousePosition);
 
             percentage = GetPercentageOnRT(localMousePosition.x, inputRT.rect.width);
 
-            float cp = Mathf.Lerp(1, 10, percentage);
-            num = Mathf.Clamp(Mathf.FloorToInt(cp), 1, 9);
+            float exactPosition = Mathf.Lerp(1, 10, percentage);
+            position = Mathf.Clamp(Mathf.FloorToInt(exactPosition), 1, 9);
 
-            AboveNumberPanel.instance.SetAboveNumberPanel(num);
-            DashboardController.instance.verticalMovementHandlerController.SetFramePosition(num, true);
-            OnNewPositionSelected(num);
+            AboveNumberPanel.instance.SetAboveNumberPanel(position);
+            DashboardController.instance.verticalMovementHandlerController.SetFramePosition(position, true);
+            OnNewPositionSelected(position);
             steeringLocked = false;
         }
     }

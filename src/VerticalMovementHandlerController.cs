@@ -39,9 +39,9 @@ public class VerticalMovementHandlerController : LevelComponent
     private void SetFrameBoundry()
     {
         float width = _numberPanelTransform.rect.width;
-        float num = width * 0.99f / 9f;
-        LeftBound = (float)(-4f) * num;
-        RightBound = 4f * num;
+        float slotWidth = width * 0.99f / 9f;
+        LeftBound = (float)(-4f) * slotWidth;
+        RightBound = 4f * slotWidth;
     }
 
     public void SetFramePosition(int numbalaPosition, bool force = false)
