@@ -33,14 +33,14 @@ public class VerticalMovementHandlerController : LevelComponent
     {
         _frameImage = GetComponent<Image>();
         SetFrameBoundry();
-        Messenger.AddListener<Enums.PlayerMovementType>("PL_PlayerMovementTypeChanged", new Callback<Enums.PlayerMovementType>(OnPlayerMovementTypeChanged));
+        Messenger.AddListener<Enums.PlayerMovementType>("PL_PlayerMovementTypeChanged", OnPlayerMovementTypeChanged);
     }
 
     private void SetFrameBoundry()
     {
         float width = _numberPanelTransform.rect.width;
         float slotWidth = width * 0.99f / 9f;
-        LeftBound = (float)(-4f) * slotWidth;
+        LeftBound = -4f * slotWidth;
         RightBound = 4f * slotWidth;
     }
 
@@ -48,7 +48,7 @@ public class VerticalMovementHandlerController : LevelComponent
     {
         if (!_isAnimating || force)
         {
-            float pos = Mathf.InverseLerp(1f, 9f, (float)numbalaPosition);
+            float pos = Mathf.InverseLerp(1f, 9f, numbalaPosition);
             SetFramePosition(pos, force);
         }
     }
