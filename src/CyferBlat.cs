@@ -356,7 +356,7 @@ public class CyferBlat : LevelComponent {
         AboveNumberPanel.instance.SetNumbersEnabled(visibleElements);
     }
 
-    IEnumerator AnimatePanel(int invisibleIndexes, float delay)
+    IEnumerator AnimatePanel(int invisibleIndex, float delay)
     {
         var timer = 0f;
         yield return new WaitForSeconds(delay);
@@ -366,8 +366,8 @@ public class CyferBlat : LevelComponent {
 
             for (var ip = 0; ip < HiddenNumbers; ip++)
             {
-                _numberTexts[invisibleIndexes].text = visibility == false ? string.Empty : (invisibleIndexes + 1).ToString();
-                _imageComponent[invisibleIndexes].enabled = visibility;
+                _numberTexts[invisibleIndex].text = visibility == false ? string.Empty : (invisibleIndex + 1).ToString();
+                _imageComponent[invisibleIndex].enabled = visibility;
             }
 
             timer += Time.deltaTime;
@@ -376,8 +376,8 @@ public class CyferBlat : LevelComponent {
 
         for (var i = 0; i < HiddenNumbers; i++)
         {
-            _numberTexts[invisibleIndexes].text = string.Empty;
-            _imageComponent[invisibleIndexes].enabled = false;
+            _numberTexts[invisibleIndex].text = string.Empty;
+            _imageComponent[invisibleIndex].enabled = false;
         }
     }
 
@@ -401,7 +401,7 @@ public class CyferBlat : LevelComponent {
     {
         var rndTest = rand.Next(0, 2);
         int rndEquation;
-        int intOne, intTwo, intThree;
+        int firstOperand, secondOperand;
 
         string equationString = string.Empty;
         if (rndTest == 0)
@@ -421,14 +421,14 @@ public class CyferBlat : LevelComponent {
         switch (rndEquation)
         {
             case 0:
-                intTwo = rand.Next(1, newNumber - 1);
-                intThree = newNumber - intTwo;
-                equationString = intTwo + " + " + intThree;
+                firstOperand = rand.Next(1, newNumber - 1);
+                secondOperand = newNumber - firstOperand;
+                equationString = firstOperand + " + " + secondOperand;
                 break;
             case 1:
-                intTwo = rand.Next(newNumber + 1, 9);
-                intThree = intTwo - newNumber;
-                equationString = intTwo + " - " + intThree;
+                firstOperand = rand.Next(newNumber + 1, 9);
+                secondOperand = firstOperand - newNumber;
+                equationString = firstOperand + " - " + secondOperand;
                 break;
         }
 
