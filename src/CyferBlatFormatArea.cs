@@ -14,7 +14,7 @@ public class CyferBlatFormatArea : MonoBehaviour
     {        
         switch (other.gameObject.tag)
         {
-            case "Player":
+            case Tag.Player:
                 Messenger.Broadcast("PL_PlayerEnteredFormatArea", this);
                 break;
 

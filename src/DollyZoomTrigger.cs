@@ -10,7 +10,7 @@ public class DollyZoomTrigger : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D other)
     {
-        if (other.CompareTag("Player"))
+        if (other.CompareTag(Tag.Player))
         {
             PlanManager.instance.StartDollyZoom(dollyZoomParams);
         }

@@ -137,13 +137,13 @@ public class FxSoundManager : MonoBehaviour
     {
         switch (tag)
         {
-            case "TowerRock":
+            case Tag.TowerRock:
                 PlayFxOnce(playerHitObstacle);
                 break;
-            case "NumberCube":
+            case Tag.NumberCube:
                 PlayFxOnce(playerHitNumberCube);
                 break;
-            case "Adversity":
+            case Tag.Adversity:
                 PlayFxOnce(playerHitAdversity);
                 break;
             default:

@@ -10,7 +10,7 @@ public class PlayerMovementTypeTrigger : MonoBehaviour
     public Enums.PlayerMovementType MovmentType;
     private void OnTriggerEnter2D(Collider2D other)
     {
-        if (other.CompareTag("Player"))
+        if (other.CompareTag(Tag.Player))
         {
             Messenger.Broadcast("PL_PlayerMovementTypeChanged", MovmentType);
         }
