@@ -146,7 +146,7 @@ public class BackgroundPlaneGenerator : LevelComponent
         // The speed is reset from the starting level speed here, so changes received before the
         // start are discarded.
         BackgroundSpeed = 2.7f * FindObjectOfType<LevelSpeedManager>().StartingLevelSpeed;
-        Messenger.AddListener<float>("SM_LevelSpeedChanged", OnLevelSpeedChanged);
+        Messenger.AddListener<float>(Message.LevelSpeedChanged, OnLevelSpeedChanged);
     }
 
     protected override void OnPauseToggle(bool paused)

@@ -35,11 +35,11 @@ public class CameraShake : MonoBehaviour
         _transformManager = GetComponent<CameraTransformManager>();
         _levelSpeedManager = FindObjectOfType<LevelSpeedManager>();
 
-        Messenger.AddListener("LS_LaserHit", Shake);
-        Messenger.AddListener("PL_PlayerHitTower", Shake);
+        Messenger.AddListener(Message.LaserHit, Shake);
+        Messenger.AddListener(Message.PlayerHitTower, Shake);
 
-        Messenger.AddListener<float>("SM_LevelSpeedChanged", ReactToLevelSpeedChange);
-        Messenger.AddListener<float>("PL_PlayerHitUpOrDown", OnPlayerHitUpOrDown);
+        Messenger.AddListener<float>(Message.LevelSpeedChanged, ReactToLevelSpeedChange);
+        Messenger.AddListener<float>(Message.PlayerHitUpOrDown, OnPlayerHitUpOrDown);
     }
 
     // Update is called once per frame

@@ -29,7 +29,7 @@ public class CameraShootRecoil : MonoBehaviour
         _desiredZRotation = _startRotationZ;
 
         _transformManager = GetComponent<CameraTransformManager>();
-        Messenger.AddListener("PL_PlayerUsedWeapon", OnWeaponShot);
+        Messenger.AddListener(Message.PlayerUsedWeapon, OnWeaponShot);
     }
 
     // Update is called once per frame

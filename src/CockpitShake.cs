@@ -27,8 +27,8 @@ public class CockpitShake : MonoBehaviour {
 
         _transformManager = GetComponent<CameraTransformManager>();
 
-        Messenger.AddListener("LS_LaserHit", OnLaserHit);
-        Messenger.AddListener<float>("PL_PlayerHitUpOrDown", OnPlayerHitUpOrDown);
+        Messenger.AddListener(Message.LaserHit, OnLaserHit);
+        Messenger.AddListener<float>(Message.PlayerHitUpOrDown, OnPlayerHitUpOrDown);
     }
 
 

@@ -38,7 +38,7 @@ public class CocpitRotation : LevelComponent {
     }
 
     protected override void OnPrepareLevel() {
-        Messenger.AddListener("PL_PlayerMoved", PlayerMoved);
+        Messenger.AddListener(Message.PlayerMoved, PlayerMoved);
         _player = FindObjectOfType<PlayerController>();
         _transformManager = GetComponent<CameraTransformManager>();
 

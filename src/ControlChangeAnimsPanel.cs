@@ -16,7 +16,7 @@ public class ControlChangeAnimsPanel : MonoBehaviour
 
     void Start()
     {
-        Messenger.AddListener<Enums.PlayerMovementType>("PL_PlayerMovementTypeChanged", ShowControlChangeAnimation);
+        Messenger.AddListener<Enums.PlayerMovementType>(Message.PlayerMovementTypeChanged, ShowControlChangeAnimation);
     }
 
     //

@@ -82,8 +82,8 @@ public class CyferBlat : LevelComponent {
 
     void Start()
     {
-        Messenger.AddListener<CyferBlatFormatArea>("PL_PlayerEnteredFormatArea", ChangeFormatOnDisplay);
-        Messenger.AddListener("PL_PlayerPassedTower", OnPlayerPassedTower);
+        Messenger.AddListener<CyferBlatFormatArea>(Message.PlayerEneteredFormatArea, ChangeFormatOnDisplay);
+        Messenger.AddListener(Message.PlayerPassedTower, OnPlayerPassedTower);
         StartGUI();
     }
     

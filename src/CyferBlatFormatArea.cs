@@ -15,7 +15,7 @@ public class CyferBlatFormatArea : MonoBehaviour
         switch (other.gameObject.tag)
         {
             case Tag.Player:
-                Messenger.Broadcast("PL_PlayerEnteredFormatArea", this);
+                Messenger.Broadcast(Message.PlayerEneteredFormatArea, this);
                 break;
 
             default:

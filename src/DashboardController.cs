@@ -47,20 +47,20 @@ public class DashboardController : LevelComponent
 
     public void SetStandardPlayerPosition(int newPosition)
     {
-        Messenger.Broadcast<int>("PL_PlayerPositionSelected", newPosition);
+        Messenger.Broadcast<int>(Message.PlayerPositionSelected, newPosition);
     }
 
     public void SetDiscretePlayerPosition(float newPosition)
     {
-        Messenger.Broadcast<float>("PL_PlayerDiscretePositionSelected", newPosition);
+        Messenger.Broadcast<float>(Message.PlayerDiscretePositionSelected, newPosition);
     }
 
     protected override void OnPrepareLevel()
     {
-        Messenger.AddListener<int>("PL_PlayerPositionChangedByOtherSource", PlayerPositionChangedByOtherSource);
-        Messenger.AddListener<Portal>("PL_PlayerEnteredPortal", OnPortalEnter);
-        Messenger.AddListener("PL_PlayerExitPortal", OnPortalExit);
-        Messenger.AddListener<Enums.PlayerMovementType>("PL_PlayerMovementTypeChanged", OnSetNewMovementType);
+        Messenger.AddListener<int>(Message.PlayerPositionChangedByOtherSource, PlayerPositionChangedByOtherSource);
+        Messenger.AddListener<Portal>(Message.PlayerEnteredPortal, OnPortalEnter);
+        Messenger.AddListener(Message.PlayerExitPortal, OnPortalExit);
+        Messenger.AddListener<Enums.PlayerMovementType>(Message.PlayerMovementTypeChanged, OnSetNewMovementType);
     }
 
     protected override void OnLevelStart()

@@ -54,7 +54,7 @@ public class FxSoundManager : MonoBehaviour
 
     void Start()
     {
-        Messenger.AddListener<float>("PL_PlayerHitUpOrDown", OnPlayerHitUpOrDown);
+        Messenger.AddListener<float>(Message.PlayerHitUpOrDown, OnPlayerHitUpOrDown);
     }
 
     public void PlayFxOnce(AudioClip ac)

@@ -105,7 +105,7 @@ public class InputSlider : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
                 sliderRT.anchoredPosition = new Vector2(newPos, startPos.y);
             }
 
-            Messenger.Broadcast("PL_SliderOnBeginDrag");
+            Messenger.Broadcast(Message.SliderOnBeginDrag);
         }
     }
 
@@ -124,7 +124,7 @@ public class InputSlider : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
                 DashboardController.instance.SetDiscretePlayerPosition(GetSliderPercentage());
             }
 
-            Messenger.Broadcast("PL_SliderOnDrag");
+            Messenger.Broadcast(Message.SliderOnDrag);
         }
     }
 

@@ -29,6 +29,6 @@ public class LevelVelocityBasedMovementController : LevelComponent {
         _levelSpeedManager = FindObjectOfType<LevelSpeedManager>();
         _transformManager = GetComponent<CameraTransformManager>();
 
-        Messenger.AddListener<float>("SM_LevelSpeedChanged", ReactToLevelSpeedChange);
+        Messenger.AddListener<float>(Message.LevelSpeedChanged, ReactToLevelSpeedChange);
     }
 }

@@ -12,7 +12,7 @@ public class PlayerMovementTypeTrigger : MonoBehaviour
     {
         if (other.CompareTag(Tag.Player))
         {
-            Messenger.Broadcast("PL_PlayerMovementTypeChanged", MovmentType);
+            Messenger.Broadcast(Message.PlayerMovementTypeChanged, MovmentType);
         }
     }
 }

@@ -33,7 +33,7 @@ public class VerticalMovementHandlerController : LevelComponent
     {
         _frameImage = GetComponent<Image>();
         SetFrameBoundry();
-        Messenger.AddListener<Enums.PlayerMovementType>("PL_PlayerMovementTypeChanged", OnPlayerMovementTypeChanged);
+        Messenger.AddListener<Enums.PlayerMovementType>(Message.PlayerMovementTypeChanged, OnPlayerMovementTypeChanged);
     }
 
     private void SetFrameBoundry()
