@@ -84,8 +84,7 @@ public class GameManager : MonoBehaviour
         }
         set
         {
-            var _intValue = value ? 1 : 0;
-            PlayerPrefs.SetInt("UserInfoSent", _intValue);
+            PlayerPrefs.SetInt("UserInfoSent", value ? 1 : 0);
         }
     }
 

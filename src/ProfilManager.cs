@@ -80,8 +80,7 @@ public class ProfilManager : MonoBehaviour
 		}
 		set
 		{
-			int value2 = (value ? 1 : 0);
-			PlayerPrefs.SetInt("ProfilesDirty", value2);
+			PlayerPrefs.SetInt("ProfilesDirty", value ? 1 : 0);
 		}
 	}
 

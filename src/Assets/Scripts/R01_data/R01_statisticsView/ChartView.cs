@@ -73,7 +73,7 @@ namespace Assets.Scripts.R01_data.R01_statisticsView
                 Destroy(InfoIcon.transform.GetChild(0).gameObject);
             }
 
-            var infoIcon = Instantiate(infoIconPrefab, InfoIcon);
+            Instantiate(infoIconPrefab, InfoIcon);
         }
     }
 }
