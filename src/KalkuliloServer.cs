@@ -115,8 +115,8 @@ public class KalkuliloServer
     {
         var request = new UnityWebRequest(GetServerURL() + requestURL);
         byte[] bytes = Encoding.UTF8.GetBytes(bodyJson);
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(bytes);
-        request.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
+        request.uploadHandler = new UploadHandlerRaw(bytes);
+        request.downloadHandler = new DownloadHandlerBuffer();
         request.method = UnityWebRequest.kHttpVerbPUT;
         request.SetRequestHeader("Content-Type", "application/json");
         request.chunkedTransfer = false;

@@ -86,7 +86,7 @@ public class ProfilManager : MonoBehaviour
 
 	private void Awake()
 	{
-		if ((bool)instance)
+		if (instance)
 		{
 			if (instance != this)
 			{
@@ -111,7 +111,7 @@ public class ProfilManager : MonoBehaviour
 		}
 		int lastProfilId = PlayerPrefs.GetInt("lastProfileId", -1);
 		currentProfil = FindCurrentProfil(lastProfilId);
-		if ((bool)currentProfil)
+		if (currentProfil)
 		{
 			currentProfil.SelectProfil();
 		}
@@ -222,7 +222,7 @@ public class ProfilManager : MonoBehaviour
 		{
 			count = 2;
 		}
-		profilListRT.sizeDelta = new Vector2(profilListRT.sizeDelta.x, (float)count * num + (float)component.padding.top + (float)component.padding.bottom);
+		profilListRT.sizeDelta = new Vector2(profilListRT.sizeDelta.x, count * num + component.padding.top + component.padding.bottom);
 	}
 
 	internal void SetDeleteButtons()

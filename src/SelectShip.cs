@@ -29,7 +29,7 @@ public class SelectShip : MonoBehaviour
 
 	public void Awake()
 	{
-		if ((bool)instance)
+		if (instance)
 		{
 			if (instance != this)
 			{
