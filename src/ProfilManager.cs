@@ -149,11 +149,11 @@ public class ProfilManager : MonoBehaviour
 		{
 			return null;
 		}
-		foreach (ProfilPanel allProfile in allProfiles)
+		foreach (ProfilPanel profilPanel in allProfiles)
 		{
-			if (allProfile.profil.profilId == lastProfilId)
+			if (profilPanel.profil.profilId == lastProfilId)
 			{
-				return allProfile;
+				return profilPanel;
 			}
 		}
 		return null;
@@ -197,10 +197,10 @@ public class ProfilManager : MonoBehaviour
 
 	private void CreateGUIProfil(Profil p)
 	{
-		GameObject obj = UnityEngine.Object.Instantiate(profilPanelPrefab, profilListRT);
-		ProfilPanel component = obj.GetComponent<ProfilPanel>();
-		component.SetProfil(p);
-		allProfiles.Add(component);
+		GameObject panelObject = UnityEngine.Object.Instantiate(profilPanelPrefab, profilListRT);
+		ProfilPanel profilPanel = panelObject.GetComponent<ProfilPanel>();
+		profilPanel.SetProfil(p);
+		allProfiles.Add(profilPanel);
 	}
 
 	internal void SelectProfile(ProfilPanel pp)
@@ -216,13 +216,13 @@ public class ProfilManager : MonoBehaviour
 	internal void ProfilListSetSize()
 	{
 		int count = allProfiles.Count;
-		VerticalLayoutGroup component = profilListRT.GetComponent<VerticalLayoutGroup>();
-		float num = profilPanelHeight + component.spacing;
+		VerticalLayoutGroup layout = profilListRT.GetComponent<VerticalLayoutGroup>();
+		float rowHeight = profilPanelHeight + layout.spacing;
 		if (count < 2)
 		{
 			count = 2;
 		}
-		profilListRT.sizeDelta = new Vector2(profilListRT.sizeDelta.x, count * num + component.padding.top + component.padding.bottom);
+		profilListRT.sizeDelta = new Vector2(profilListRT.sizeDelta.x, count * rowHeight + layout.padding.top + layout.padding.bottom);
 	}
 
 	internal void SetDeleteButtons()
@@ -431,22 +431,22 @@ public class ProfilManager : MonoBehaviour
 			return new Profil[0];
 		}
 		StreamReader streamReader = new StreamReader(path);
-		string text = streamReader.ReadToEnd();
-		if (text == string.Empty)
+		string json = streamReader.ReadToEnd();
+		if (json == string.Empty)
 		{
 			streamReader.Close();
 			return new Profil[0];
 		}
 		streamReader.Close();
-		return JsonHelper.GetJsonArray<Profil>(text);
+		return JsonHelper.GetJsonArray<Profil>(json);
 	}
 
 	public void GetAllProfilesGUI()
 	{
-		Profil[] array = ReadAllProfiles();
-		for (int i = 0; i < array.Length; i++)
+		Profil[] profiles = ReadAllProfiles();
+		for (int i = 0; i < profiles.Length; i++)
 		{
-			CreateGUIProfil(array[i]);
+			CreateGUIProfil(profiles[i]);
 		}
 	}
 
@@ -459,13 +459,13 @@ public class ProfilManager : MonoBehaviour
 			fileStream.Close();
 		}
 		StreamWriter streamWriter = new StreamWriter(path, append: false);
-		Profil[] array = new Profil[allProfiles.Count];
+		Profil[] profiles = new Profil[allProfiles.Count];
 		for (int i = 0; i < allProfiles.Count; i++)
 		{
-			array[i] = allProfiles[i].profil;
+			profiles[i] = allProfiles[i].profil;
 		}
-		string value = JsonHelper.ArrayToJson(array);
-		streamWriter.Write(value);
+		string json = JsonHelper.ArrayToJson(profiles);
+		streamWriter.Write(json);
 		streamWriter.Close();
 	}
 }
