@@ -229,12 +229,12 @@ public class SelectShip : MonoBehaviour
 			return;
 		}
 		ChangePosition(allShips[currentShip].gameObject, centerPos.position, rightPos.position, animTime);
-		int num = currentShip - 1;
-		if (num < 0)
+		int previousShip = currentShip - 1;
+		if (previousShip < 0)
 		{
-			num = shipCount - 1;
+			previousShip = shipCount - 1;
 		}
-		if (!allShips[num].isVisible)
+		if (!allShips[previousShip].isVisible)
 		{
 			currentShip--;
 		}
@@ -255,12 +255,12 @@ public class SelectShip : MonoBehaviour
 			return;
 		}
 		ChangePosition(allShips[currentShip].gameObject, centerPos.position, leftPos.position, animTime);
-		int num = currentShip + 1;
-		if (num >= shipCount)
+		int nextShip = currentShip + 1;
+		if (nextShip >= shipCount)
 		{
-			num = 0;
+			nextShip = 0;
 		}
-		if (!allShips[num].isVisible)
+		if (!allShips[nextShip].isVisible)
 		{
 			currentShip++;
 		}
@@ -290,17 +290,17 @@ public class SelectShip : MonoBehaviour
 		swipeBlocked = false;
 	}
 
-	public void ChangePosition(GameObject obj, Vector3 startPos, Vector3 endPos, float time)
+	public void ChangePosition(GameObject ship, Vector3 startPos, Vector3 endPos, float time)
 	{
-		if (!obj)
+		if (!ship)
 		{
 			return;
 		}
-		obj.transform.position = startPos;
+		ship.transform.position = startPos;
 		Hashtable hashtable = new Hashtable();
 		hashtable.Add("position", endPos);
 		hashtable.Add("time", time);
 		hashtable.Add("name", "changePos");
-		iTween.MoveTo(obj, hashtable);
+		iTween.MoveTo(ship, hashtable);
 	}
 }
