@@ -601,15 +601,15 @@ public class MainMenuController : MonoBehaviour
         switch (gameDifficulty)
         {
             case 0:
-                gameDifficultyText.LocalizationId = 2;
+                gameDifficultyText.LocalizationId = LocalizationMap.MainMenu_Normal;
                 break;
 
             case 1:
-                gameDifficultyText.LocalizationId = 3;
+                gameDifficultyText.LocalizationId = LocalizationMap.MainMenu_Hard;
                 break;
 
             case 2:
-                gameDifficultyText.LocalizationId = 4;
+                gameDifficultyText.LocalizationId = LocalizationMap.MainMenu_Expert;
                 break;
         }
 

@@ -21,7 +21,7 @@ public class NumberCubeMeasurmentTrigger : MonoBehaviour
     {
         switch (other.gameObject.tag)
         {
-            case "Player":
+            case Tag.Player:
                 DoTrigger();
                 break;
         }
