@@ -338,8 +338,8 @@ public class GameManager : MonoBehaviour
             {
                 var maxStarCount = 3 * (numberOfLevels - 1);
                 float actualStarCount = 0f;
-                var endlessLevel = instance.currentUserProgress.GetNumberOfStarsPerStage();
-                actualStarCount = endlessLevel[currentStage];
+                var starsPerStage = instance.currentUserProgress.GetNumberOfStarsPerStage();
+                actualStarCount = starsPerStage[currentStage];
 
                 if (actualStarCount > (maxStarCount * nextStageTreshold))
                 {

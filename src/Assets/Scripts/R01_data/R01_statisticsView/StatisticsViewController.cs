@@ -223,8 +223,8 @@ namespace Assets.Scripts.R01_data.R01_statisticsView
             if (chartResponse.ChartResponseCode != ResponseCode.NotEnoughData)
             {
                 Texture2D texture = new Texture2D(800, 600, TextureFormat.RGBA32, false);
-                byte[] b64 = Convert.FromBase64String(chartResponse.Chart);
-                texture.LoadImage(b64);
+                byte[] imageBytes = Convert.FromBase64String(chartResponse.Chart);
+                texture.LoadImage(imageBytes);
                 Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 
                 chartView.SetValues(chartResponse.ChartName, sprite, chartResponse.ChartTitle, chartResponse.AdditionalData.ToDictionary());
