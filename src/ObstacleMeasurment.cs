@@ -67,9 +67,9 @@ public class ObstacleMeasurment : MonoBehaviour
         {
             obstacleMeasurmentData = new ObstacleMeasurmentData(true);
             var numberCubeOBJ = GetComponentInChildren<NumberCube>().gameObject.transform.GetChild(0).gameObject;
-            GameObject obj = Instantiate(LevelAssetsManager.instance.NumberCubeMeasurmentTrigger_prefab, numberCubeOBJ.transform);
-            NumberCubeMeasurmentTrigger nc = obj.GetComponent<NumberCubeMeasurmentTrigger>();
-            nc.SetObstacleMeasurment(this);
+            GameObject triggerObject = Instantiate(LevelAssetsManager.instance.NumberCubeMeasurmentTrigger_prefab, numberCubeOBJ.transform);
+            NumberCubeMeasurmentTrigger trigger = triggerObject.GetComponent<NumberCubeMeasurmentTrigger>();
+            trigger.SetObstacleMeasurment(this);
             obstacleMeasurmentData.numberCubeValue = this.gameObject.GetComponent<RandomHeightObstacle>().GetCubeHeight().Value;
             LevelMeasurmentManager.instance.AddMeasurmentData(obstacleMeasurmentData);
         }

@@ -337,13 +337,13 @@ public class UserProgress
             // total.
             for (int j = 0; j < numberOfLevelPerStage - 1; j++)
             {
-                int temp = GetStars(i, j, true);
-                if(temp == 4)
+                int levelStars = GetStars(i, j, true);
+                if(levelStars == 4)
                 {
                     // A perfect level counts as 3, e.g. levels with 3, 4 and 1 stars give 7.
-                    temp = 3;   //To perfect star nie zwaisze
+                    levelStars = 3;   //To perfect star nie zwaisze
                 }
-                numberOfStars += temp;
+                numberOfStars += levelStars;
             }
             numbersOfStars.Add(numberOfStars);
 

@@ -15,7 +15,7 @@ public static class UserProgressFilesManager
     {
         UserProgress up;
 
-        string temp;
+        string json;
 
         string profilsPath = Application.persistentDataPath + "/";
         // E.g. name "p1" with id 2 gives "<persistentDataPath>/p1_2.txt"; save and delete build
@@ -29,9 +29,9 @@ public static class UserProgressFilesManager
         }
 
         StreamReader sr = new StreamReader(profilFile);
-        temp =sr.ReadToEnd();
+        json =sr.ReadToEnd();
 
-        if (temp == string.Empty)
+        if (json == string.Empty)
         {
             sr.Close();
             return new UserProgress(GameManager.instance.numberOfStages, GameManager.instance.numberOfLevels);
@@ -40,7 +40,7 @@ public static class UserProgressFilesManager
         // JsonUtility fills public and SerializeField fields from the text; fields absent from the
         // text keep their defaults.
         sr.Close();
-        up = JsonUtility.FromJson<UserProgress>(temp);
+        up = JsonUtility.FromJson<UserProgress>(json);
 
         return up;
     }
@@ -53,7 +53,7 @@ public static class UserProgressFilesManager
 
         Debug.Log("SaveAllProfiles " + profilsPath);
 
-        string temp;
+        string json;
 
         string profilFile = profilsPath + profil.name + "_" + profil.profilId + ".txt";
 
@@ -64,10 +64,10 @@ public static class UserProgressFilesManager
         }
 
 
-        temp = JsonUtility.ToJson(up);
+        json = JsonUtility.ToJson(up);
         // The false argument overwrites the file instead of appending.
         StreamWriter sw = new StreamWriter(profilFile, false);
-        sw.Write(temp);
+        sw.Write(json);
         sw.Close();
     }
 
