@@ -976,11 +976,11 @@ public class MainMenuController : MonoBehaviour
         loadingPanel.alpha = 0f;
     }
 
-    internal void UpdateLoadingPanel(float v)
+    internal void UpdateLoadingPanel(float progress)
     {
-        loadingSlider.value = v;
+        loadingSlider.value = progress;
         if (percentageText != null)
-            percentageText.text = (Mathf.CeilToInt(v * 100)).ToString() + "%";
+            percentageText.text = (Mathf.CeilToInt(progress * 100)).ToString() + "%";
     }
     #endregion
 

@@ -25,9 +25,9 @@ public static class PlatformDependendHelper
 
     static bool AndroidCheckPackageAppIsPresent(string package)
     {
-        AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject ca = up.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaObject packageManager = ca.Call<AndroidJavaObject>("getPackageManager");
+        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJavaObject packageManager = currentActivity.Call<AndroidJavaObject>("getPackageManager");
         // Uses the current Unity activity's package manager; each installed package is read across
         // JNI until a match, so the cost grows with the number of apps.
         AndroidJavaObject apps = packageManager.Call<AndroidJavaObject>("getInstalledPackages", 0);
