@@ -66,7 +66,7 @@ public class BasicRaycastLaser : RaycastLaser
             float time2 = Mathf.InverseLerp(1f, Frequency, i);
             float num = AmplitudeCurve.Evaluate(time2) * MaxAmplitude;
             float y = (i % 2 != 0) ? (0f - num) : num;
-            _lineRenderer.SetPosition(i, new Vector3((x2 - _laserStartPoint.x) / (float)(Frequency - i), y, 0f));
+            _lineRenderer.SetPosition(i, new Vector3((x2 - _laserStartPoint.x) / (Frequency - i), y, 0f));
         }
         transform.Rotate(Vector3.right, 5000f * Noise * Time.deltaTime);
     }

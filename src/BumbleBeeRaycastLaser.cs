@@ -57,7 +57,7 @@ public class BumbleBeeRaycastLaser : RaycastLaser
         for (int i = 1; i < 10; i++)
         {
             float y = (i % 2 != 0) ? (-0.2f) : 0.2f;
-            _lineRenderer.SetPosition(i, new Vector3((x2 - _laserStartPoint.x) / (float)(10 - i), y, 0f));
+            _lineRenderer.SetPosition(i, new Vector3((x2 - _laserStartPoint.x) / (10 - i), y, 0f));
         }
     }
 

@@ -21,7 +21,7 @@ public class Projectile : PooledObject
     {
         rig2d = GetComponent<Rigidbody2D>();
         spriteRend = GetComponent<SpriteRenderer>();
-        if ((Object)spriteRend == null)
+        if (spriteRend == null)
         {
             spriteRend = GetComponentInChildren<SpriteRenderer>();
         }
@@ -44,22 +44,22 @@ public class Projectile : PooledObject
             GameObject gameObject = collision.gameObject;
             Vector3 position = base.transform.position;
             DestroyablePowerUp componentInParent = gameObject.GetComponentInParent<DestroyablePowerUp>();
-            if ((Object)componentInParent != null)
+            if (componentInParent != null)
             {
                 componentInParent.Interact(projWeapon);
             }
             BossOneController componentInParent2 = gameObject.GetComponentInParent<BossOneController>();
-            if ((Object)componentInParent2 != null)
+            if (componentInParent2 != null)
             {
                 componentInParent2.Interact(projWeapon);
             }
             BossTwoController2 componentInParent3 = gameObject.GetComponentInParent<BossTwoController2>();
-            if ((Object)componentInParent3 != null)
+            if (componentInParent3 != null)
             {
                 componentInParent3.Interact(projWeapon);
             }
             BossTwoMinion2 componentInParent4 = gameObject.GetComponentInParent<BossTwoMinion2>();
-            if ((Object)componentInParent4 != null)
+            if (componentInParent4 != null)
             {
                 componentInParent4.Interact(projWeapon);
             }
@@ -78,7 +78,7 @@ public class Projectile : PooledObject
     {
         float timer = 0f;
         float startY = base.transform.position.y;
-        float endY = startY + (float)yOffset;
+        float endY = startY + yOffset;
         float tmpY = 0f;
         while (timer < animTime)
         {

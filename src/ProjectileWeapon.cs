@@ -33,7 +33,7 @@ public class ProjectileWeapon : WeaponBase
 
     private IEnumerator ShootingSeries()
     {
-        if ((Object)weaponSO == null)
+        if (weaponSO == null)
         {
             weaponSO = playerController.currentWeapon;
         }
@@ -41,15 +41,15 @@ public class ProjectileWeapon : WeaponBase
         while (projCount > 0)
         {
             projCount--;
-            if ((Object)weaponSO.projectilePrefab != null)
+            if (weaponSO.projectilePrefab != null)
             {
                 Projectile pooledInstance = weaponSO.projectilePrefab.GetPooledInstance<Projectile>();
                 pooledInstance.transform.position = base.transform.position;
-                float num = weaponSO.seriesScale.Evaluate(((float)projCount + 1f) / (float)weaponSO.numberOfShotsInSeries);
+                float num = weaponSO.seriesScale.Evaluate((projCount + 1f) / weaponSO.numberOfShotsInSeries);
                 pooledInstance.transform.localScale = new Vector3(num, num, 1f);
                 pooledInstance.GetComponent<Projectile>().StartProjectile(this, weaponSO.projectilePower, weaponSO.projectileLifeTime);
             }
-            else if ((Object)weaponSO.projectileThreeLevelPrefab != null)
+            else if (weaponSO.projectileThreeLevelPrefab != null)
             {
                 ProjectileThreeLevel pooledInstance2 = weaponSO.projectileThreeLevelPrefab.GetPooledInstance<ProjectileThreeLevel>();
                 pooledInstance2.transform.position = base.transform.position;

@@ -8,7 +8,7 @@ public class RocketsWarningPanel : MonoBehaviour
 
 	private void Awake()
 	{
-		if ((bool)instance)
+		if (instance)
 		{
 			if (instance != this)
 			{

@@ -30,10 +30,10 @@ public abstract class WeaponBase : MonoBehaviour
 
     internal void InstatiateParticles(ParticlePoolObject particlePrefab, Vector3 position, Transform parent)
     {
-        if (!((Object)particlePrefab == null))
+        if (!(particlePrefab == null))
         {
             ParticlePoolObject pooledInstance = particlePrefab.GetPooledInstance<ParticlePoolObject>();
-            if ((Object)pooledInstance != null)
+            if (pooledInstance != null)
             {
                 pooledInstance.SetParameters(position, parent);
             }
