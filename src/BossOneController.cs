@@ -166,7 +166,7 @@ public class BossOneController : BossController, ILaserInteractable
             _laserPointerRenderer.endWidth = .05f;
             // The ray is 25 units long and tests layer 8 only (mask 256). On a hit the line ends
             // 0.2 past the hit point, otherwise at 25 units.
-            var hit = Physics2D.Raycast(_laserStartPosition, _direction, 25f, 1 << 8);
+            var hit = Physics2D.Raycast(_laserStartPosition, _direction, 25f, 1 << Layer.Player);
             bool isPlayerHit = hit.collider != null;
             // The timer wraps into a 2.5 s period. At 0.625 s the sine is at its peak, lifting the
             // line end 0.1 units.

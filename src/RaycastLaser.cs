@@ -128,7 +128,7 @@ public abstract class RaycastLaser : WeaponBase
     private GameObject GetRaycastHitPoint(out Vector2 hitPoint)
     {
         _laserStartPoint = _playerPosition.position + Vector3.up * RaycastYOffset;
-        RaycastHit2D raycastHit = Physics2D.Raycast(_laserStartPoint, Vector2.right, _distanceToRightScreenBound, 1049600);
+        RaycastHit2D raycastHit = Physics2D.Raycast(_laserStartPoint, Vector2.right, _distanceToRightScreenBound, (1 << Layer.Obstacle) | (1 << Layer.BossEntity));
         bool isHit = raycastHit.collider != null;
         if (isHit)
         {
