@@ -41,37 +41,37 @@ public class Projectile : PooledObject
     {
         if (!(collision.gameObject.tag == "Coin") && !(collision.gameObject.tag == "TurretProjectile") && !(collision.gameObject.tag == "PowerUp") && !(collision.gameObject.tag == "VerticalSpeedBoost") && !(collision.gameObject.tag == "Untagged"))
         {
-            GameObject gameObject = collision.gameObject;
+            GameObject hitObject = collision.gameObject;
             Vector3 position = base.transform.position;
-            DestroyablePowerUp componentInParent = gameObject.GetComponentInParent<DestroyablePowerUp>();
-            if (componentInParent != null)
+            DestroyablePowerUp powerUp = hitObject.GetComponentInParent<DestroyablePowerUp>();
+            if (powerUp != null)
             {
-                componentInParent.Interact(projWeapon);
+                powerUp.Interact(projWeapon);
             }
-            BossOneController componentInParent2 = gameObject.GetComponentInParent<BossOneController>();
-            if (componentInParent2 != null)
+            BossOneController bossOne = hitObject.GetComponentInParent<BossOneController>();
+            if (bossOne != null)
             {
-                componentInParent2.Interact(projWeapon);
+                bossOne.Interact(projWeapon);
             }
-            BossTwoController2 componentInParent3 = gameObject.GetComponentInParent<BossTwoController2>();
-            if (componentInParent3 != null)
+            BossTwoController2 bossTwo = hitObject.GetComponentInParent<BossTwoController2>();
+            if (bossTwo != null)
             {
-                componentInParent3.Interact(projWeapon);
+                bossTwo.Interact(projWeapon);
             }
-            BossTwoMinion2 componentInParent4 = gameObject.GetComponentInParent<BossTwoMinion2>();
-            if (componentInParent4 != null)
+            BossTwoMinion2 minion = hitObject.GetComponentInParent<BossTwoMinion2>();
+            if (minion != null)
             {
-                componentInParent4.Interact(projWeapon);
+                minion.Interact(projWeapon);
             }
-            projWeapon.OnHit(gameObject, position);
+            projWeapon.OnHit(hitObject, position);
             Messenger.Broadcast("LS_LaserHit");
             DestroyMe();
         }
     }
 
-    public void AnimateYPos(int xOffset, float animTime)
+    public void AnimateYPos(int yOffset, float animTime)
     {
-        StartCoroutine(AnimateYPosCoroutine(xOffset, animTime));
+        StartCoroutine(AnimateYPosCoroutine(yOffset, animTime));
     }
 
     private IEnumerator AnimateYPosCoroutine(int yOffset, float animTime)
