@@ -23,17 +23,17 @@ public class ProjectileThreeLevel : Projectile
 
     private void SpawnThreeProjectiles()
     {
-        Projectile pooledInstance = smallProjectilePrefab.GetPooledInstance<Projectile>();
-        pooledInstance.transform.position = new Vector3(base.transform.position.x, base.transform.position.y, base.transform.position.z);
-        pooledInstance.StartProjectile(projWeapon, weaponSO.projectilePower, weaponSO.projectileLifeTime);
-        pooledInstance.AnimateYPos(1, 0.2f);
-        Projectile pooledInstance2 = smallProjectilePrefab.GetPooledInstance<Projectile>();
-        pooledInstance2.transform.position = base.transform.position;
-        pooledInstance2.StartProjectile(projWeapon, weaponSO.projectilePower, weaponSO.projectileLifeTime);
-        Projectile pooledInstance3 = smallProjectilePrefab.GetPooledInstance<Projectile>();
-        pooledInstance3.transform.position = new Vector3(base.transform.position.x, base.transform.position.y, base.transform.position.z);
-        pooledInstance3.StartProjectile(projWeapon, weaponSO.projectilePower, weaponSO.projectileLifeTime);
-        pooledInstance3.AnimateYPos(-1, 0.2f);
+        Projectile upperProjectile = smallProjectilePrefab.GetPooledInstance<Projectile>();
+        upperProjectile.transform.position = new Vector3(base.transform.position.x, base.transform.position.y, base.transform.position.z);
+        upperProjectile.StartProjectile(projWeapon, weaponSO.projectilePower, weaponSO.projectileLifeTime);
+        upperProjectile.AnimateYPos(1, 0.2f);
+        Projectile middleProjectile = smallProjectilePrefab.GetPooledInstance<Projectile>();
+        middleProjectile.transform.position = base.transform.position;
+        middleProjectile.StartProjectile(projWeapon, weaponSO.projectilePower, weaponSO.projectileLifeTime);
+        Projectile lowerProjectile = smallProjectilePrefab.GetPooledInstance<Projectile>();
+        lowerProjectile.transform.position = new Vector3(base.transform.position.x, base.transform.position.y, base.transform.position.z);
+        lowerProjectile.StartProjectile(projWeapon, weaponSO.projectilePower, weaponSO.projectileLifeTime);
+        lowerProjectile.AnimateYPos(-1, 0.2f);
         timer = 0f;
         isMoving = false;
         ReturnToPool();

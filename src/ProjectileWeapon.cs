@@ -45,15 +45,15 @@ public class ProjectileWeapon : WeaponBase
             {
                 Projectile pooledInstance = weaponSO.projectilePrefab.GetPooledInstance<Projectile>();
                 pooledInstance.transform.position = base.transform.position;
-                float num = weaponSO.seriesScale.Evaluate((projCount + 1f) / weaponSO.numberOfShotsInSeries);
-                pooledInstance.transform.localScale = new Vector3(num, num, 1f);
+                float scale = weaponSO.seriesScale.Evaluate((projCount + 1f) / weaponSO.numberOfShotsInSeries);
+                pooledInstance.transform.localScale = new Vector3(scale, scale, 1f);
                 pooledInstance.GetComponent<Projectile>().StartProjectile(this, weaponSO.projectilePower, weaponSO.projectileLifeTime);
             }
             else if (weaponSO.projectileThreeLevelPrefab != null)
             {
-                ProjectileThreeLevel pooledInstance2 = weaponSO.projectileThreeLevelPrefab.GetPooledInstance<ProjectileThreeLevel>();
-                pooledInstance2.transform.position = base.transform.position;
-                pooledInstance2.GetComponent<Projectile>().StartProjectile(this, weaponSO.projectilePower, weaponSO.projectileLifeTime);
+                ProjectileThreeLevel threeLevelProjectile = weaponSO.projectileThreeLevelPrefab.GetPooledInstance<ProjectileThreeLevel>();
+                threeLevelProjectile.transform.position = base.transform.position;
+                threeLevelProjectile.GetComponent<Projectile>().StartProjectile(this, weaponSO.projectilePower, weaponSO.projectileLifeTime);
             }
             else
             {
