@@ -60,13 +60,13 @@ public class BasicRaycastLaser : RaycastLaser
     {
         Vector3 position = transform.InverseTransformPoint(hitPoint);
         float x = position.x * (time / playerController.currentWeapon.shotTime);
-        float x2 = transform.TransformPoint(new Vector2(x, 0f)).x;
+        float worldX = transform.TransformPoint(new Vector2(x, 0f)).x;
         for (int i = 1; i < Frequency; i++)
         {
-            float time2 = Mathf.InverseLerp(1f, Frequency, i);
-            float num = AmplitudeCurve.Evaluate(time2) * MaxAmplitude;
-            float y = (i % 2 != 0) ? (0f - num) : num;
-            _lineRenderer.SetPosition(i, new Vector3((x2 - _laserStartPoint.x) / (Frequency - i), y, 0f));
+            float curvePosition = Mathf.InverseLerp(1f, Frequency, i);
+            float amplitude = AmplitudeCurve.Evaluate(curvePosition) * MaxAmplitude;
+            float y = (i % 2 != 0) ? (0f - amplitude) : amplitude;
+            _lineRenderer.SetPosition(i, new Vector3((worldX - _laserStartPoint.x) / (Frequency - i), y, 0f));
         }
         transform.Rotate(Vector3.right, 5000f * Noise * Time.deltaTime);
     }

@@ -51,13 +51,13 @@ public class BumbleBeeRaycastLaser : RaycastLaser
     {
         Vector3 position = transform.InverseTransformPoint(hitPoint);
         float x = position.x * (time / playerController.currentWeapon.shotTime);
-        float x2 = transform.TransformPoint(new Vector2(x, 0f)).x;
+        float worldX = transform.TransformPoint(new Vector2(x, 0f)).x;
         _lineRenderer.startWidth = StartWidth;
         _lineRenderer.endWidth = EndWidth;
         for (int i = 1; i < 10; i++)
         {
             float y = (i % 2 != 0) ? (-0.2f) : 0.2f;
-            _lineRenderer.SetPosition(i, new Vector3((x2 - _laserStartPoint.x) / (10 - i), y, 0f));
+            _lineRenderer.SetPosition(i, new Vector3((worldX - _laserStartPoint.x) / (10 - i), y, 0f));
         }
     }
 
