@@ -93,29 +93,26 @@ public class BasicRaycastLaser : RaycastLaser
             return;
         }
         everyTwoFrames = true;
-        GameObject[] lightElemntsToDisable = LightElemntsToDisable;
-        foreach (GameObject gameObject in lightElemntsToDisable)
+        foreach (GameObject lightElement in LightElemntsToDisable)
         {
-            gameObject.SetActive(!gameObject.activeSelf);
+            lightElement.SetActive(!lightElement.activeSelf);
         }
     }
 
     protected override void OnPostShootBegin()
     {
-        GameObject[] lightElemntsToDisable = LightElemntsToDisable;
-        foreach (GameObject gameObject in lightElemntsToDisable)
+        foreach (GameObject lightElement in LightElemntsToDisable)
         {
-            gameObject.SetActive(false);
+            lightElement.SetActive(false);
         }
         InstatiateParticles(playerController.currentWeapon.reloadParticlePrefab, transform.position, transform);
     }
 
     protected override void OnPostShootEnd()
     {
-        GameObject[] lightElemntsToDisable = LightElemntsToDisable;
-        foreach (GameObject gameObject in lightElemntsToDisable)
+        foreach (GameObject lightElement in LightElemntsToDisable)
         {
-            gameObject.SetActive(true);
+            lightElement.SetActive(true);
         }
         transform.rotation = Quaternion.identity;
     }
