@@ -13,7 +13,7 @@ public abstract class RaycastLaser : WeaponBase
 
     protected Vector2 _lastHitPoint;
 
-    private Transform _playerPosition;
+    private Transform _playerTransform;
 
     private float _timeToFire;
 
@@ -25,7 +25,7 @@ public abstract class RaycastLaser : WeaponBase
 
     private void Awake()
     {
-        _playerPosition = UnityEngine.Object.FindObjectOfType<PlayerController>().transform;
+        _playerTransform = UnityEngine.Object.FindObjectOfType<PlayerController>().transform;
     }
 
     private void Update()
@@ -127,7 +127,7 @@ public abstract class RaycastLaser : WeaponBase
 
     private GameObject GetRaycastHitPoint(out Vector2 hitPoint)
     {
-        _laserStartPoint = _playerPosition.position + Vector3.up * RaycastYOffset;
+        _laserStartPoint = _playerTransform.position + Vector3.up * RaycastYOffset;
         RaycastHit2D raycastHit = Physics2D.Raycast(_laserStartPoint, Vector2.right, _distanceToRightScreenBound, (1 << Layer.Obstacle) | (1 << Layer.BossEntity));
         bool isHit = raycastHit.collider != null;
         if (isHit)
@@ -144,18 +144,18 @@ public abstract class RaycastLaser : WeaponBase
     protected virtual void LaserInteraction(GameObject hitGameobject, Vector2 hitPoint)
     {
         _isTargetHit = false;
-        ILaserInteractable component = hitGameobject.GetComponent<ILaserInteractable>();
-        if (component != null)
+        ILaserInteractable interactable = hitGameobject.GetComponent<ILaserInteractable>();
+        if (interactable != null)
         {
-            component.Interact(this);
+            interactable.Interact(this);
             _isTargetHit = true;
         }
         else
         {
-            ILaserInteractable componentInParent = hitGameobject.GetComponentInParent<ILaserInteractable>();
-            if (componentInParent != null)
+            ILaserInteractable parentInteractable = hitGameobject.GetComponentInParent<ILaserInteractable>();
+            if (parentInteractable != null)
             {
-                componentInParent.Interact(this);
+                parentInteractable.Interact(this);
                 _isTargetHit = true;
             }
         }
