@@ -19,9 +19,9 @@ public class BossTwoMinion2 : MonoBehaviour, ILaserInteractable
     void Start () {
         GetComponentInChildren<Animator>().SetTrigger("Fly");
 
-        foreach (var objects in MaskObjects)
+        foreach (var maskObject in MaskObjects)
         {
-            objects.SetActive(false);
+            maskObject.SetActive(false);
         }
 
         MaskObjects.RandomElement().SetActive(true);
@@ -38,10 +38,10 @@ public class BossTwoMinion2 : MonoBehaviour, ILaserInteractable
 
     private void ShootRocket()
     {
-        var rock = RocketPrefab.GetPooledInstance<AdversityProjectile>();
-        rock.transform.position = new Vector3(transform.position.x, transform.position.y + 0.5f, 0f);
-        rock.movementVector = Vector3.left;
-        rock.Velocity = RocketVelocity;
+        var rocket = RocketPrefab.GetPooledInstance<AdversityProjectile>();
+        rocket.transform.position = new Vector3(transform.position.x, transform.position.y + 0.5f, 0f);
+        rocket.movementVector = Vector3.left;
+        rocket.Velocity = RocketVelocity;
     }
 
     private void ConnectWitOtherMinions()
