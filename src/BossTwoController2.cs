@@ -136,7 +136,7 @@ public class BossTwoController2 : BossController, ILaserInteractable
 
     private void PrepareCannon(int position, int cannonNo)
     {
-        float _rotationTime = DifficultyParameters[_actualDifficulty].RocketShootDelay - 0.7f;
+        float rotationTime = DifficultyParameters[_actualDifficulty].RocketShootDelay - 0.7f;
 
         Vector3 rocketWorldPosition = new Vector3(-8f, position - 1 + 0.5f);        
         Vector2 directionToRocket = (Vector2)(rocketWorldPosition - Cannons[cannonNo].position);
@@ -145,7 +145,7 @@ public class BossTwoController2 : BossController, ILaserInteractable
         var direction = directionToRocket / distance;
 
         var angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg +180f;
-        iTween.RotateTo(Cannons[cannonNo].gameObject, Quaternion.AngleAxis(angle, Vector3.forward).eulerAngles, _rotationTime);
+        iTween.RotateTo(Cannons[cannonNo].gameObject, Quaternion.AngleAxis(angle, Vector3.forward).eulerAngles, rotationTime);
     }
 
     private void ShootRocket(int position, int cannon)
@@ -209,8 +209,8 @@ public class BossTwoController2 : BossController, ILaserInteractable
 
     private void ChangePosition()
     {
-        var floatPosition = _selectedYPosition - 1;
-        var newPosition = new Vector2(Corrsair.transform.position.x, floatPosition + 1.5f);
+        var groundIndex = _selectedYPosition - 1;
+        var newPosition = new Vector2(Corrsair.transform.position.x, groundIndex + 1.5f);
         iTween.MoveTo(Corrsair, newPosition, 2f);
     }
 
@@ -285,24 +285,24 @@ public class BossTwoController2 : BossController, ILaserInteractable
             minion.OnBossDefeated();
         }
 
-        Hashtable ht = new Hashtable();
-        ht.Add("from", 1);
-        ht.Add("to", 0.1f);
-        ht.Add("time", 0.5f);
-        ht.Add("onupdate", "SetTimeScale");
-        iTween.ValueTo(gameObject, ht);
+        Hashtable slowDownParameters = new Hashtable();
+        slowDownParameters.Add("from", 1);
+        slowDownParameters.Add("to", 0.1f);
+        slowDownParameters.Add("time", 0.5f);
+        slowDownParameters.Add("onupdate", "SetTimeScale");
+        iTween.ValueTo(gameObject, slowDownParameters);
 
         CorrsairAnimator.SetTrigger("BossDies");
         StartCoroutine("BossExplosion");
         
         yield return new WaitForSecondsRealtime(2f);
 
-        Hashtable ht2 = new Hashtable();
-        ht2.Add("from", 0.1f);
-        ht2.Add("to", 1);
-        ht2.Add("time", 0.5f);
-        ht2.Add("onupdate", "SetTimeScale");
-        iTween.ValueTo(gameObject, ht2);
+        Hashtable speedUpParameters = new Hashtable();
+        speedUpParameters.Add("from", 0.1f);
+        speedUpParameters.Add("to", 1);
+        speedUpParameters.Add("time", 0.5f);
+        speedUpParameters.Add("onupdate", "SetTimeScale");
+        iTween.ValueTo(gameObject, speedUpParameters);
 
         Time.timeScale = 1f;
         
