@@ -42,7 +42,7 @@ public class Projectile : PooledObject
         if (!(collision.gameObject.tag == "Coin") && !(collision.gameObject.tag == "TurretProjectile") && !(collision.gameObject.tag == "PowerUp") && !(collision.gameObject.tag == "VerticalSpeedBoost") && !(collision.gameObject.tag == "Untagged"))
         {
             GameObject hitObject = collision.gameObject;
-            Vector3 position = base.transform.position;
+            Vector3 position = transform.position;
             DestroyablePowerUp powerUp = hitObject.GetComponentInParent<DestroyablePowerUp>();
             if (powerUp != null)
             {
@@ -77,14 +77,14 @@ public class Projectile : PooledObject
     private IEnumerator AnimateYPosCoroutine(int yOffset, float animTime)
     {
         float timer = 0f;
-        float startY = base.transform.position.y;
+        float startY = transform.position.y;
         float endY = startY + yOffset;
         float tmpY = 0f;
         while (timer < animTime)
         {
             timer += Time.deltaTime;
             tmpY = Mathf.Lerp(startY, endY, timer / animTime);
-            base.transform.position = new Vector3(base.transform.position.x, tmpY, base.transform.position.z);
+            transform.position = new Vector3(transform.position.x, tmpY, transform.position.z);
             yield return null;
         }
     }

@@ -24,14 +24,14 @@ public class ProjectileThreeLevel : Projectile
     private void SpawnThreeProjectiles()
     {
         Projectile upperProjectile = smallProjectilePrefab.GetPooledInstance<Projectile>();
-        upperProjectile.transform.position = new Vector3(base.transform.position.x, base.transform.position.y, base.transform.position.z);
+        upperProjectile.transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z);
         upperProjectile.StartProjectile(projWeapon, weaponSO.projectilePower, weaponSO.projectileLifeTime);
         upperProjectile.AnimateYPos(1, 0.2f);
         Projectile middleProjectile = smallProjectilePrefab.GetPooledInstance<Projectile>();
-        middleProjectile.transform.position = base.transform.position;
+        middleProjectile.transform.position = transform.position;
         middleProjectile.StartProjectile(projWeapon, weaponSO.projectilePower, weaponSO.projectileLifeTime);
         Projectile lowerProjectile = smallProjectilePrefab.GetPooledInstance<Projectile>();
-        lowerProjectile.transform.position = new Vector3(base.transform.position.x, base.transform.position.y, base.transform.position.z);
+        lowerProjectile.transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z);
         lowerProjectile.StartProjectile(projWeapon, weaponSO.projectilePower, weaponSO.projectileLifeTime);
         lowerProjectile.AnimateYPos(-1, 0.2f);
         timer = 0f;

@@ -26,7 +26,7 @@ public class ProjectileWeapon : WeaponBase
     protected virtual void Shoot()
     {
         FxSoundManager.instance.PlayFxOnce(playerController.currentWeapon.shotSound);
-        InstatiateParticles(playerController.currentWeapon.shotParticlePrefab, base.transform.position, base.transform);
+        InstatiateParticles(playerController.currentWeapon.shotParticlePrefab, transform.position, transform);
         PowerupControlls.instance.SetUsageByNumber(Enums.PowerUpType.antyTurretGun, playerController.currentAmmo - 1, playerController.numberOfAmmoInSpecialWeapon);
         StartCoroutine(ShootingSeries());
     }
@@ -44,7 +44,7 @@ public class ProjectileWeapon : WeaponBase
             if (weaponSO.projectilePrefab != null)
             {
                 Projectile pooledInstance = weaponSO.projectilePrefab.GetPooledInstance<Projectile>();
-                pooledInstance.transform.position = base.transform.position;
+                pooledInstance.transform.position = transform.position;
                 float scale = weaponSO.seriesScale.Evaluate((projCount + 1f) / weaponSO.numberOfShotsInSeries);
                 pooledInstance.transform.localScale = new Vector3(scale, scale, 1f);
                 pooledInstance.GetComponent<Projectile>().StartProjectile(this, weaponSO.projectilePower, weaponSO.projectileLifeTime);
@@ -52,14 +52,14 @@ public class ProjectileWeapon : WeaponBase
             else if (weaponSO.projectileThreeLevelPrefab != null)
             {
                 ProjectileThreeLevel threeLevelProjectile = weaponSO.projectileThreeLevelPrefab.GetPooledInstance<ProjectileThreeLevel>();
-                threeLevelProjectile.transform.position = base.transform.position;
+                threeLevelProjectile.transform.position = transform.position;
                 threeLevelProjectile.GetComponent<Projectile>().StartProjectile(this, weaponSO.projectilePower, weaponSO.projectileLifeTime);
             }
             else
             {
                 Debug.LogError("Brak prefaba w Weapon");
             }
-            InstatiateParticles(playerController.currentWeapon.reloadParticlePrefab, base.transform.position, base.transform);
+            InstatiateParticles(playerController.currentWeapon.reloadParticlePrefab, transform.position, transform);
             yield return new WaitForSeconds(weaponSO.projectileFireRate);
         }
     }

@@ -12,7 +12,7 @@ public class RocketsWarningPanel : MonoBehaviour
 		{
 			if (instance != this)
 			{
-				UnityEngine.Object.Destroy(base.gameObject);
+				UnityEngine.Object.Destroy(gameObject);
 			}
 		}
 		else
