@@ -44,8 +44,8 @@ public abstract class WeaponBase : MonoBehaviour
         }
     }
 
-    internal void PlaySound(AudioClip ac)
+    internal void PlaySound(AudioClip clip)
     {
-        FxSoundManager.instance.PlayFxOnce(ac);
+        FxSoundManager.instance.PlayFxOnce(clip);
     }
 }
