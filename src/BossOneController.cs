@@ -153,8 +153,8 @@ public class BossOneController : BossController, ILaserInteractable
         // pointer, the laser rotation and the shots agree.
         _targetPosition = GetPlayerPosition() + Vector2.up * .55f;
         Vector2 diff = _targetPosition - (Vector2)_laserStartPosition;
-        float diffmgt = diff.magnitude;
-        _direction = diff / diffmgt;
+        float distance = diff.magnitude;
+        _direction = diff / distance;
         _laser.PlayerPosition = _targetPosition;
     }
     void UpdateLaserPointer()

@@ -40,8 +40,8 @@ public class BossOneLaser : MonoBehaviour
         foreach (var laserTransform in LaserTransforms)
         {
             Vector2 diff = (Vector2)PlayerPosition - (Vector2)laserTransform.position;
-            float diffmgt = diff.magnitude;
-            Vector2 direction = diff / diffmgt;
+            float distance = diff.magnitude;
+            Vector2 direction = diff / distance;
             // Adding 180° turns the laser's local +x away from the target, so its -x side faces
             // the player. A target straight to the left gives 180 + 180 = 360°, which is the same
             // as 0°.
@@ -77,8 +77,8 @@ public class BossOneLaser : MonoBehaviour
         Vector3 shootPosition = LaserTransforms[laserNumber].transform.TransformPoint(ShootPositions[laserNumber]);
         Rigidbody2D projectile = Instantiate(ProjectilePrefab, shootPosition, transform.rotation);
         Vector2 diff = (Vector2)PlayerPosition - (Vector2)shootPosition;
-        float diffmgt = diff.magnitude;
-        Vector2 direction = diff / diffmgt;
+        float distance = diff.magnitude;
+        Vector2 direction = diff / distance;
         float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg + 180;
         projectile.transform.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
         float laserConstant = 10f;
