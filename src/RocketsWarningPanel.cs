@@ -28,13 +28,11 @@ public class RocketsWarningPanel : MonoBehaviour
 
 	public void HideWarning(int position)
 	{
-		SpriteRenderer spriteRenderer = WarningSprites[position - 1];
-		spriteRenderer.gameObject.SetActive(false);
+		WarningSprites[position - 1].gameObject.SetActive(false);
 	}
 
 	public void ShowWarning(int position)
 	{
-		SpriteRenderer spriteRenderer = WarningSprites[position - 1];
-		spriteRenderer.gameObject.SetActive(true);
+		WarningSprites[position - 1].gameObject.SetActive(true);
 	}
 }
