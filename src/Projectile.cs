@@ -79,12 +79,12 @@ public class Projectile : PooledObject
         float timer = 0f;
         float startY = transform.position.y;
         float endY = startY + yOffset;
-        float tmpY = 0f;
+        float currentY = 0f;
         while (timer < animTime)
         {
             timer += Time.deltaTime;
-            tmpY = Mathf.Lerp(startY, endY, timer / animTime);
-            transform.position = new Vector3(transform.position.x, tmpY, transform.position.z);
+            currentY = Mathf.Lerp(startY, endY, timer / animTime);
+            transform.position = new Vector3(transform.position.x, currentY, transform.position.z);
             yield return null;
         }
     }
