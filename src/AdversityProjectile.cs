@@ -42,11 +42,11 @@ public class AdversityProjectile : PooledObject
     /// </summary>
     private void OnTriggerEnter2D(Collider2D other)
     {
-        if (other.CompareTag("AntiProjectileShield"))
+        if (other.CompareTag(Tag.AntiProjectileShield))
         {
             ProjectileBounce();
         }
-        else if (other.CompareTag("Player"))
+        else if (other.CompareTag(Tag.Player))
         {
             var player = other.GetComponent<PlayerController>();
             if (player.AntiProjectileIsOn)
@@ -58,7 +58,7 @@ public class AdversityProjectile : PooledObject
                 DestroyProjectile(other.transform);
             }
         }
-        else if (!other.CompareTag("PlayerNormalProjectile")) 
+        else if (!other.CompareTag(Tag.PlayerNormalProjectile)) 
             DestroyProjectile(other.transform);
     }
 

@@ -10,7 +10,7 @@ public class BossTrigger : MonoBehaviour
         {
             switch (other.gameObject.tag)
             {
-                case "Player":
+                case Tag.Player:
                     Messenger.Broadcast("BF_BossFightBegin");
                     _triggered = true;
                     break;

@@ -7,7 +7,7 @@ public class LaserInteraction : MonoBehaviour {
     public GameObject mishit2;
 	void OnTriggerEnter2D(Collider2D other)
 	{
-        if (other.CompareTag("NumberCube"))
+        if (other.CompareTag(Tag.NumberCube))
         {
             Instantiate(hit1, transform.localPosition, Quaternion.identity);
             Destroy(other.gameObject);

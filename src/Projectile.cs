@@ -39,7 +39,7 @@ public class Projectile : PooledObject
 
     public void OnTriggerEnter2D(Collider2D collision)
     {
-        if (!(collision.gameObject.tag == "Coin") && !(collision.gameObject.tag == "TurretProjectile") && !(collision.gameObject.tag == "PowerUp") && !(collision.gameObject.tag == "VerticalSpeedBoost") && !(collision.gameObject.tag == "Untagged"))
+        if (!(collision.gameObject.tag == Tag.Coin) && !(collision.gameObject.tag == Tag.TurretProjectile) && !(collision.gameObject.tag == Tag.PowerUp) && !(collision.gameObject.tag == Tag.VerticalSpeedBoost) && !(collision.gameObject.tag == Tag.Untagged))
         {
             GameObject hitObject = collision.gameObject;
             Vector3 position = transform.position;

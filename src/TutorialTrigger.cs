@@ -7,7 +7,7 @@ public class TutorialTrigger : MonoBehaviour
 {
     private void OnTriggerEnter2D(Collider2D other)
     {
-        if (other.CompareTag("Player"))
+        if (other.CompareTag(Tag.Player))
         {
             FindObjectOfType<TutorialController>().Trigger();
         }

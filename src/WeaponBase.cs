@@ -8,7 +8,7 @@ public abstract class WeaponBase : MonoBehaviour
 
     internal void OnHit(GameObject hitGameobject, Vector3 hitPos)
     {
-        if (hitGameobject.CompareTag("NumberCube"))
+        if (hitGameobject.CompareTag(Tag.NumberCube))
         {
             hitPos.x += 0.5f;
             PlaySound(playerController.currentWeapon.hitSound);
@@ -16,12 +16,12 @@ public abstract class WeaponBase : MonoBehaviour
             hitGameobject.GetComponentInParent<NumberCube>().OnLaserHit();
             UnityEngine.Object.Destroy(hitGameobject);
         }
-        else if (hitGameobject.CompareTag("TowerRock"))
+        else if (hitGameobject.CompareTag(Tag.TowerRock))
         {
             PlaySound(playerController.currentWeapon.misshitSound);
             InstatiateParticles(playerController.currentWeapon.misshitParticlePrefab, hitPos, LevelAssetsManager.instance.LevelPrefab.transform);
         }
-        else if (hitGameobject.CompareTag("Obstacle"))
+        else if (hitGameobject.CompareTag(Tag.Obstacle))
         {
             PlaySound(playerController.currentWeapon.misshitSound);
             InstatiateParticles(playerController.currentWeapon.misshitParticlePrefab, hitPos, LevelAssetsManager.instance.LevelPrefab.transform);
