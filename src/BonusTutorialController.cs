@@ -20,7 +20,7 @@ public class BonusTutorialController : TutorialController {
     protected override void OnTutorialStart()
     {
         GameAreaBlackOut.FadeIn();
-        Messenger.AddListener<Enums.PowerUpType, Vector3>("PL_PlayerGotPowerUp", OnPlayerGotPowerup);
+        Messenger.AddListener<Enums.PowerUpType, Vector3>(Message.PlayerGotPowerUp, OnPlayerGotPowerup);
 
         // fade in plain masks
         CyferblatMask.FadeIn();
@@ -34,7 +34,7 @@ public class BonusTutorialController : TutorialController {
             BonusButtonMask.FadeIn();
             ShowMoveTutorial(_bonusPosition);
             CyferBlat.instance.HighlightNumber(_bonusPosition);
-            Messenger.AddListener<int>("PL_PlayerPositionSelected", OnPositionChange);
+            Messenger.AddListener<int>(Message.PlayerPositionSelected, OnPositionChange);
         }
         else
         {
@@ -46,7 +46,7 @@ public class BonusTutorialController : TutorialController {
     {
         if (position == _bonusPosition)
         {
-            Messenger.RemoveListener<int>("PL_PlayerPositionSelected", OnPositionChange);
+            Messenger.RemoveListener<int>(Message.PlayerPositionSelected, OnPositionChange);
             CyferBlat.instance.RemoveHighlightNumber(_bonusPosition);
             LevelPrefabManager.instance.ResumeLevelPrefab();
         }
@@ -54,7 +54,7 @@ public class BonusTutorialController : TutorialController {
 
     void OnPlayerGotPowerup(Enums.PowerUpType unused1, Vector3 unused2)
     {
-        Messenger.RemoveListener<Enums.PowerUpType, Vector3>("PL_PlayerGotPowerUp", OnPlayerGotPowerup);
+        Messenger.RemoveListener<Enums.PowerUpType, Vector3>(Message.PlayerGotPowerUp, OnPlayerGotPowerup);
         LevelPrefabManager.instance.PauseLevelPrefab();
         WaitForBonusUsage();
     }
@@ -68,7 +68,7 @@ public class BonusTutorialController : TutorialController {
         
         _highlightBonusButton = true;
         StartCoroutine("BonusHighlightCoroutine");
-        Messenger.AddListener<Enums.PowerUpType>("PL_PlayerUsedPowerUp", OnPowerUpUsed);
+        Messenger.AddListener<Enums.PowerUpType>(Message.PlayerUsedPowerUp, OnPowerUpUsed);
     }
 
     IEnumerator BonusHighlightCoroutine()
@@ -92,7 +92,7 @@ public class BonusTutorialController : TutorialController {
         NumberLineMask.FadeOut();
         KabinaFadeOut();
         BonusClickCursor.gameObject.SetActive(false);
-        Messenger.RemoveListener<Enums.PowerUpType>("PL_PlayerUsedPowerUp", OnPowerUpUsed);
+        Messenger.RemoveListener<Enums.PowerUpType>(Message.PlayerUsedPowerUp, OnPowerUpUsed);
         EndTutorial();
     }
 }

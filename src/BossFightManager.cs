@@ -7,7 +7,7 @@ public class BossFightManager : LevelComponent
 
     protected override void OnPrepareLevel ()
 	{
-		Messenger.AddListener ("BF_BossFightBegin", BeginBossFight);
+		Messenger.AddListener (Message.BossFightBegin, BeginBossFight);
         BossController = Extensions.FindObjectsOfTypeIncludingInactive<BossController>().FirstOrDefault();
     }
 

@@ -94,7 +94,7 @@ public class BossOneController : BossController, ILaserInteractable
         _laserPointerRenderer = GetComponent<LineRenderer>();
         CyferBlat.instance.ShowEquationFrame();
         CyferBlat.instance.SetEquationOnPanel(2);
-        Messenger.AddListener("PL_PlayerHitTower", PlayerLostLife);
+        Messenger.AddListener(Message.PlayerHitTower, PlayerLostLife);
         LevelSpeedManager.instance.SetLevelSpeed(2f);
     }
     void Update()
@@ -228,7 +228,7 @@ public class BossOneController : BossController, ILaserInteractable
         GetComponentInChildren<Animator>().SetTrigger("BossLostLife");
         LifePoints--;
         _isHited = true;
-        Messenger.Broadcast("BF_BossGotGit");
+        Messenger.Broadcast(Message.BossGotHit);
         MakeInvunerableAfterHit();
         //Boss every hit actions
         if (LifePoints == firstHiddenNumbersLifePoints)
@@ -282,7 +282,7 @@ public class BossOneController : BossController, ILaserInteractable
         newFormatArea.HideNumbers = hiddenNumbers;
         newFormatArea.PanelType = CyferBlat.PanelType.Numeric;
         newFormatArea.changeStateOnStart = true;
-        Messenger.Broadcast<CyferBlatFormatArea>("PL_PlayerEnteredFormatArea", newFormatArea);
+        Messenger.Broadcast<CyferBlatFormatArea>(Message.PlayerEneteredFormatArea, newFormatArea);
     }
     void ChangeDifficulty()
     {
@@ -347,7 +347,7 @@ public class BossOneController : BossController, ILaserInteractable
 
     void DestroyBossGameobject()
     {
-        Messenger.Broadcast("BF_BossDefeated");
+        Messenger.Broadcast(Message.BossDefeated);
     }
     public void BackToMenu()
     {

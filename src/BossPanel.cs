@@ -8,9 +8,9 @@ public class BossPanel : MonoBehaviour
 
 	void Start ()
     {
-		Messenger.AddListener("BF_BossFightBegin", OnBossFightStart);
-		Messenger.AddListener("BF_BossGotGit", OnBossGotHit);
-		Messenger.AddListener("BF_BossDefeated", OnBossFightEnd);
+		Messenger.AddListener(Message.BossFightBegin, OnBossFightStart);
+		Messenger.AddListener(Message.BossGotHit, OnBossGotHit);
+		Messenger.AddListener(Message.BossDefeated, OnBossFightEnd);
 	}
 
 	void OnBossFightStart()

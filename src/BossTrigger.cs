@@ -11,7 +11,7 @@ public class BossTrigger : MonoBehaviour
             switch (other.gameObject.tag)
             {
                 case Tag.Player:
-                    Messenger.Broadcast("BF_BossFightBegin");
+                    Messenger.Broadcast(Message.BossFightBegin);
                     _triggered = true;
                     break;
                 default:

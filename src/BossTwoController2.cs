@@ -90,7 +90,7 @@ public class BossTwoController2 : BossController, ILaserInteractable
             {3,new[] { 5,6 } },
             {2,new[] { 5,6 } },
             {1,new[] { 5,6 } } };
-        Messenger.AddListener("PL_PlayerHitTower", PlayerLostLife);
+        Messenger.AddListener(Message.PlayerHitTower, PlayerLostLife);
     }    
 
     public void ShowUpAnimationEnded()
@@ -222,7 +222,7 @@ public class BossTwoController2 : BossController, ILaserInteractable
         }
 
         LifePoints--;
-        Messenger.Broadcast("BF_BossGotGit");
+        Messenger.Broadcast(Message.BossGotHit);
         CorrsairAnimator.SetTrigger("BossGotHit");
 
         SelectNewPosition();
@@ -255,7 +255,7 @@ public class BossTwoController2 : BossController, ILaserInteractable
         area.PanelType = CyferBlat.PanelType.Numeric;
         area.changeStateOnStart = true;
 
-        Messenger.Broadcast<CyferBlatFormatArea>("PL_PlayerEnteredFormatArea", area);
+        Messenger.Broadcast<CyferBlatFormatArea>(Message.PlayerEneteredFormatArea, area);
     }
 
     private void OnBossDefeated()
@@ -346,6 +346,6 @@ public class BossTwoController2 : BossController, ILaserInteractable
 
     void DestroyBossGameobject()
     {
-        Messenger.Broadcast("BF_BossDefeated");
+        Messenger.Broadcast(Message.BossDefeated);
     }
 }

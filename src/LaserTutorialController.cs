@@ -39,7 +39,7 @@ public class LaserTutorialController : TutorialController
             ShowMoveTutorial(TargetNumberCube.transform.position.ToKalkuliloPosition());
             CyferBlat.instance.HighlightNumber(TargetNumberCube.transform.position.ToKalkuliloPosition());
 
-            Messenger.AddListener<int>("PL_PlayerPositionSelected", OnPositionChange);
+            Messenger.AddListener<int>(Message.PlayerPositionSelected, OnPositionChange);
         }
         else
         {
@@ -58,7 +58,7 @@ public class LaserTutorialController : TutorialController
     {
         if (position == TargetNumberCube.transform.position.ToKalkuliloPosition())
         {
-            Messenger.RemoveListener<int>("PL_PlayerPositionSelected", OnPositionChange);
+            Messenger.RemoveListener<int>(Message.PlayerPositionSelected, OnPositionChange);
             CyferBlat.instance.RemoveHighlightNumber(TargetNumberCube.transform.position.ToKalkuliloPosition());
             WaitForLaserUsage();
         }
@@ -89,13 +89,13 @@ public class LaserTutorialController : TutorialController
         StartCoroutine("LaserHighlightCoroutine");
         DashboardController.instance.DisableAllSliderControllers();
 
-        Messenger.AddListener("PL_PlayerUsedWeapon", OnLaserUsed);
+        Messenger.AddListener(Message.PlayerUsedWeapon, OnLaserUsed);
     }
 
     private void OnLaserUsed()
     {
         _highlightLaserButton = false;
-        Messenger.RemoveListener("PL_PlayerUsedWeapon", OnLaserUsed);
+        Messenger.RemoveListener(Message.PlayerUsedWeapon, OnLaserUsed);
         CyferblatMask.FadeOut();
         BonusButtonMask.FadeOut();
         KabinaFadeOut();

@@ -20,8 +20,8 @@ public class MovementTutorialController : TutorialController
 
     protected override void OnTutorialStart()
     {
-        Messenger.AddListener<int>("PL_PlayerPositionSelected", OnPositionChange);
-        Messenger.AddListener<int, Enums.CoinType>("PL_PlayerGotCoin", OnGotCoin);
+        Messenger.AddListener<int>(Message.PlayerPositionSelected, OnPositionChange);
+        Messenger.AddListener<int, Enums.CoinType>(Message.PlayerGotCoin, OnGotCoin);
 
         DashboardController.instance.EnableHandle();
         SetNewTarget();
@@ -65,7 +65,7 @@ public class MovementTutorialController : TutorialController
             }
             else
             {
-                Messenger.RemoveListener<int>("PL_PlayerPositionSelected", OnPositionChange);
+                Messenger.RemoveListener<int>(Message.PlayerPositionSelected, OnPositionChange);
                 GameAreaBlackOut.FadeOut();
                 CyferblatMask.FadeOut();
                 ShootButtonMask.FadeOut();

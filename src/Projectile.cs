@@ -64,7 +64,7 @@ public class Projectile : PooledObject
                 minion.Interact(projWeapon);
             }
             projWeapon.OnHit(hitObject, position);
-            Messenger.Broadcast("LS_LaserHit");
+            Messenger.Broadcast(Message.LaserHit);
             DestroyMe();
         }
     }

@@ -160,7 +160,7 @@ public abstract class RaycastLaser : WeaponBase
             }
         }
         OnHit(hitGameobject, _lastHitPoint);
-        Messenger.Broadcast("LS_LaserHit");
+        Messenger.Broadcast(Message.LaserHit);
     }
 
     protected virtual void OnPreShootBegin()

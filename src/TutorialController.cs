@@ -72,7 +72,7 @@ public abstract class TutorialController : MonoBehaviour, ITriggerable
         }
         _destinatePosition = destinatePosition;
 
-        Messenger.AddListener<int>("PL_PlayerPositionSelected", OnPlayerPositionSelected);
+        Messenger.AddListener<int>(Message.PlayerPositionSelected, OnPlayerPositionSelected);
     }
 
     private void OnPlayerPositionSelected(int position)
@@ -85,7 +85,7 @@ public abstract class TutorialController : MonoBehaviour, ITriggerable
         {
             FrameGhost.StopAnimationTap();
         }
-        Messenger.RemoveListener<int>("PL_PlayerPositionSelected", OnPlayerPositionSelected);
+        Messenger.RemoveListener<int>(Message.PlayerPositionSelected, OnPlayerPositionSelected);
 
         if (position != _destinatePosition)
         {
