@@ -143,7 +143,7 @@ public class Coin : PooledObject
         specialParticleSystem.gameObject.SetActive(false);
         meshGO.SetActive(false);
 
-        Messenger.Broadcast("PL_PlayerGotCoin", Value, coinType);
+        Messenger.Broadcast(Message.PlayerGotCoin, Value, coinType);
         Invoke("DestroyOrReturn", timeToDestroy);
     }
 

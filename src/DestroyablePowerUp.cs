@@ -56,7 +56,7 @@ public class DestroyablePowerUp : BasePowerUp, ILaserInteractable
                     powerupPrefab.SetActive(false);
 
                     //3. Przeslij informacje do managera logiki gry , ze bonus zostal zebrany
-                    Messenger.Broadcast("PL_PlayerGotPowerUp", powerUpType, other.transform.position);
+                    Messenger.Broadcast(Message.PlayerGotPowerUp, powerUpType, other.transform.position);
 
                     Destroy(gameObject, timeToDestroy);
                     break;

@@ -55,8 +55,8 @@ public class HUD_Panel : LevelComponent
         UpdateCounter();
         PrepareProgressBar();
 
-        Messenger.AddListener<int, Enums.CoinType>("PL_PlayerGotCoin", OnGotCoin);
-        Messenger.AddListener("LM_StartCountdown", ShowLevel);
+        Messenger.AddListener<int, Enums.CoinType>(Message.PlayerGotCoin, OnGotCoin);
+        Messenger.AddListener(Message.StartCountdown, ShowLevel);
 
         // Endless mode
         if (LevelManager.instance.LevelType == Enums.LevelType.Endless)

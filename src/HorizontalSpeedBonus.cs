@@ -12,7 +12,7 @@ public class HorizontalSpeedBonus : MonoBehaviour {
             case Tag.Player:
                 float speedMultipliedChange = ChangeSpeedBy * LevelSpeedManager.instance.SpeedMultiplier;
                 float time = AffectionTime / LevelSpeedManager.instance.SpeedMultiplier;
-                Messenger.Broadcast<float, float>("PL_PlayerAffectedByHorizontalSpeedBonus", speedMultipliedChange, time);
+                Messenger.Broadcast<float, float>(Message.PlayerAffectedByHorizontalSpeedBonus, speedMultipliedChange, time);
                 Destroy(gameObject);
                 break;
         }

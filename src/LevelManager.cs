@@ -75,7 +75,7 @@ public class LevelManager : MonoBehaviour
     private void BeginLevel()
     {
         PrepareLevelComponentsInOrder();
-        Messenger.Broadcast("LM_PrepareLevel");
+        Messenger.Broadcast(Message.PrepareLevel);
 
         // Raised only after the prepare broadcast, so components spawned from now on register
         // themselves and still get start, loss, finish and pause events.
@@ -131,7 +131,7 @@ public class LevelManager : MonoBehaviour
         yield return new WaitForEndOfFrame();
         // Tells listeners the movement type saved in the user's settings before the countdown
         // begins.
-        Messenger.Broadcast<Enums.PlayerMovementType>("PL_PlayerMovementTypeChanged", GameManager.instance.currentUserProgress.userSettings.movementType);
+        Messenger.Broadcast<Enums.PlayerMovementType>(Message.PlayerMovementTypeChanged, GameManager.instance.currentUserProgress.userSettings.movementType);
         LevelCountDown();
     }
 
@@ -139,7 +139,7 @@ public class LevelManager : MonoBehaviour
 
     private void LevelCountDown()
     {
-        Messenger.Broadcast("LM_StartCountdown");
+        Messenger.Broadcast(Message.StartCountdown);
 
         var countdown = GameObject.Find("CountDown_anim")?.GetComponent<TriggerableAnimation>();
 
@@ -159,7 +159,7 @@ public class LevelManager : MonoBehaviour
 
     private void StartLevel()
     {
-        Messenger.Broadcast("LM_LevelStart");
+        Messenger.Broadcast(Message.StartLevel);
         IsLevelRunning = true;
     }
 
@@ -167,21 +167,21 @@ public class LevelManager : MonoBehaviour
     {
         // Objects spawned after preparation get no LM_PrepareLevel, since it has already been
         // sent; OnSpawn is called here instead.
-        Messenger.AddListener("LM_LevelStart", levelComponent.OnLevelStartSafe);
-        Messenger.AddListener("LM_OnLevelLost", levelComponent.OnLevelLostSafe);
-        Messenger.AddListener("LM_OnLevelFinish", levelComponent.OnLevelFinishSafe);
-        Messenger.AddListener<bool>("LM_OnPauseToggle", levelComponent.OnPauseToggleSafe);
+        Messenger.AddListener(Message.StartLevel, levelComponent.OnLevelStartSafe);
+        Messenger.AddListener(Message.LevelLost, levelComponent.OnLevelLostSafe);
+        Messenger.AddListener(Message.FinishLevel, levelComponent.OnLevelFinishSafe);
+        Messenger.AddListener<bool>(Message.PauseToggle, levelComponent.OnPauseToggleSafe);
 
         levelComponent.OnSpawnSafe();
     }
 
     private void AddListenersToLevelComponent(LevelComponent component)
     {
-        Messenger.AddListener("LM_PrepareLevel", component.OnPrepareLevelSafe);
-        Messenger.AddListener("LM_LevelStart", component.OnLevelStartSafe);
-        Messenger.AddListener("LM_OnLevelLost", component.OnLevelLostSafe);
-        Messenger.AddListener("LM_OnLevelFinish", component.OnLevelFinishSafe);
-        Messenger.AddListener<bool>("LM_OnPauseToggle", component.OnPauseToggleSafe);
+        Messenger.AddListener(Message.PrepareLevel, component.OnPrepareLevelSafe);
+        Messenger.AddListener(Message.StartLevel, component.OnLevelStartSafe);
+        Messenger.AddListener(Message.LevelLost, component.OnLevelLostSafe);
+        Messenger.AddListener(Message.FinishLevel, component.OnLevelFinishSafe);
+        Messenger.AddListener<bool>(Message.PauseToggle, component.OnPauseToggleSafe);
     }
 
     bool _isPaused;
@@ -203,7 +203,7 @@ public class LevelManager : MonoBehaviour
         {
             // Listeners hear the pause before time stops; the guard keeps repeated calls from
             // broadcasting again.
-            Messenger.Broadcast<bool>("LM_OnPauseToggle", true);
+            Messenger.Broadcast<bool>(Message.PauseToggle, true);
             _isPaused = true;
             Time.timeScale = 0;
         }
@@ -214,7 +214,7 @@ public class LevelManager : MonoBehaviour
     {
         if (_isPaused)
         {
-            Messenger.Broadcast<bool>("LM_OnPauseToggle", false);
+            Messenger.Broadcast<bool>(Message.PauseToggle, false);
             _isPaused = false;
             Time.timeScale = 1;
         }
@@ -225,18 +225,18 @@ public class LevelManager : MonoBehaviour
 
     public void Finish()
     {
-        Messenger.Broadcast("LM_OnLevelFinish");
+        Messenger.Broadcast(Message.FinishLevel);
     }
 
     private void AddListenersToLevelMessages()
     {
         // Loss is not decided here: it follows the player's PL_PlayerLostAllLifes message and is
         // relayed to every component as LM_OnLevelLost.
-        Messenger.AddListener("PL_PlayerLostAllLifes", LevelLost);
+        Messenger.AddListener(Message.PlayerLostAllLifes, LevelLost);
     }
 
     private void LevelLost()
     {
-        Messenger.Broadcast("LM_OnLevelLost");
+        Messenger.Broadcast(Message.LevelLost);
     }
 }

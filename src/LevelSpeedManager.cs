@@ -82,7 +82,7 @@ public class LevelSpeedManager : MonoBehaviour
             var ratio = newSpeed / oldSpeed;
             if (ratio != float.PositiveInfinity)
             {
-                Messenger.Broadcast<float>("SM_LevelSpeedChanged", ratio);
+                Messenger.Broadcast<float>(Message.LevelSpeedChanged, ratio);
             }
         }
     }
@@ -128,9 +128,9 @@ public class LevelSpeedManager : MonoBehaviour
 
         _minAffectorsSum = -StartingLevelSpeed + 1f;
 
-        Messenger.AddListener<float, float>("PL_PlayerAffectedByHorizontalSpeedBonus", AffectSpeed);
-        Messenger.AddListener<Portal>("PL_PlayerEnteredPortal", PortalSpeedUp);
-        Messenger.AddListener<Portal>("PL_PlayerEnteredHyperspace", PortalSpeedUp);
+        Messenger.AddListener<float, float>(Message.PlayerAffectedByHorizontalSpeedBonus, AffectSpeed);
+        Messenger.AddListener<Portal>(Message.PlayerEnteredPortal, PortalSpeedUp);
+        Messenger.AddListener<Portal>(Message.PlayerEnteredHyperspace, PortalSpeedUp);
 
         SetLevelSpeed(StartingLevelSpeed);
 

@@ -45,10 +45,10 @@ public class LevelStatisticsManager : LevelComponent
 
     protected override void OnPrepareLevel()
     {
-        Messenger.AddListener<int, Enums.CoinType>("PL_PlayerGotCoin", OnGotCoin);
-        Messenger.AddListener("PL_PlayerHitTower", OnPlayerDied);
-        Messenger.AddListener<Collider2D>("PL_PlayerHitTowerExtended", SaveHitTowerInfo);
-        Messenger.AddListener<Enums.EquationType>("PL_PlayerSolvedEquation", OnPlayerSolvedEquation);
+        Messenger.AddListener<int, Enums.CoinType>(Message.PlayerGotCoin, OnGotCoin);
+        Messenger.AddListener(Message.PlayerHitTower, OnPlayerDied);
+        Messenger.AddListener<Collider2D>(Message.PlayerHitTowerExtended, SaveHitTowerInfo);
+        Messenger.AddListener<Enums.EquationType>(Message.PlayerSolvedEquation, OnPlayerSolvedEquation);
 
         _fpsCounter = FindObjectOfType<FPSCounter>();
 

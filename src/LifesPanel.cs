@@ -46,8 +46,8 @@ public class LifesPanel : MonoBehaviour
             _lifeImages.Add(lifeImage.GetComponent<Image>());
         }
 
-        Messenger.AddListener("PL_PlayerHitTower", OnLifeLost);
-        Messenger.AddListener<Enums.PowerUpType, Vector3>("PL_PlayerGotPowerUp", OnNewLifeFound);
+        Messenger.AddListener(Message.PlayerHitTower, OnLifeLost);
+        Messenger.AddListener<Enums.PowerUpType, Vector3>(Message.PlayerGotPowerUp, OnNewLifeFound);
     }
 
     //

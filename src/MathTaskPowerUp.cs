@@ -87,7 +87,7 @@ public class MathTaskPowerUp : BasePowerUp, ITriggerable
 
                 powerupPrefab.SetActive(false);
 
-                Messenger.Broadcast("PL_PlayerGotPowerUp", powerUpType, other.transform.position);
+                Messenger.Broadcast(Message.PlayerGotPowerUp, powerUpType, other.transform.position);
                 Destroy(gameObject, timeToDestroy);
                 break;
 

@@ -81,7 +81,7 @@ public class NumberCube : LevelComponent, ITriggerable
 	private void OnDestroy()
 	{
 		StopObstacle(false);
-		Messenger.RemoveListener<int>("PL_PlayerPositionSelected", MoveToPositionByHandle);
+		Messenger.RemoveListener<int>(Message.PlayerPositionSelected, MoveToPositionByHandle);
 	}
 
 	private void SpawnRandomCoins()
@@ -138,7 +138,7 @@ public class NumberCube : LevelComponent, ITriggerable
 
 		equationType = _cyferblat.SetEquationOnPanel(1 + (int)Mathf.Round(transform.position.y));
 
-		Messenger.AddListener<int>("PL_PlayerPositionSelected", MoveToPositionByHandle);
+		Messenger.AddListener<int>(Message.PlayerPositionSelected, MoveToPositionByHandle);
 
 		if(PlayerController.instance.GetPlayerPosition() == transform.position.y.ToKalkuliloPosition())
 		{
@@ -161,7 +161,7 @@ public class NumberCube : LevelComponent, ITriggerable
 			_cyferblat.HardResetPanel();
 		}
 
-		Messenger.RemoveListener<int>("PL_PlayerPositionSelected", MoveToPositionByHandle);
+		Messenger.RemoveListener<int>(Message.PlayerPositionSelected, MoveToPositionByHandle);
 	}
 
 	void StayedOnCorrectAnswer()
@@ -174,7 +174,7 @@ public class NumberCube : LevelComponent, ITriggerable
 
 	void CorrectAnswerEffects()
 	{
-		Messenger.Broadcast<Enums.EquationType>("PL_PlayerSolvedEquation", equationType);
+		Messenger.Broadcast<Enums.EquationType>(Message.PlayerSolvedEquation, equationType);
 		FxSoundManager.instance.MeasurmentCorrectAnswer();
 		_cyferblat.ResetPanel();
 		_cyferblat.SetCorrectAnswerOnPanel();

@@ -8,7 +8,7 @@ public class NumberCubeContainer : MonoBehaviour
 		switch (other.gameObject.tag) 
 		{
 		case Tag.Player:
-			Messenger.Broadcast ("PL_PlayerPassedTower");
+			Messenger.Broadcast (Message.PlayerPassedTower);
 			bool isObstacle = transform.GetComponentsInChildren<Transform>().Count() > 1;
 			if (!isObstacle)
 			{

@@ -20,17 +20,17 @@ public class ObstacleMeasurment : MonoBehaviour
 
     void Start()
     {
-        Messenger.AddListener<int>("PL_PlayerPositionSelected", MoveToPositionByHandle);
-        Messenger.AddListener("PL_SliderOnBeginDrag", OnSliderBeginDrag);
-        Messenger.AddListener("PL_SliderOnDrag", OnSliderDrag);
+        Messenger.AddListener<int>(Message.PlayerPositionSelected, MoveToPositionByHandle);
+        Messenger.AddListener(Message.SliderOnBeginDrag, OnSliderBeginDrag);
+        Messenger.AddListener(Message.SliderOnDrag, OnSliderDrag);
         OnComponentEnable();
     }
 
     void OnDestroy()
     {
-        Messenger.RemoveListener<int>("PL_PlayerPositionSelected", MoveToPositionByHandle);
-        Messenger.RemoveListener("PL_SliderOnBeginDrag", OnSliderBeginDrag);
-        Messenger.RemoveListener("PL_SliderOnDrag", OnSliderDrag);
+        Messenger.RemoveListener<int>(Message.PlayerPositionSelected, MoveToPositionByHandle);
+        Messenger.RemoveListener(Message.SliderOnBeginDrag, OnSliderBeginDrag);
+        Messenger.RemoveListener(Message.SliderOnDrag, OnSliderDrag);
     }
     /// <summary>
     /// While this obstacle is current, tags it with the power-up in effect. A level speed above or
@@ -153,7 +153,7 @@ public class ObstacleMeasurment : MonoBehaviour
         {
             if (obstacleMeasurmentData != null)
             {
-                Messenger.RemoveListener("PL_SliderOnDrag", OnSliderDrag);
+                Messenger.RemoveListener(Message.SliderOnDrag, OnSliderDrag);
                 obstacleMeasurmentData.responseTimeMove = (((DateTime.Now) - obstacleMeasurmentData.numberCubeVisibleTime).TotalMilliseconds);
             }
         }
@@ -167,7 +167,7 @@ public class ObstacleMeasurment : MonoBehaviour
         {
             if (obstacleMeasurmentData != null)
             {
-                Messenger.RemoveListener("PL_SliderOnBeginDrag", OnSliderBeginDrag);
+                Messenger.RemoveListener(Message.SliderOnBeginDrag, OnSliderBeginDrag);
                 obstacleMeasurmentData.responseTimeDown = (((DateTime.Now) - obstacleMeasurmentData.numberCubeVisibleTime).TotalMilliseconds);
             }
         }

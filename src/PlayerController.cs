@@ -150,7 +150,7 @@ public class PlayerController : LevelComponent
         {  
             if (other.gameObject.tag == Tag.TowerPassedTrigger)
             {
-                Messenger.Broadcast("PL_PlayerPassedTower");
+                Messenger.Broadcast(Message.PlayerPassedTower);
             }
             else if (other.gameObject.tag == Tag.LevelEndPrefab)
             {
@@ -199,7 +199,7 @@ public class PlayerController : LevelComponent
 
         if (!_isInvunerable && _actualLifeCount > 0) 
         {
-            Messenger.Broadcast("PL_PlayerHitTower");
+            Messenger.Broadcast(Message.PlayerHitTower);
             FxSoundManager.instance.PlayerHitObstacle(tag);
 
             Instantiate (ImpactExplostion);
@@ -210,7 +210,7 @@ public class PlayerController : LevelComponent
 
             if (_actualLifeCount <= 0)
             {
-                Messenger.Broadcast("PL_PlayerLostAllLifes");
+                Messenger.Broadcast(Message.PlayerLostAllLifes);
                 DisableLaser();
             }
             
@@ -224,7 +224,7 @@ public class PlayerController : LevelComponent
     {
         if (!_isInvunerable && _actualLifeCount > 0) 
         {
-            Messenger.Broadcast("PL_PlayerHitTowerExtended", other);
+            Messenger.Broadcast(Message.PlayerHitTowerExtended, other);
         }
     }
 
@@ -295,7 +295,7 @@ public class PlayerController : LevelComponent
 		}
 
 		MoveToPosition(newPosition, 0.25f);
-		Messenger.Broadcast("PL_PlayerPositionChangedByOtherSource", newPosition);
+		Messenger.Broadcast(Message.PlayerPositionChangedByOtherSource, newPosition);
 	}
     
     private void OnPortalEnter(Portal exit)
@@ -309,7 +309,7 @@ public class PlayerController : LevelComponent
 		StartCoroutine("WaitForPortalExit", exit);
 		DisableCoinMagnet();
         PowerupControlls.instance.SetUsageControllToZero();
-        Messenger.Broadcast("PL_PlayerPositionChangedByOtherSource", position);
+        Messenger.Broadcast(Message.PlayerPositionChangedByOtherSource, position);
     }
 
     private IEnumerator WaitForPortalExit(Portal exit)
@@ -323,7 +323,7 @@ public class PlayerController : LevelComponent
 
     private void OnPortalExit()
     {
-        Messenger.Broadcast("PL_PlayerExitPortal");
+        Messenger.Broadcast(Message.PlayerExitPortal);
 
 		_isInvunerable = false;
         GetComponent<BoxCollider2D>().enabled = true;
@@ -411,7 +411,7 @@ public class PlayerController : LevelComponent
                 UseCoinMagnet (); 
                 break;
             case Enums.PowerUpType.speedDown: 
-            Messenger.Broadcast("PL_PlayerAffectedByHorizontalSpeedBonus", SpeedDownPowerupSpeed, SpeedDownPowerupTime);
+            Messenger.Broadcast(Message.PlayerAffectedByHorizontalSpeedBonus, SpeedDownPowerupSpeed, SpeedDownPowerupTime);
                 PowerupControlls.instance.SetUsageInTime (Enums.PowerUpType.speedDown, SpeedDownPowerupTime);
                 break;
             case Enums.PowerUpType.slowMo: 
@@ -435,7 +435,7 @@ public class PlayerController : LevelComponent
                 PowerupControlls.instance.SetUsageInTime (Enums.PowerUpType.slowMo_x2, SuperSlowMotionTime - 1.5f);
                 break;
         }
-        Messenger.Broadcast<Enums.PowerUpType> ("PL_PlayerUsedPowerUp", currentPowerUp);
+        Messenger.Broadcast<Enums.PowerUpType> (Message.PlayerUsedPowerUp, currentPowerUp);
         currentPowerUp = Enums.PowerUpType.none;
     }
 
@@ -457,7 +457,7 @@ public class PlayerController : LevelComponent
 
     private void StartSpeedUp()
     {
-        Messenger.Broadcast("PL_PlayerAffectedByHorizontalSpeedBonus", SpeedUpPowerupSpeed, SpeedUpPowerupTime);
+        Messenger.Broadcast(Message.PlayerAffectedByHorizontalSpeedBonus, SpeedUpPowerupSpeed, SpeedUpPowerupTime);
         CyferBlat.instance.ResetPanel ();
     }
 
@@ -529,9 +529,9 @@ public class PlayerController : LevelComponent
 
 	protected override void OnPrepareLevel()
 	{
-		Messenger.AddListener<int>("PL_PlayerAffectedByVerticalSpeedBoost", AffectByVerticalSpeedUp);
-        Messenger.AddListener<Portal>("PL_PlayerEnteredPortal", OnPortalEnter);
-        Messenger.AddListener<Enums.PowerUpType, Vector3>("PL_PlayerGotPowerUp", OnGotPowerUp);
+		Messenger.AddListener<int>(Message.PlayerAffectedByVerticalSpeedBoost, AffectByVerticalSpeedUp);
+        Messenger.AddListener<Portal>(Message.PlayerEnteredPortal, OnPortalEnter);
+        Messenger.AddListener<Enums.PowerUpType, Vector3>(Message.PlayerGotPowerUp, OnGotPowerUp);
 
 		_canMove = false;
 		_actualLifeCount = LifeCount;
@@ -572,8 +572,8 @@ public class PlayerController : LevelComponent
     void Start()
     {
         SetStandardWeapon ();
-        Messenger.AddListener<Portal>("PL_PlayerEnteredPortal", DisableLaser);
-        Messenger.AddListener("PL_PlayerExitPortal", EnableLaser);
+        Messenger.AddListener<Portal>(Message.PlayerEnteredPortal, DisableLaser);
+        Messenger.AddListener(Message.PlayerExitPortal, EnableLaser);
     }
 
     private void SetWeapon(Enums.PowerUpType newWeapon)
@@ -623,7 +623,7 @@ public class PlayerController : LevelComponent
 
         if (result == Enums.CanShoot.yes)
         {
-            Messenger.Broadcast("PL_PlayerUsedWeapon");
+            Messenger.Broadcast(Message.PlayerUsedWeapon);
             if (isCurrentWeaponSpecial)
             {
                 currentAmmo--;
@@ -677,10 +677,10 @@ public class PlayerController : LevelComponent
 
 	private void MovementPrepareLevel()
 	{
-		Messenger.AddListener<int>("PL_PlayerPositionSelected", MoveToPositionByHandle);
-		Messenger.AddListener<float>("PL_PlayerDiscretePositionSelected", MoveToDiscretePositionByHandle);
-		Messenger.AddListener<int>("PL_PlayerPositionSelectedByTap", MoveToPositionByTap);
-		Messenger.AddListener<Enums.PlayerMovementType>("PL_PlayerMovementTypeChanged", ChangeMovementType);
+		Messenger.AddListener<int>(Message.PlayerPositionSelected, MoveToPositionByHandle);
+		Messenger.AddListener<float>(Message.PlayerDiscretePositionSelected, MoveToDiscretePositionByHandle);
+		Messenger.AddListener<int>(Message.PlayerPositionSelectedByTap, MoveToPositionByTap);
+		Messenger.AddListener<Enums.PlayerMovementType>(Message.PlayerMovementTypeChanged, ChangeMovementType);
 	}
 
 	private void MoveToDiscretePosition(float position)
@@ -726,11 +726,11 @@ public class PlayerController : LevelComponent
                     {
                         position = Extensions.ToKalkuliloPosition(closestEmptyPlace.Value);
 
-                        Messenger.Broadcast("PL_PlayerPositionChangedByOtherSource", position);
+                        Messenger.Broadcast(Message.PlayerPositionChangedByOtherSource, position);
                         if (Mathf.RoundToInt(targetPosition) < position)
                         {
                             Invoke("InstatitiateRubParticleBelow", timeToMove);
-                            Messenger.Broadcast("PL_PlayerHitUpOrDown", timeToMove);
+                            Messenger.Broadcast(Message.PlayerHitUpOrDown, timeToMove);
                         }
                     }
                 }
@@ -751,11 +751,11 @@ public class PlayerController : LevelComponent
                     {
                         position = Extensions.ToKalkuliloPosition(closestEmptyPlace.Value);
 
-                        Messenger.Broadcast("PL_PlayerPositionChangedByOtherSource", position);
+                        Messenger.Broadcast(Message.PlayerPositionChangedByOtherSource, position);
                         if (Mathf.RoundToInt(targetPosition) > position)
                         {
                             Invoke("InstatitiateRubParticleAbove", timeToMove);
-                            Messenger.Broadcast("PL_PlayerHitUpOrDown", timeToMove);
+                            Messenger.Broadcast(Message.PlayerHitUpOrDown, timeToMove);
                         }
                     }
                 }
@@ -782,8 +782,8 @@ public class PlayerController : LevelComponent
 
                         position = Extensions.ToKalkuliloPosition(hitPosition.y + 0.5f);
                         Invoke("InstatitiateRubParticleBelow", timeToMove);
-                        Messenger.Broadcast("PL_PlayerPositionChangedByOtherSource", position);
-                        Messenger.Broadcast("PL_PlayerHitUpOrDown", timeToMove);
+                        Messenger.Broadcast(Message.PlayerPositionChangedByOtherSource, position);
+                        Messenger.Broadcast(Message.PlayerHitUpOrDown, timeToMove);
                     }
                 }
                 else
@@ -816,8 +816,8 @@ public class PlayerController : LevelComponent
 
                         position = Extensions.ToKalkuliloPosition(hitPosition.y - 0.5f);
                         Invoke("InstatitiateRubParticleAbove", timeToMove);
-                        Messenger.Broadcast("PL_PlayerPositionChangedByOtherSource", position);
-                        Messenger.Broadcast("PL_PlayerHitUpOrDown", timeToMove);
+                        Messenger.Broadcast(Message.PlayerPositionChangedByOtherSource, position);
+                        Messenger.Broadcast(Message.PlayerHitUpOrDown, timeToMove);
                     }
                 }
             }
@@ -843,7 +843,7 @@ public class PlayerController : LevelComponent
     private void OnPlayerMoved()
 	{
         if (Time.timeScale > 0) {
-            Messenger.Broadcast("PL_PlayerMoved");
+            Messenger.Broadcast(Message.PlayerMoved);
         }
 	}
 	

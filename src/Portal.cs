@@ -17,18 +17,18 @@ public class Portal : MonoBehaviour
 					Portal exit = RandomizeExit();
 					if (Type == Enums.PortalType.Portal)
 					{
-						Messenger.Broadcast("PL_PlayerEnteredPortal", exit);
+						Messenger.Broadcast(Message.PlayerEnteredPortal, exit);
 					}
 					else
 					{
-						Messenger.Broadcast("PL_PlayerEnteredHyperspace", exit);
+						Messenger.Broadcast(Message.PlayerEnteredHyperspace, exit);
 					}
 				}
 				else
 				{
 					if (Type == Enums.PortalType.Hyperspace)
 					{
-						Messenger.Broadcast("PL_PlayerExitHyperspace");
+						Messenger.Broadcast(Message.PlayerExitHyperspace);
 					}
 				}
 				break;

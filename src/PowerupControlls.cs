@@ -38,8 +38,8 @@ public class PowerupControlls : LevelComponent
 
     protected override void OnPrepareLevel()
     {
-        Messenger.AddListener<Enums.PowerUpType, Vector3>("PL_PlayerGotPowerUp", OnNewPowerUp);
-        Messenger.AddListener<Enums.PowerUpType>("PL_PlayerUsedPowerUp", OnPowerUpUsed);
+        Messenger.AddListener<Enums.PowerUpType, Vector3>(Message.PlayerGotPowerUp, OnNewPowerUp);
+        Messenger.AddListener<Enums.PowerUpType>(Message.PlayerUsedPowerUp, OnPowerUpUsed);
 
         TurnOffAll();
 

@@ -150,7 +150,7 @@ public class ShopManager : LevelComponent
             }
 
             // send broadcast to black cube to add upgrade
-            Messenger.Broadcast("PL_PlayerGotPowerUp", selectedItem, Vector3.zero);
+            Messenger.Broadcast(Message.PlayerGotPowerUp, selectedItem, Vector3.zero);
             itemWasBought = true;
             CloseConfirmationWindow(false);
             Invoke("StartLevel", 0.2f);

@@ -45,7 +45,7 @@ public class SinusPowerUp : BasePowerUp, ITriggerable
 
                 powerupPrefab.SetActive(false);
 
-                Messenger.Broadcast("PL_PlayerGotPowerUp", powerUpType, other.transform.position);
+                Messenger.Broadcast(Message.PlayerGotPowerUp, powerUpType, other.transform.position);
                 Destroy(gameObject, timeToDestroy);
                 break;
 

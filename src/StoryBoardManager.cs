@@ -10,7 +10,7 @@ public class StoryBoardManager : LevelComponent {
 	protected override void OnPrepareLevel()
 	{
 		if (PostLevelStory != null) {
-			Messenger.AddListener ("BF_BossDefeated", PlayPostLevelStory);
+			Messenger.AddListener (Message.BossDefeated, PlayPostLevelStory);
 		}
 		if (PreLevelStory != null) {
 			PreLevelStory.Play ();

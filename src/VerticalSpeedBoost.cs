@@ -24,7 +24,7 @@ public class VerticalSpeedBoost : LevelComponent
         string tag = other.gameObject.tag;
         if (tag == Tag.Player)
         {
-            Messenger.Broadcast<int>("PL_PlayerAffectedByVerticalSpeedBoost", ChangePostionBy);
+            Messenger.Broadcast<int>(Message.PlayerAffectedByVerticalSpeedBoost, ChangePostionBy);
         }
     }
 }
